@@ -1,0 +1,33 @@
+namespace Veldaren.Net.HttpEx
+{
+	/// <summary>
+	/// The byte values carry no meaning in the code shown; only the names are compared.
+	/// </summary>
+	public enum HttpTaskMethod : byte
+	{
+		Post = 240, Get = 239
+	}
+
+	/// <summary>
+	/// Summary description for HttpEndPoint_X.
+	/// </summary>
+	public sealed class HttpEndPoint_X:HttpEndPoint
+	{
+		/// <summary>
+		/// A new endpoint defaults to GET.
+		/// </summary>
+		private HttpTaskMethod taskMethod = HttpTaskMethod.Get;
+
+		public HttpTaskMethod TaskMethod
+		{
+			get
+			{
+				return taskMethod;
+			}
+			set 
+			{
+				taskMethod = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Net.Sockets;
+using System.Net;
+using System.Text;
+
+namespace Veldaren.Net.Nntp
+{
+	/// <summary>
+	/// <para>Socks5 Class represents SOKS Client over Socket class</para>
+	/// </summary>
+	internal class Socks5 : Socket
+	{
+		private string server = "";
+		private string username = "";
+		private string password = "";
+
+		public Socks5(string server_, string username_, string password_) :
+			base(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp)
+		{
+			server = server_;
+			username = username_;
+			password = password_;
+		}
+
+		public bool Connect(string target, int port)
+		{
+			string f = server.Split(':')[0];
+			IPAddress ipaddr = Dns.Resolve(f).AddressList[0];
+			int p = ((server.Split(':').Length>1)?
+				int.Parse(server.Split(':')[1]) : 1080);
+			IPEndPoint ipep = new IPEndPoint(ipaddr, p);
+			this.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.SendTimeout,10000);
+			System.Net.Sockets.LingerOption LO = new System.Net.Sockets.LingerOption(false,0);
+			this.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.Linger,LO);
+
+			try
+			{
+				base.Connect(ipep);
+			}
+			catch
+			{
+				return false;
+			}
+
+			string protocol = "\x0005" + "\x0001";
+			if (username.Length > 0 || password.Length > 0)
+				protocol += "\x0002";
+			else
+				protocol += "\x0000";
+				
+			Send(GetBytes(protocol));
+			byte[] recv = new byte[1024];
+			Receive(recv);
+			if (recv[1] == 0xff)
+				return false;
+
+			if (recv[1] == 0x02)
+			{
+				protocol = "\x0001" + (char)username.Length + username + (char)password.Length + password;
+				Send(GetBytes(protocol));
+				recv = new byte[1024];
+				Receive(recv);
+				if (recv[1] != 0x00)
+					return false;
+			}
+
+			string high = port.ToString("X4").Substring(0, 2);
+			string low = port.ToString("X4").Substring(2, 2); 
+
+			string iport = "";
+			iport += (char)Int32.Parse(high, System.Globalization.NumberStyles.HexNumber);
+			iport += (char)Int32.Parse(low, System.Globalization.NumberStyles.HexNumber);
+
+			protocol = "\x0005" + "\x0001" + "\x0000" + "\x0003" + (char)target.Length + target + iport;
+			byte[] send = GetBytes(protocol);
+
+			Send(send);
+			Receive(send);
+			if (send[1] != 0x00)
+				return false;
+
+			return true;
+		}
+		
+		private static string GetString(byte[] in_, int in_offset, int in_len)
+		{
+			return System.Text.Encoding.Default.GetString(in_, in_offset, in_len);
+		}
+		
+		private static byte[] GetBytes(string in_)
+		{
+			return System.Text.Encoding.Default.GetBytes(in_);
+		}
+	}
+	enum SocksReturn
+	{ 
+		SOCKS_OK,
+		SOCKS_UNSUPPORTED_AUTH_METHOD,
+		SOCKS_AUTH_FAILED,
+		SOCKS_CONN_FAILED
+	}
+}

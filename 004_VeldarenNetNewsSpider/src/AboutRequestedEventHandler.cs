@@ -1,0 +1,7 @@
+namespace Veldaren.Net.NewsSpider
+{
+	/// <summary>
+	/// About delegate.
+	/// </summary>
+	public delegate void AboutRequestedEventHandler(object sender, AboutRequestedEventArgs evArg);
+}
