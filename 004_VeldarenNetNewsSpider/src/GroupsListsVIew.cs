@@ -16,7 +16,6 @@ using System.Resources;
 using System.IO;
 using System.Xml;
 using System.Text;
-using Veldaren.NetEx.NetTools;
 
 namespace Veldaren.Net.NewsSpider
 {

@@ -9,7 +9,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Veldaren.NetEx.NetTools;
 
 
 namespace Veldaren.Net.NewsSpider

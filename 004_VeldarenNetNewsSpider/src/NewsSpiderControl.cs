@@ -16,17 +16,9 @@ using System.Drawing.Design;
 using System.Security.Permissions;
 using System.IO;
 
-using NGE.Server;
-using NGE.Groups;
-using NGE.Posts;
-using ua.Logctrl;
 
 
-using Veldaren.Net.NewsSpider.Data;
-using Veldaren.Net.NewsSpider.WizardUis;
 using Veldaren.GuiEx;
-using Veldaren.Misc;
-using Veldaren.Data;
 using LNSecurity;
 
 
@@ -176,7 +168,7 @@ namespace Veldaren.Net.NewsSpider
 			this.splitterTreeList = new System.Windows.Forms.Splitter();
 			this.panelManagersView = new System.Windows.Forms.Panel();
 			this.postsMgrControl = new PostsMControl();
-			this.groupsListCash = new NGE.Groups.GroupsListCash();
+			this.groupsListCash = new GroupsListCash();
 			this.spidingUiCtrl = new SpidingMControl();
 			this.tasksMControl = new TasksMControl();
 			this.groupsMgrCtrl = new GroupsMControl();

@@ -13,7 +13,7 @@ namespace Veldaren.Net.NewsSpider
 	internal sealed class PreViewControl : System.Windows.Forms.UserControl
 	{
 		internal enum ViewMode
-		{Text,Picture}
+		{Text,Picture,Message}
 		#region private const
 
 		private const string ERPICT_FILE_NAME = "NoPictures.jpg";
@@ -275,10 +275,14 @@ namespace Veldaren.Net.NewsSpider
 		{
 			set
 			{
-				if(value == ViewMode.Text)
+				if(value == ViewMode.Text || value == ViewMode.Message)
 				{
 					this.panelPictView.Visible = false;
 					this.panelTextView.Visible = true;
+					// Text lists the collected e-mails; Message shows the text of the file
+					// previewed last.
+					this.lEmails.Visible = value == ViewMode.Text;
+					this.txtReport.Visible = value == ViewMode.Message;
 				}
 				else
 				{
@@ -296,7 +300,7 @@ namespace Veldaren.Net.NewsSpider
 			System.Threading.Monitor.Enter(syncPreview);	// for better thread-safe
 			try
 			{
-				if(this.vwMode == ViewMode.Text)
+				if(this.vwMode != ViewMode.Picture)
 				{
 					StreamReader sr = null;
 					try

@@ -11,8 +11,6 @@ namespace Veldaren.Net.NewsSpider
 	using System.Drawing;
 	using System.Windows.Forms;
 	using Veldaren.Net.Nntp;
-	using DotWebControls;
-	using Contracts ;
 
 	/// <summary>
 	/// This class represents the news server settings dialog.

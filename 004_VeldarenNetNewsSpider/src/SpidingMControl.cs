@@ -42,6 +42,8 @@ namespace Veldaren.Net.NewsSpider
 		private System.Windows.Forms.Button btnStop;
 		private System.Windows.Forms.Button btnRemove;
 		private System.Windows.Forms.Panel panelSpidingManager;
+		private System.Windows.Forms.Panel panelSpidingLog;
+		private LogBook logBook;
 
 		// DECLARATION OF TIMER OBJECT
 		private System.Timers.Timer logTimmer=new System.Timers.Timer();
@@ -166,6 +168,8 @@ namespace Veldaren.Net.NewsSpider
 			this.btnStop = new System.Windows.Forms.Button();
 			this.btnRemove = new System.Windows.Forms.Button();
 			this.panelSpidingManager = new System.Windows.Forms.Panel();
+			this.panelSpidingLog = new System.Windows.Forms.Panel();
+			this.logBook = new LogBook();
 			this.lHelp = new System.Windows.Forms.LinkLabel();
 			this.btnShowInfo = new System.Windows.Forms.Button();
 			this.btnOpenResults = new System.Windows.Forms.Button();
@@ -386,9 +390,18 @@ namespace Veldaren.Net.NewsSpider
 			this.btnOpenResults.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.btnOpenResults.Click += new System.EventHandler(this.button1_Click);
 			// 
+			// panelSpidingLog
+			// 
+			this.panelSpidingLog.Controls.Add(this.logBook);
+			this.panelSpidingLog.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.panelSpidingLog.Name = "panelSpidingLog";
+			this.panelSpidingLog.TabIndex = 10;
+			this.panelSpidingLog.Resize += new System.EventHandler(this.panelSpidingLog_Resize);
+			// 
 			// SpidingMControl
 			// 
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
+																		  this.panelSpidingLog,
 																		  this.panelSpidingManager});
 			this.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(204)));
 			this.Name = "SpidingMControl";
@@ -909,7 +922,8 @@ namespace Veldaren.Net.NewsSpider
 
 		private void panelSpidingLog_Resize(object sender, System.EventArgs e)
 		{
-			
+			// The log fills the space above the task list.
+			logBook.Size=panelSpidingLog.ClientSize;
 		}
 
 		private void button1_Click(object sender, System.EventArgs e)

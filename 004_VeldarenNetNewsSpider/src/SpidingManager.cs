@@ -2129,7 +2129,7 @@ namespace Veldaren.Net.NewsSpider
                     try
                     {
                         if (itm != null)
-                            if (IsSatisfyToFilters(itm.FileName, ((Veldaren.Net.Nntp.Helper.AttachMiningTask)taskCtx.TaskItem.Task).AttachFilter))
+                            if (IsSatisfyToFilters(itm.FileName, ((AttachMiningTask)taskCtx.TaskItem.Task).AttachFilter))
                             {
                                 // Items with no section count and no total size are treated as
                                 // whole files and handled in this branch.

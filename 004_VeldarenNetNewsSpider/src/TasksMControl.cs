@@ -17,10 +17,8 @@ using System.Xml;
 using System.IO;
 
 using Veldaren.GuiEx;
-using Veldaren.VisualEx;
 
 using Veldaren.Net.Nntp;
-using Veldaren.Net.NewsSpider.GroupsManager;
 
 namespace Veldaren.Net.NewsSpider
 {
