@@ -1,0 +1,8 @@
+#!/usr/bin/env bash
+# Installs the Debian packages the build, the tests and the program need (run as root).
+set -euo pipefail
+export DEBIAN_FRONTEND=noninteractive
+apt-get update -q
+apt-get install -y -q --no-install-recommends mono-devel libmono-system-windows-forms4.0-cil \
+    xvfb xauth x11-utils locales gcc libc6-dev libx11-dev microsocks xchm
+locale -a | grep -qi 'en_US.iso88591' || localedef -i en_US -f ISO-8859-1 en_US.ISO-8859-1
