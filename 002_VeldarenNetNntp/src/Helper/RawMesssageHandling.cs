@@ -30,18 +30,19 @@ namespace Veldaren.Net.Nntp.Helper
 		private byte[] fc = null;
 		private StringBuilder FileContent = null;
 		private static Hashtable doubleFix = new Hashtable();
+		private static string Sep = Path.DirectorySeparatorChar.ToString();
 	
 		public UUECollector(string TempDir)
 		{
 			lock(SyncCreateDir) 
 			{
-				if(!Directory.Exists(TempDir+"\\Temp"))
-						Directory.CreateDirectory(TempDir+"\\Temp");
-				if(!Directory.Exists(TempDir+"\\Temp.wo"))
-						Directory.CreateDirectory(TempDir+"\\Temp.wo");
+				if(!Directory.Exists(TempDir+Sep+"Temp"))
+						Directory.CreateDirectory(TempDir+Sep+"Temp");
+				if(!Directory.Exists(TempDir+Sep+"Temp.wo"))
+						Directory.CreateDirectory(TempDir+Sep+"Temp.wo");
 			}
-			this.TempDir = TempDir+"\\Temp\\";
-			this.woTempDir = TempDir+"\\Temp.wo\\";
+			this.TempDir = TempDir+Sep+"Temp"+Sep;
+			this.woTempDir = TempDir+Sep+"Temp.wo"+Sep;
 			ReadStructW();
 			ReadStructWO();
 		}
@@ -56,9 +57,9 @@ namespace Veldaren.Net.Nntp.Helper
 				{
 					try
 					{
-						string DirName = f.Split('\\')[f.Split('\\').Length-1];
+						string DirName = f.Split(Path.DirectorySeparatorChar)[f.Split(Path.DirectorySeparatorChar).Length-1];
 						string tempfile = string.Empty;
-						string tempPath = f+"\\";
+						string tempPath = f+Sep;
 						try
 						{
 							tempfile = Directory.GetFiles(f,"*.max")[0];
@@ -123,9 +124,9 @@ namespace Veldaren.Net.Nntp.Helper
 				{
 					try
 					{
-						string DirName = f.Split('\\')[f.Split('\\').Length-1];
+						string DirName = f.Split(Path.DirectorySeparatorChar)[f.Split(Path.DirectorySeparatorChar).Length-1];
 						string tempfile = string.Empty;
-						string tempPath = f+"\\";
+						string tempPath = f+Sep;
 						try
 						{
 							tempfile = Directory.GetFiles(f,"*.max")[0];
@@ -183,7 +184,7 @@ namespace Veldaren.Net.Nntp.Helper
 			string root = Path.GetFullPath(baseDir);
 			string full = Path.GetFullPath(baseDir + name);
 			return full.Length > root.Length
-				&& string.Compare(Path.GetDirectoryName(full) + "\\", root, true) == 0;
+				&& string.Compare(Path.GetDirectoryName(full) + Sep, root, true) == 0;
 		}
 		public int AddToStorage(AttachItem AI,ref int Parts)
 		{
@@ -195,11 +196,11 @@ namespace Veldaren.Net.Nntp.Helper
 				FileStream fstream = null;
 				if(!Directory.Exists(this.TempDir+AI.FileName))
 					Directory.CreateDirectory(this.TempDir+AI.FileName);
-				if(!File.Exists(this.TempDir+AI.FileName+"\\"+AI.Sections_Count.ToString()+".max"))
-					File.Create(this.TempDir+AI.FileName+"\\"+AI.Sections_Count.ToString()+".max").Close();
+				if(!File.Exists(this.TempDir+AI.FileName+Sep+AI.Sections_Count.ToString()+".max"))
+					File.Create(this.TempDir+AI.FileName+Sep+AI.Sections_Count.ToString()+".max").Close();
 				try
 				{
-					fstream = File.Open(this.TempDir+AI.FileName+"\\"+AI.Section.ToString(),FileMode.Create);
+					fstream = File.Open(this.TempDir+AI.FileName+Sep+AI.Section.ToString(),FileMode.Create);
 					fc = Encoding.Default.GetBytes(new AdvMsgsUtility().DecodeMessage(AI));
 					FileSize = fc.Length;
 					int Count = 0;
@@ -227,11 +228,11 @@ namespace Veldaren.Net.Nntp.Helper
 				FileStream fstream = null;
 				if(!Directory.Exists(this.woTempDir+AI.FileName))
 					Directory.CreateDirectory(this.woTempDir+AI.FileName);
-				if(!File.Exists(this.woTempDir+AI.FileName+"\\"+AI.total_size+".max"))
-					File.Create(this.woTempDir+AI.FileName+"\\"+AI.total_size+".max").Close();
+				if(!File.Exists(this.woTempDir+AI.FileName+Sep+AI.total_size+".max"))
+					File.Create(this.woTempDir+AI.FileName+Sep+AI.total_size+".max").Close();
 				try
 				{
-					fstream = File.Open(this.woTempDir+AI.FileName+"\\"+AI.offset,FileMode.Create);
+					fstream = File.Open(this.woTempDir+AI.FileName+Sep+AI.offset,FileMode.Create);
 					fc = Encoding.Default.GetBytes(new AdvMsgsUtility().DecodeMessage(AI));
 					FileSize = fc.Length;
 					int Count = 0;
@@ -288,7 +289,7 @@ namespace Veldaren.Net.Nntp.Helper
 						DirName = this.TempDir+f;
 					else
 						DirName = this.woTempDir+f;
-					string tempPath = DirName+"\\";
+					string tempPath = DirName+Sep;
 					if(DirMax.ContainsKey(f))
 					{
 						int max = (int)DirMax[f];
@@ -315,7 +316,7 @@ namespace Veldaren.Net.Nntp.Helper
 									StreamReader sr = null;
 									try
 									{
-										sr = new StreamReader(tempPath+i.ToString(),Encoding.Default);
+										sr = new StreamReader(tempPath+i.ToString(),Encoding.Default,false);
 										FileContent.Append(sr.ReadToEnd());
 									}
 									catch
@@ -347,7 +348,7 @@ namespace Veldaren.Net.Nntp.Helper
 								FileStream fs = null;
 								try
 								{
-									fs = File.Open(TempDir+"..\\"+f,FileMode.Create);
+									fs = File.Open(TempDir+".."+Sep+f,FileMode.Create);
 									fs.Write(Encoding.Default.GetBytes(FileContent.ToString()),0,FileContent.Length);
 								}
 								catch
@@ -391,7 +392,7 @@ namespace Veldaren.Net.Nntp.Helper
 									StreamReader sr = null;
 									try
 									{
-										sr = new StreamReader(tempPath+index.ToString(),Encoding.Default);
+										sr = new StreamReader(tempPath+index.ToString(),Encoding.Default,false);
 										FileContent.Append(sr.ReadToEnd());
 									}
 									catch
@@ -425,7 +426,7 @@ namespace Veldaren.Net.Nntp.Helper
 								FileStream fs = null;
 								try
 								{
-									fs = File.Open(woTempDir+"..\\"+f,FileMode.Create);
+									fs = File.Open(woTempDir+".."+Sep+f,FileMode.Create);
 									fs.Write(Encoding.Default.GetBytes(FileContent.ToString()),0,FileContent.Length);
 								}
 								catch
@@ -451,7 +452,7 @@ namespace Veldaren.Net.Nntp.Helper
 	}
 	public enum AttachTypes 
 	{
-		MIME,UUE,YENC,NONE,UNKNOWN
+		MIME,UUE,YENC,NONE,UNKNOWN,BINARY_INLINED,BINARY_ENCODED
 	}
 	public struct YENCInfo
 	{
