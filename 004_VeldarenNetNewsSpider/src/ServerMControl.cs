@@ -413,6 +413,10 @@ namespace Veldaren.Net.NewsSpider
 			
 			lvi.Text = srvView.Settings.ServerName;
 			lvi.ImageIndex = 1;
+
+			// Stored at once, and the posts pane reloads its servers, as after any other change.
+			smc.SaveData();
+			PostsMControl.pmc.UpdateServers();
 		}
 
 		#region Методы обработки:
