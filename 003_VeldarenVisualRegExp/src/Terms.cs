@@ -269,7 +269,9 @@ namespace Veldaren.VisualRegExp
                                 reExp += @"[";
                                 reExp += isNegativeRange ? @"^" : string.Empty;
                             }
-                            reExp += Regex.Escape(str);
+                            // Escape leaves "-" and "]" as they are, which inside the brackets would
+                            // make a range or close the class.
+                            reExp += Regex.Escape(str).Replace("-", @"\-").Replace("]", @"\]");
                         }
                         if (reExp.Length > 0)
                             reExp += (advChars ? "\r\t\n" : "") + @"]";

@@ -743,6 +743,7 @@ namespace Veldaren.VisualRegExp
 			this.mainTree.DoubleClick += new System.EventHandler(this.mainTree_DoubleClick);
 			this.mainTree.Enter += new System.EventHandler(this.mainTree_Enter);
 			this.mainTree.KeyUp += new System.Windows.Forms.KeyEventHandler(this.mainTree_KeyUp);
+			this.mainTree.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.mainTree_AfterSelect);
 			// 
 			// imgLocicals
 			// 
