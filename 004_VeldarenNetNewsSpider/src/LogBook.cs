@@ -88,8 +88,13 @@ namespace Veldaren.Net.NewsSpider
 				}
 			}
 			list.EndUpdate();
-			if( list.Items.Count > 0 )
-				list.EnsureVisible( list.Items.Count - 1 );
+			// Scrolling a list that is not on screen can throw on Mono; the rows stay filled.
+			try
+			{
+				if( list.Items.Count > 0 )
+					list.EnsureVisible( list.Items.Count - 1 );
+			}
+			catch{}
 		}
 	}
 }

@@ -151,6 +151,18 @@ namespace Veldaren.Net.NewsSpider
 			return true;
 		}
 
+		/// <summary>
+		/// Scrolling a list that is not on screen can throw on Mono; the row is there anyway.
+		/// </summary>
+		private static void ScrollTo(ListViewItem item)
+		{
+			try
+			{
+				item.EnsureVisible();
+			}
+			catch{}
+		}
+
 		private static ListViewItem FindRow(ListView list, string key)
 		{
 			foreach (ListViewItem item in list.Items)
@@ -172,7 +184,7 @@ namespace Veldaren.Net.NewsSpider
 				return;
 			ListViewItem item = new ListViewItem(new string[]{ msgNum, subject, bytesRecieved.ToString(), estimatedSize.ToString(), group, string.Empty });
 			listMessages.Items.Add(item);
-			item.EnsureVisible();
+			ScrollTo(item);
 		}
 
 		public void UpdateStatistics(string msgNum, int bytesRecieved)
@@ -215,7 +227,7 @@ namespace Veldaren.Net.NewsSpider
 					item.SubItems[i].Text = cells[i];
 				item.ForeColor = listFiles.ForeColor;
 			}
-			item.EnsureVisible();
+			ScrollTo(item);
 		}
 
 		public void SetFileComplete(string fileName, MessageCompleted spc, bool SelectFile)
