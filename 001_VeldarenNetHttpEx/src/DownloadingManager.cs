@@ -7,17 +7,6 @@ using System.IO;
 
 namespace Veldaren.Net.HttpEx
 {
-    #region Эвент Хэндлеры
-
-    public delegate void RedirectEventHandler(object sender,RedirectEventArg e);
-
-    public delegate void BeforeDownloadEventHandler(object sender,BeforeDownloadEventArg e);
-
-    public delegate void EndPointReachedEventHandler(object sender,EndPointReachedEventArg e);
-
-    public delegate void DownloadCompleteEventHandler(object sender,DownloadCompleteEventArg e);
-    #endregion
-
 
     /// <summary>
     /// Runs a pool of worker threads over a shared task queue. Redirect and before-download
@@ -685,7 +674,6 @@ namespace Veldaren.Net.HttpEx
                     // already finished.
                     taskCtx.currentTask=null;
                     taskCtx.realTask=null;
-                    taskCtx.tracePath.Clear();
                     taskCtx.tracePath=null;
                     taskCtx.workers.wRequest=null;
                     taskCtx.workers.wSock=null;
@@ -1150,15 +1138,14 @@ namespace Veldaren.Net.HttpEx
                         if(webHeaderParam!=null && webHeaderParam.Length>0) webReq.Referer=webHeaderParam;
                     }
 
-                    Stream requestStream=webReq.GetRequestStream();
-
                     byte []trnBuffer=taskCtx.currentTask.EndPoint.Url.getBytesPOST();
                     webReq.ContentLength=trnBuffer.Length;
+                    webReq.Accept="image/gif, image/x-xbitmap, image/jpeg, image/pjpeg, application/vnd.ms-excel, application/vnd.ms-powerpoint, application/msword, application/x-shockwave-flash, */*";
+
+                    Stream requestStream=webReq.GetRequestStream();
 
                     requestStream.Write(trnBuffer,0,trnBuffer.Length);
                     requestStream.Close();
-
-                    webReq.Accept="image/gif, image/x-xbitmap, image/jpeg, image/pjpeg, application/vnd.ms-excel, application/vnd.ms-powerpoint, application/msword, application/x-shockwave-flash, */*";
 
                     // Шибонем - и получим ответ . Не иначе!
                     webResp=(HttpWebResponse)webReq.GetResponse();

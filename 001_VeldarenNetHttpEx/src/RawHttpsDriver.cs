@@ -64,13 +64,12 @@ namespace Veldaren.Net.HttpEx
             byte[] postData;
             try
             {
-                reqStream = request.GetRequestStream();
-
                 postData = 
                     taskCtx.currentTask.EndPoint.Url.getBytesPOST();
 
-                // ContentLength is set after GetRequestStream has been called.
                 request.ContentLength = postData.Length;
+
+                reqStream = request.GetRequestStream();
 
                 reqStream.Write(postData, 0, postData.Length);
                 reqStream.Close();
