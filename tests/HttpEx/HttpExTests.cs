@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Veldaren.Net;
+using Veldaren.Net.HttpEx;
+using Xunit;
+
+namespace Veldaren.Tests
+{
+	/// <summary>
+	/// 001 DownloadingManager against an HttpListener on 127.0.0.1 that each test starts.
+	/// </summary>
+	public class HttpExTests : IDisposable
+	{
+		private HttpListener listener = new HttpListener();
+		private string root;
+		private DownloadingManager mgr = new DownloadingManager();
+		private BlockingCollection<EventArgs> events = new BlockingCollection<EventArgs>();
+		private string redirectTo = null;
+
+		public HttpExTests()
+		{
+			root = "http://127.0.0.1:" + FreePort() + "/";
+			listener.Prefixes.Add(root);
+			listener.Start();
+			new Thread(Serve) { IsBackground = true }.Start();
+			mgr.Pool = 2;
+			mgr.OnRedirect += (s, e) => { if(redirectTo != null) e.Url = redirectTo; events.Add(e); };
+			mgr.OnBeforeDownload += (s, e) => events.Add(e);
+			mgr.OnDownloadComplete += (s, e) => events.Add(e);
+			mgr.OnEndPointReached += (s, e) => events.Add(e);
+		}
+
+		public void Dispose()
+		{
+			mgr.StopService();
+			listener.Close();
+		}
+
+		private static int FreePort()
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		private void Serve()
+		{
+			while(true)
+			{
+				HttpListenerContext ctx;
+				try { ctx = listener.GetContext(); } catch { return; }
+				ThreadPool.QueueUserWorkItem(Answer, ctx);
+			}
+		}
+
+		private void Answer(object o)
+		{
+			HttpListenerContext ctx = (HttpListenerContext)o;
+			HttpListenerResponse resp = ctx.Response;
+			string path = ctx.Request.Url.AbsolutePath;
+			string body = "<html>" + path + "</html>";
+			if(path == "/r1") { resp.StatusCode = 302; resp.RedirectLocation = root + "r2"; }
+			else if(path == "/r2") { resp.StatusCode = 301; resp.RedirectLocation = "/page"; }
+			else if(path == "/loop") { resp.StatusCode = 302; resp.RedirectLocation = "/loop"; }
+			else if(path == "/form") body = ctx.Request.HttpMethod + " " + new StreamReader(ctx.Request.InputStream).ReadToEnd();
+			byte[] b = Encoding.ASCII.GetBytes(body);
+			resp.ContentType = "text/html";
+			resp.ContentLength64 = b.Length;
+			resp.OutputStream.Write(b, 0, b.Length);
+			resp.Close();
+		}
+
+		private static T NewTask<T>(string url, HttpTaskMethod method) where T : HttpTask, new()
+		{
+			HttpEndPoint_X ep = new HttpEndPoint_X();
+			ep.Url = new UriCracker3(url);
+			ep.TaskMethod = method;
+			T task = new T();
+			task.EndPoint = ep;
+			return task;
+		}
+
+		private T Next<T>() where T : EventArgs
+		{
+			EventArgs e;
+			while(events.TryTake(out e, 15000))
+				if(e is T) return (T)e;
+			throw new TimeoutException(typeof(T).Name + " never came");
+		}
+
+		[Fact]
+		public void HttpExDownloadFollowsRedirectsAndRaisesEachEvent()
+		{
+			HttpDownloadResourceTask task = NewTask<HttpDownloadResourceTask>(root + "r1", HttpTaskMethod.Get);
+			mgr.StartService();
+			mgr.AddTask(task);
+
+			Assert.Equal(root + "r2", Next<RedirectEventArg>().Url);
+			Assert.Equal(root + "page", Next<RedirectEventArg>().Url);
+			BeforeDownloadEventArg before = Next<BeforeDownloadEventArg>();
+			Assert.Equal(root + "page", before.Url);
+			Assert.Same(task, before.realTask);
+			DownloadCompleteEventArg done = Next<DownloadCompleteEventArg>();
+			Assert.True(done.succeed);
+			Assert.Equal("<html>/page</html>", done.data);
+			Assert.Equal("text/html", done.resInfo.contentType);
+			Assert.Equal(18, done.resInfo.contenLength);
+			Assert.Equal(new object[] { root + "r1", root + "r2", root + "page" }, done.tracePath.ToArray());
+		}
+
+		[Fact]
+		public void HttpExFindsTheEndPointOfARedirectingUrl()
+		{
+			HttpFindEndPointTask task = NewTask<HttpFindEndPointTask>(root + "r1", HttpTaskMethod.Get);
+			mgr.StartService();
+			mgr.AddTask(task);
+
+			EndPointReachedEventArg reached = Next<EndPointReachedEventArg>();
+			Assert.True(reached.succeed);
+			Assert.Same(task, reached.realTask);
+			Assert.Equal(root + "page", reached.currentTask.EndPoint.Url.Uri.AbsoluteUri);
+			Assert.Equal(3, reached.tracePath.Count);
+		}
+
+		[Fact]
+		public void HttpExPostsAForm()
+		{
+			HttpDownloadResourceTask task = NewTask<HttpDownloadResourceTask>(root + "form?a=1&b=two", HttpTaskMethod.Post);
+			mgr.StartService();
+			mgr.AddTask(task);
+
+			DownloadCompleteEventArg done = Next<DownloadCompleteEventArg>();
+			Assert.True(done.succeed);
+			Assert.Equal("POST a=1&b=two", done.data);
+		}
+
+		[Fact]
+		public void HttpExStoppedServiceKeepsTasksThatRemoveAndClearDrop()
+		{
+			HttpDownloadResourceTask t1 = NewTask<HttpDownloadResourceTask>(root + "one", HttpTaskMethod.Get);
+			HttpDownloadResourceTask t2 = NewTask<HttpDownloadResourceTask>(root + "two", HttpTaskMethod.Get);
+			mgr.StartService();
+			mgr.StopService();
+			mgr.AddTask(t1);
+			mgr.AddTask(t2);
+			Thread.Sleep(500);
+			Assert.Equal(2, mgr.TaskQueueLength);
+
+			mgr.RemoveTask(t1);
+			Assert.Equal(1, mgr.TaskQueueLength);
+			mgr.StartService();
+			DownloadCompleteEventArg done = Next<DownloadCompleteEventArg>();
+			Assert.Same(t2, done.realTask);
+
+			mgr.StopService();
+			mgr.AddTask(t1);
+			mgr.Clear();
+			Assert.Equal(0, mgr.TaskQueueLength);
+		}
+
+		[Fact]
+		public void HttpExRedirectSubscriberChangesWhereTheTaskGoes()
+		{
+			redirectTo = root + "other";
+			mgr.StartService();
+			mgr.AddTask(NewTask<HttpDownloadResourceTask>(root + "r1", HttpTaskMethod.Get));
+
+			DownloadCompleteEventArg done = Next<DownloadCompleteEventArg>();
+			Assert.Equal("<html>/other</html>", done.data);
+			Assert.Equal(new object[] { root + "r1", root + "other" }, done.tracePath.ToArray());
+		}
+
+		[Fact]
+		public void HttpExFailuresReportTheirLevel()
+		{
+			mgr.StartService();
+			mgr.AddTask(NewTask<HttpDownloadResourceTask>("http://127.0.0.1:" + FreePort() + "/", HttpTaskMethod.Get));
+			DownloadCompleteEventArg refused = Next<DownloadCompleteEventArg>();
+			Assert.False(refused.succeed);
+			Assert.Equal(ErrorType.FailedTcpLevel, refused.errorInfo.errorType);
+
+			mgr.AddTask(NewTask<HttpFindEndPointTask>(root + "loop", HttpTaskMethod.Get));
+			EndPointReachedEventArg loop = Next<EndPointReachedEventArg>();
+			Assert.False(loop.succeed);
+			Assert.Equal(HttpStatusCode.Conflict, loop.errorInfo.httpCode);
+			Assert.Equal(51, loop.tracePath.Count);
+		}
+	}
+}
