@@ -330,7 +330,6 @@ namespace Veldaren.Net.HttpEx
 
                             try
                             {
-                                taskCtx.workers.wThread.Interrupt();
                                 taskCtx.workers.wThread.Abort();
                             }
                             catch{}
