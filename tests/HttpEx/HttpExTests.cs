@@ -28,7 +28,6 @@ namespace Veldaren.Tests
 			listener.Prefixes.Add(root);
 			listener.Start();
 			new Thread(Serve) { IsBackground = true }.Start();
-			mgr.Pool = 2;
 			mgr.OnRedirect += (s, e) => { if(redirectTo != null) e.Url = redirectTo; events.Add(e); };
 			mgr.OnBeforeDownload += (s, e) => events.Add(e);
 			mgr.OnDownloadComplete += (s, e) => events.Add(e);
