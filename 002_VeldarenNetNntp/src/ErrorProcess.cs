@@ -9,10 +9,13 @@ namespace Veldaren.Net.Nntp
     {
         public int GetCode(string reply)
         {
-            int code;
-            if (reply == null || reply.Length < 3 || !int.TryParse(reply.Substring(0, 3), out code))
+            // A status line is three digits, then a space or the end of the line
+            if (reply == null || reply.Length < 3 || (reply.Length > 3 && reply[3] != ' '))
                 return 0;
-            return code;
+            for (int i = 0; i < 3; i++)
+                if (reply[i] < '0' || reply[i] > '9')
+                    return 0;
+            return int.Parse(reply.Substring(0, 3));
         }
 
         public bool IsOk(int code)

@@ -552,7 +552,7 @@ namespace Veldaren.Net.Nntp
                         oneMessage.Size = xover.Size;
 
                         // If want to react the whole message...
-                        if (((ArticleParamsMSGID)AP).AP == ArticleParts.ARTICLE)
+                        if (((ArticleParamsMSGID)AP).AP == ArticleParts.ARTICLE || ((ArticleParamsMSGID)AP).AP == ArticleParts.ARTICLE_HEAD || ((ArticleParamsMSGID)AP).AP == ArticleParts.ARTICLE_BODY)
                         {
                             // Any single failed fetch drops all articles fetched so far and
                             // returns null, with the cause in EI.
@@ -604,7 +604,7 @@ namespace Veldaren.Net.Nntp
                     if (!arg.Cancel)
                     {
                         // If want to react the whole message...
-                        if (((ArticleParamsMSGNUM)AP).AP == ArticleParts.ARTICLE)
+                        if (((ArticleParamsMSGNUM)AP).AP == ArticleParts.ARTICLE || ((ArticleParamsMSGNUM)AP).AP == ArticleParts.ARTICLE_HEAD || ((ArticleParamsMSGNUM)AP).AP == ArticleParts.ARTICLE_BODY)
                         {
                             if (!Article(oneMessage.MsgId, ref oneMessage))
                                 return null;
@@ -757,7 +757,7 @@ namespace Veldaren.Net.Nntp
                 if (EP.GetCode(MessageItem) == 220)
                 {
                     // Message number and message-id can be extracted from 220 NNTP message
-                    AI.MsgId = ResponseField(MessageItem, 1, MsgId);
+                    AI.MsgId = ResponseField(MessageItem, 2, MsgId);
                     break;
                 }
             }
@@ -868,6 +868,10 @@ namespace Veldaren.Net.Nntp
                         // Create new group item return value
                         GroupItem nnn = new GroupItem(gi[4],
                             int.Parse(gi[3]), int.Parse(gi[2]), false);
+                        // items lists every article number from the low to the high mark
+                        nnn.items = new ArrayList();
+                        for (int n = nnn.FirstKnown; n <= nnn.LastKnown; n++)
+                            nnn.items.Add(n);
 
                         // Fill the return value
                         return nnn;
@@ -1598,16 +1602,8 @@ namespace Veldaren.Net.Nntp
                             }
 
                             // Forming new buffer - partially (CRLF deleted)...
-                            if (Buffer[Buffer.Length - 1] == '\n')
-                            {
-                                ClearBuffer();
-                                Buffer.Append(items[items.Length - 1] + "\r\n");
-                            }
-                            else
-                            {
-                                ClearBuffer();
-                                Buffer.Append(items[items.Length - 1]);
-                            }
+                            ClearBuffer();
+                            Buffer.Append(items[items.Length - 1]);
                             break;
                         }
                     }

@@ -33,7 +33,10 @@ namespace Veldaren.Net.Nntp
 	{
 		HEAD,
 		BODY,
-		ARTICLE
+		ARTICLE,
+		// The whole article too: attachment tasks decode its body, the other tasks read its head lines
+		ARTICLE_HEAD,
+		ARTICLE_BODY
 	}
 	public delegate void AddMessageStatProc(string msgNum, string subject, int btsRecvd, int estimatedSize, string Group);
 	public delegate void BeforeGetMessageEventHandler(object source, OnBeforeGetMessageEventArgs evArg);
