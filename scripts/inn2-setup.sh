@@ -15,6 +15,8 @@ answers() { (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null; }
 
 if ! dpkg -s inn2 >/dev/null 2>&1 || ! dpkg -s microsocks >/dev/null 2>&1; then
     export DEBIAN_FRONTEND=noninteractive
+    apt-get update -q
+    # inn2's postinst fails here until its domain is set (below); dpkg --configure finishes it
     apt-get install -y -q inn2 microsocks || true
 fi
 
@@ -24,6 +26,7 @@ if ! grep -q '^domain:' /etc/news/inn.conf; then
     grep -q '^domain:' /etc/news/inn.conf || echo 'domain:                      test.local' >> /etc/news/inn.conf
 fi
 DEBIAN_FRONTEND=noninteractive dpkg --configure -a
+dpkg -s inn2 microsocks >/dev/null
 
 # innd takes 127.0.0.1 as its feeding peer ME; readers from 127.0.0.1 must go to nnrpd instead
 RELOAD=
@@ -34,7 +37,7 @@ fi
 
 # readers: 127.0.0.1 reads and posts without login; reader/readerpw logs in with AUTHINFO
 if [ ! -s /etc/news/readers.passwd ]; then
-    echo "reader:$(openssl passwd -6 readerpw)" > /etc/news/readers.passwd
+    perl -e 'print "reader:", crypt("readerpw", q($6$nntptest$)), "\n"' > /etc/news/readers.passwd
 fi
 chown root:news /etc/news/readers.passwd
 chmod 640 /etc/news/readers.passwd
