@@ -25,8 +25,10 @@ if ! grep -q '^domain:' /etc/news/inn.conf; then
     sed -i 's/^#domain:.*/domain:                      test.local/' /etc/news/inn.conf
     grep -q '^domain:' /etc/news/inn.conf || echo 'domain:                      test.local' >> /etc/news/inn.conf
 fi
-DEBIAN_FRONTEND=noninteractive dpkg --configure -a
-dpkg -s inn2 microsocks >/dev/null
+if [ "$(dpkg-query -W -f='${Status}' inn2 2>/dev/null)" != "install ok installed" ]; then
+    DEBIAN_FRONTEND=noninteractive dpkg --configure -a
+fi
+dpkg-query -W -f='${Status}\n' inn2 microsocks | grep -vq 'install ok installed' && { echo "inn2 or microsocks is not installed" >&2; exit 1; }
 
 # innd takes 127.0.0.1 as its feeding peer ME; readers from 127.0.0.1 must go to nnrpd instead
 RELOAD=
