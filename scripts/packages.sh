@@ -4,5 +4,5 @@ set -euo pipefail
 export DEBIAN_FRONTEND=noninteractive
 apt-get update -q
 apt-get install -y -q --no-install-recommends mono-devel libmono-system-windows-forms4.0-cil \
-    xvfb xauth x11-utils locales gcc libc6-dev libx11-dev microsocks xchm
+    xvfb xauth x11-utils locales gcc libc6-dev libx11-dev microsocks xchm fp-utils-3.2.2
 locale -a | grep -qi 'en_US.iso88591' || localedef -i en_US -f ISO-8859-1 en_US.ISO-8859-1
