@@ -344,6 +344,9 @@ namespace Veldaren.VisualRegExp
 		private void UpdatePreview()
 		{
 			string		rExpr=String.Empty;
+			// The preview uses the advanced settings the pattern will be saved with.
+			RegExpGenerator.AdvChars=advForm.AppendSpecialChars;
+			RegExpGenerator.IgnoreCase=advForm.IgnoreCase;
 			rExpr=RegExpGenerator.GenerateRegExp(treeXmlz.Document);
 			// The preview is a single-line box, so control characters are shown as escapes. A
 			// newline in the pattern shows as \n.
@@ -1084,6 +1087,7 @@ namespace Veldaren.VisualRegExp
 		{
 			this.advForm.ShowDialog(this);
 			this.mainTree.Focus();
+			this.UpdatePreview();
 		}
 
 		// This class gathers the switching of logical terms
