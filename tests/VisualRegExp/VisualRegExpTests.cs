@@ -198,6 +198,12 @@ namespace Veldaren.Tests
             Assert.False(Field<Button>(maker, "btnNot").Enabled);
             Assert.True(Field<Button>(maker, "btnExpr").Enabled);
 
+            // Changing a logical term switches it over: And becomes Or.
+            tree.SelectedNode = tree.Nodes[0].Nodes[0];
+            Field<Button>(maker, "btnChange").PerformClick();
+            Assert.Equal("Or", tree.Nodes[0].Nodes[0].Text);
+            Assert.Contains("(price|", Field<TextBox>(maker, "txtPreview").Text);
+
             WhenModal(delegate(Form adv)
             {
                 foreach (Control c in adv.Controls)
@@ -214,14 +220,14 @@ namespace Veldaren.Tests
             Assert.True(mgr.Accepted);
             Assert.True(mgr.IgnoreCase);
             Assert.Matches(mgr.RegExpData, "PRICE+7 USD");
-            Assert.DoesNotMatch(mgr.RegExpData, "PRICE USD");
+            Assert.DoesNotMatch(mgr.RegExpData, "USD PRICE");
 
             VisualRegExpMaker again = new VisualRegExpMaker();
             ((IRegExpMgr)again).XmlData = mgr.XmlData;
             again.Show();
             TreeView tree2 = Field<TreeView>(again, "mainTree");
             Assert.Equal("Near", tree2.Nodes[0].Text);
-            Assert.Equal("And", tree2.Nodes[0].Nodes[0].Text);
+            Assert.Equal("Or", tree2.Nodes[0].Nodes[0].Text);
             Assert.Equal(tree.Nodes[0].Nodes[1].Text, tree2.Nodes[0].Nodes[1].Text);
             Assert.True(((IRegExpMgr)again).IgnoreCase);
             WhenModal(delegate(Form box) { Press(box, "No"); });
