@@ -3,8 +3,10 @@
 // written here in the form its deserializing constructor reads: "MSFt", then (count, byte) run
 // pairs that expand to an image list header and one BMP strip holding all the images.
 // Usage: mono BlankResources.exe out.resources key=images:COUNT:WxH key=icon:WxH key=bitmap:WxH
+//        mono BlankResources.exe out.jpg WxH (a blank white JPEG)
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Resources;
 using System.Runtime.Serialization;
@@ -36,6 +38,17 @@ namespace Veldaren.Tools
 	{
 		static int Main(string[] args)
 		{
+			if (args[0].EndsWith(".jpg"))
+			{
+				string[] wh = args[1].Split('x');
+				using (Bitmap jpg = new Bitmap(int.Parse(wh[0]), int.Parse(wh[1])))
+				{
+					using (Graphics g = Graphics.FromImage(jpg))
+						g.Clear(Color.White);
+					jpg.Save(args[0], ImageFormat.Jpeg);
+				}
+				return 0;
+			}
 			ResourceWriter writer = new ResourceWriter(args[0]);
 			for (int i = 1; i < args.Length; i++)
 			{
