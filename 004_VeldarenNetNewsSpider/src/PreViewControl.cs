@@ -367,7 +367,7 @@ namespace Veldaren.Net.NewsSpider
 							this.cmbDisplayType.Enabled = false;
 								
 							// Set no pictures to pictureBox
-							pictViewer.Image = Image.FromFile(Application.StartupPath + "\\" + ERPICT_FILE_NAME );
+							pictViewer.Image = Image.FromFile(Path.Combine(Application.StartupPath, ERPICT_FILE_NAME));
 						}
 
 					}

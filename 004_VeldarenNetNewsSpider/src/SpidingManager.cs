@@ -367,7 +367,7 @@ namespace Veldaren.Net.NewsSpider
                             {
                                 string fullPattToFileDest = SpidingManager.GetFileNameFromTaskName(
                                     taskCtx.TaskItem.TaskName,
-                                    taskCtx.TaskItem.Task.DownloadDir + "\\Temp\\"
+                                    Path.Combine(taskCtx.TaskItem.Task.DownloadDir, "Temp")
                                     ) + ".txt";
 
                                 string fullPattToFileSource = SpidingManager.GetFileNameFromTaskName(
@@ -412,7 +412,7 @@ namespace Veldaren.Net.NewsSpider
             NNTPlib nn = null;
             // The collector is rooted at the current directory joined with DownloadDir, and
             // gathers attachment parts for decodeItem within this group.
-            UUECollector uueCol = new UUECollector(System.Environment.CurrentDirectory + "\\" + taskCtx.TaskItem.Task.DownloadDir);
+            UUECollector uueCol = new UUECollector(Path.Combine(System.Environment.CurrentDirectory, taskCtx.TaskItem.Task.DownloadDir));
             AdvMsgsUtility msgParser = new AdvMsgsUtility();
 
             ArticleItem body = new ArticleItem();
@@ -630,7 +630,7 @@ namespace Veldaren.Net.NewsSpider
                             Directory.CreateDirectory(tmpPattern);
                         }
 
-                        tmpPattern = tmpPattern + "\\" + toolsSet.Group.GroupName;
+                        tmpPattern = Path.Combine(tmpPattern, toolsSet.Group.GroupName);
 
                         if (!Directory.Exists(tmpPattern))
                         {
@@ -641,7 +641,7 @@ namespace Veldaren.Net.NewsSpider
                         try
                         {
                             strw = new StreamWriter(
-                                tmpPattern + "\\" + msgid,
+                                Path.Combine(tmpPattern, msgid.ToString()),
                                 false,
                                 System.Text.Encoding.Default
                                 );
@@ -778,12 +778,12 @@ namespace Veldaren.Net.NewsSpider
                                     StreamWriter strwUrls = null;
                                     try
                                     {
-                                        if (!Directory.Exists(taskCtx.TaskItem.Task.DownloadDir + "\\Temp"))
+                                        if (!Directory.Exists(Path.Combine(taskCtx.TaskItem.Task.DownloadDir, "Temp")))
                                         {
-                                            Directory.CreateDirectory(taskCtx.TaskItem.Task.DownloadDir + "\\Temp");
+                                            Directory.CreateDirectory(Path.Combine(taskCtx.TaskItem.Task.DownloadDir, "Temp"));
                                         }
 
-                                        string fullPatt = SpidingManager.GetFileNameFromTaskName(taskCtx.TaskItem.TaskName, taskCtx.TaskItem.Task.DownloadDir + "\\Temp\\");
+                                        string fullPatt = SpidingManager.GetFileNameFromTaskName(taskCtx.TaskItem.TaskName, Path.Combine(taskCtx.TaskItem.Task.DownloadDir, "Temp"));
 
                                         taskCtx.Form.AddMails(tmpAll, taskCtx.writtenMails.Count);
 
@@ -855,8 +855,8 @@ namespace Veldaren.Net.NewsSpider
         }
 
         /// <summary>
-        /// Joins the base directory and the task name with a backslash. Example: ("mails", "out")
-        /// gives "out\mails"; callers add ".txt".
+        /// Joins the base directory and the task name with the path separator. Example: ("mails",
+        /// "out") gives "out\mails"; callers add ".txt".
         /// </summary>
         private static string GetFileNameFromTaskName(string taskName, string baseDir)
         {
@@ -864,11 +864,11 @@ namespace Veldaren.Net.NewsSpider
             
             try
             {
-                ret = baseDir + "\\" + taskName;
+                ret = Path.Combine(baseDir, taskName);
             }
             catch
             {
-                ret = baseDir + "\\" + Guid.NewGuid();
+                ret = Path.Combine(baseDir, Guid.NewGuid().ToString());
             }
 
             return ret;
@@ -880,7 +880,7 @@ namespace Veldaren.Net.NewsSpider
         /// </summary>
         private static string GetContentFileName(string baseDir, string fileName)
         {
-            return (baseDir + "\\" + fileName);
+            return Path.Combine(baseDir, fileName);
         }
 
         /// <summary>
@@ -950,9 +950,9 @@ namespace Veldaren.Net.NewsSpider
                             // so a relative DownloadDir resolves from there. This also affects
                             // every later relative path in the process.
                             Directory.SetCurrentDirectory(System.Windows.Forms.Application.StartupPath);
-                            // DownloadDir and the task name are joined with no separator, so
-                            // DownloadDir "out\" with task "mails" gives "out\mails.txt".
-                            fullPath = task.DownloadDir + trg.TaskItem.TaskName + ".txt";
+                            // The file that the task writes: DownloadDir "out" with task "mails"
+                            // gives "out\mails.txt", made absolute for the form's preview.
+                            fullPath = Path.GetFullPath(Path.Combine(task.DownloadDir, trg.TaskItem.TaskName + ".txt"));
 
                             trg.Form.ShowPreView(fullPath);
                         }
@@ -995,7 +995,7 @@ namespace Veldaren.Net.NewsSpider
                             string fullPath = string.Empty;
 
                             Directory.SetCurrentDirectory(System.Windows.Forms.Application.StartupPath);
-                            fullPath = task.DownloadDir + trg.TaskItem.TaskName + ".txt";
+                            fullPath = Path.GetFullPath(Path.Combine(task.DownloadDir, trg.TaskItem.TaskName + ".txt"));
 
                             trg.Form.ShowPreView(fullPath);
                         }
@@ -1013,7 +1013,9 @@ namespace Veldaren.Net.NewsSpider
         /// A null or empty filter array accepts every content. A filter with BinObj set has its
         /// ScreenName used as a case-insensitive regular expression; otherwise the ScreenName is
         /// used as a case-insensitive substring. Example: ScreenName "linux" matches "Linux kernel
-        /// news". An exception, such as a bad pattern or null content, gives false.
+        /// news". As with the subject filter, the first filter that matches decides by its Include,
+        /// and content that no filter matches is left. An exception, such as a bad pattern or null
+        /// content, gives false.
         /// </summary>
         private static bool IsSatisfyToFilters(string content, Filter[] filters)
         {
@@ -1029,19 +1031,15 @@ namespace Veldaren.Net.NewsSpider
                         Regex cregex = new Regex(filter.ScreenName, RegexOptions.IgnoreCase);
                         if (cregex.IsMatch(content))
                         {
-                            return true;
+                            return filter.Include;
                         }
-
-                        return false;
                     }
                     else
                     {
                         if (content.ToLower().IndexOf(filter.ScreenName.ToLower()) >= 0)
                         {
-                            return true;
+                            return filter.Include;
                         }
-
-                        return false;
                     }
                 }
             }
@@ -1585,9 +1583,9 @@ namespace Veldaren.Net.NewsSpider
         /// <summary>
         /// For content and attachment tasks, returns DownloadDir combined with the application
         /// folder, or null when that directory is missing. For other tasks it returns the collected
-        /// .txt file, with the task name added straight after DownloadDir and no separator, or null
-        /// when the file is missing. Example: DownloadDir "out\" and task "mails" give the
-        /// application folder plus "out\mails.txt". Any error gives null.
+        /// .txt file in DownloadDir, named after the task, or null when the file is missing.
+        /// Example: DownloadDir "out" and task "mails" give the application folder plus
+        /// "out\mails.txt". Any error gives null.
         /// </summary>
         internal static string GetTaskOutputDir(string taskName)
         {
@@ -1608,7 +1606,7 @@ namespace Veldaren.Net.NewsSpider
 						}
 						retVal = Path.Combine(System.Windows.Forms.Application.StartupPath, ctx.TaskItem.Task.DownloadDir);
 
-						retVal = retVal + ctx.TaskItem.TaskName + ".txt";
+						retVal = Path.Combine(retVal, ctx.TaskItem.TaskName + ".txt");
 						if (! File.Exists(retVal)) return null;
 
 						return retVal;
@@ -2059,10 +2057,10 @@ namespace Veldaren.Net.NewsSpider
                     tls = dcdItem.Tools;
                     body = dcdItem.Body;
 
-                    if (uueCol == null || tmpCurDur != System.Environment.CurrentDirectory + "\\" + currentTc.TaskItem.Task.DownloadDir)
+                    if (uueCol == null || tmpCurDur != Path.Combine(System.Environment.CurrentDirectory, currentTc.TaskItem.Task.DownloadDir))
                     {
-                        uueCol = new UUECollector(System.Environment.CurrentDirectory + "\\" + currentTc.TaskItem.Task.DownloadDir);
-                        tmpCurDur = System.Environment.CurrentDirectory + "\\" + currentTc.TaskItem.Task.DownloadDir;
+                        uueCol = new UUECollector(Path.Combine(System.Environment.CurrentDirectory, currentTc.TaskItem.Task.DownloadDir));
+                        tmpCurDur = Path.Combine(System.Environment.CurrentDirectory, currentTc.TaskItem.Task.DownloadDir);
                     }
 
                     decodeItem(uueCol, body, msgParser, currentTc);
@@ -2181,10 +2179,9 @@ namespace Veldaren.Net.NewsSpider
                                                 content.Length, itm.size, itm.Sections_Count, 0);
 
                                             fs = new FileStream(
-                                                System.Environment.CurrentDirectory +
-                                                "\\" + taskCtx.TaskItem.Task.DownloadDir +
-                                                "\\" +
-                                                fileName, FileMode.OpenOrCreate);
+                                                Path.Combine(System.Environment.CurrentDirectory,
+                                                taskCtx.TaskItem.Task.DownloadDir,
+                                                fileName), FileMode.OpenOrCreate);
 
                                             fs.Seek(itm.offset, SeekOrigin.Begin);
 
