@@ -1709,7 +1709,9 @@ namespace Veldaren.Net.NewsSpider
 
                                         id = IconsHolder.IconsIds.RunningTask;
                                         tctx.LogNotes.AppendNote(new Note("Task is processing...", Color.DarkBlue));
-                                        tctx.Form.Visible = true;
+                                        // A worker gets here too: the form is shown on its
+                                        // own thread, without waiting under syncTasks.
+                                        tctx.Form.BeginInvoke(new MethodInvoker(tctx.Form.Show));
                                         break;
                                     }
                                 case TaskContext.ContextState.Stopped:

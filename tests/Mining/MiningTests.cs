@@ -1,0 +1,248 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Veldaren.Net.Nntp;
+using Veldaren.Net.NewsSpider;
+using Xunit;
+
+namespace Veldaren.Tests
+{
+	/// <summary>
+	/// Posts the articles the mining tasks fetch (scripts/inn2-setup.sh), under subjects that hold
+	/// one token of this run: text with e-mail addresses to test.spider.text, and uuencoded,
+	/// single and multipart yEnc attachments to test.spider.bin.
+	/// </summary>
+	public class MiningFixture
+	{
+		public readonly string Token = Guid.NewGuid().ToString("N").Substring(0, 12);
+		public readonly byte[] File1, File2, File3;
+
+		public MiningFixture()
+		{
+			File1 = Bytes(700, 3);
+			File2 = Bytes(600, 7);
+			File3 = Bytes(900, 11);
+			NNTPlib nn = new NNTPlib();
+			Assert.True(nn.Connect(new ConnectionDirect("127.0.0.1", 119, 10000), null), nn.EI.ErrorMessage);
+			Post(nn, "test.spider.text", "mining " + Token + " first", "Carol <carol." + Token + "@from.example>",
+				"Write to alice." + Token + "@mail.example\r\nor to bob." + Token + "@mail.example today.\r\n");
+			Post(nn, "test.spider.text", "mining " + Token + " second", "Dave <dave." + Token + "@from.example>",
+				"skip-" + Token + " this one\r\n");
+			Post(nn, "test.spider.text", "other " + Token + " third", "Eve <eve." + Token + "@from.example>",
+				"not for the subject filter\r\n");
+			Post(nn, "test.spider.bin", "mining " + Token + " \"u" + Token + ".bin\"", "Bin <bin@test.local>",
+				"begin 644 u" + Token + ".bin\r\n" + Uue(File1) + "end\r\n");
+			Post(nn, "test.spider.bin", "mining " + Token + " \"y" + Token + ".bin\"", "Bin <bin@test.local>",
+				"=ybegin line=128 size=" + File2.Length + " name=y" + Token + ".bin\r\n" + YEnc(File2) + "=yend size=" + File2.Length + "\r\n");
+			int[] begins = { 0, 300, 600, 900 };
+			for (int p = 1; p <= 3; p++)
+			{
+				int from = begins[p - 1], count = begins[p] - from;
+				byte[] part = new byte[count];
+				Array.Copy(File3, from, part, 0, count);
+				Post(nn, "test.spider.bin", "mining " + Token + " \"m" + Token + ".bin\" (" + p + "/3)", "Bin <bin@test.local>",
+					"=ybegin part=" + p + " total=3 line=128 size=900 name=m" + Token + ".bin\r\n"
+					+ "=ypart begin=" + (from + 1) + " end=" + (from + count) + "\r\n"
+					+ YEnc(part) + "=yend size=" + count + " part=" + p + "\r\n");
+			}
+			nn.Quit();
+		}
+
+		static void Post(NNTPlib nn, string group, string subject, string from, string body)
+		{
+			Assert.True(nn.PostMessage("From: " + from + "\r\nNewsgroups: " + group + "\r\nSubject: " + subject
+				+ "\r\nMessage-ID: <" + Guid.NewGuid().ToString("N") + "@mining.test>\r\n\r\n" + body), nn.EI.ErrorMessage);
+		}
+
+		static byte[] Bytes(int n, int step)
+		{
+			byte[] b = new byte[n];
+			for (int i = 0; i < n; i++)
+				b[i] = (byte)(i * step);
+			return b;
+		}
+
+		static string Uue(byte[] b)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i < b.Length; i += 45)
+			{
+				int n = Math.Min(45, b.Length - i);
+				sb.Append((char)(32 + n));
+				for (int j = i; j < i + n; j += 3)
+				{
+					int v = (b[j] << 16) | ((j + 1 < b.Length ? b[j + 1] : 0) << 8) | (j + 2 < b.Length ? b[j + 2] : 0);
+					for (int k = 18; k >= 0; k -= 6)
+						sb.Append((char)(((v >> k) & 63) == 0 ? '`' : 32 + ((v >> k) & 63)));
+				}
+				sb.Append("\r\n");
+			}
+			return sb.Append("`\r\n").ToString();
+		}
+
+		static string YEnc(byte[] b)
+		{
+			MemoryStream ms = new MemoryStream();
+			for (int i = 0; i < b.Length; i++)
+			{
+				byte e = (byte)(b[i] + 42);
+				// NUL, LF, CR, '=' and a leading '.' are escaped
+				if (e == 0 || e == 10 || e == 13 || e == 61 || (e == 46 && i % 128 == 0))
+				{
+					ms.WriteByte(61);
+					e = (byte)(e + 64);
+				}
+				ms.WriteByte(e);
+				if (i % 128 == 127 || i == b.Length - 1)
+				{
+					ms.WriteByte(13);
+					ms.WriteByte(10);
+				}
+			}
+			return Encoding.Default.GetString(ms.ToArray());
+		}
+	}
+
+	/// <summary>
+	/// Runs tasks through the Running tasks pane and SpidingManager as the program does: the pane
+	/// gets its tree root, a task item built as the task dialog builds it is handed to AddTask, and
+	/// the workers fetch from inn2 on 127.0.0.1. Every test works in a fresh current directory.
+	/// </summary>
+	public class MiningTests : IClassFixture<MiningFixture>, IDisposable
+	{
+		readonly MiningFixture fx;
+		readonly string oldDir = Environment.CurrentDirectory;
+		readonly string dir = Path.Combine(Path.GetTempPath(), "mining-" + Guid.NewGuid().ToString("N"));
+		readonly Form host = new Form();
+		readonly SpidingMControl pane = new SpidingMControl();
+		readonly TreeView tree = new TreeView();
+
+		public MiningTests(MiningFixture fx)
+		{
+			this.fx = fx;
+			Directory.CreateDirectory(dir);
+			Environment.CurrentDirectory = dir;
+			NewsSpiderControl.registration = new LNSecurity.Registration("4572-30", "all", 15, 50);
+			if (IconsHolder.Icons == null)
+			{
+				IconsHolder.Icons = new ImageList();
+				for (int i = 0; i < 24; i++)
+					IconsHolder.Icons.Images.Add(new System.Drawing.Bitmap(16, 16));
+			}
+			host.Controls.Add(pane);
+			host.Controls.Add(tree);
+			host.Show();
+			TreeNode root = new TreeNode();
+			tree.Nodes.Add(root);
+			((IManagerExplorer)pane).SetRootNode(root);
+		}
+
+		public void Dispose()
+		{
+			foreach (TaskContext ctx in Contexts())
+				SpidingManager.RemoveTask(ctx.TaskItem.TaskName);
+			((System.Timers.Timer)Field(pane, "logTimmer")).Stop();
+			Pump(300);
+			host.Dispose();
+			Environment.CurrentDirectory = oldDir;
+			try { Directory.Delete(dir, true); } catch { }
+		}
+
+		static object Field(object o, string name)
+		{
+			Type t = o is Type ? (Type)o : o.GetType();
+			return t.GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(o is Type ? null : o);
+		}
+
+		static ArrayList Contexts()
+		{
+			return new ArrayList((ArrayList)Field(typeof(SpidingManager), "taskCtxz"));
+		}
+
+		static TaskContext Context(string name)
+		{
+			foreach (TaskContext ctx in Contexts())
+				if (ctx.TaskItem.TaskName == name)
+					return ctx;
+			return null;
+		}
+
+		static void Pump(int ms)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(ms);
+			while (DateTime.Now < end)
+			{
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+		}
+
+		/// <summary>
+		/// Keeps the UI thread answering the workers until the task has finished and removed
+		/// itself, at most 90 seconds.
+		/// </summary>
+		static void WaitDone(string name)
+		{
+			DateTime end = DateTime.Now.AddSeconds(90);
+			while (SpidingManager.GetTaskState(name) != TaskContext.ContextState.Unknown)
+			{
+				Assert.True(DateTime.Now < end, "task " + name + " did not finish");
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			Pump(300);
+		}
+
+		static Filter Text(string text, bool include)
+		{
+			Filter f = new Filter();
+			f.ScreenName = text;
+			f.Include = include;
+			return f;
+		}
+
+		TaskViewItem Task(string kind, MiningTask task, string group)
+		{
+			ManualGroupsList gl = new ManualGroupsList();
+			ServerSettings ss = new ServerSettings();
+			ss.ServerName = "127.0.0.1";
+			ss.Port = 119;
+			gl.ServerSettings = ss;
+			gl.GroupsNames.Add(new GroupItem(group, 0, 0, true));
+			GroupsListViewItem li = new GroupsListViewItem();
+			li.Name = "list " + kind + " " + fx.Token;
+			li.Date = DateTime.Now.ToString();
+			li.Description = string.Empty;
+			li.GList = gl;
+
+			TaskViewItem item = new TaskViewItem();
+			item.TaskName = kind + " " + fx.Token;
+			item.TaskDate = DateTime.Now.ToString();
+			task.DownloadDir = Path.Combine("Downloads", item.TaskName);
+			task.SubjectFilter = new Filter[] { Text("mining " + fx.Token, true) };
+			task.GroupsItems = new GroupsListViewItem[] { li };
+			item.Task = task;
+			return item;
+		}
+
+		[Fact]
+		public void Mining_ContentTask_SavesTheArticlesTheFiltersTake()
+		{
+			TaskViewItem item = Task("content", new ContentMiningTask(), "test.spider.text");
+			item.Task.ContentFilter = new Filter[] { Text("skip-" + fx.Token, false), Text(fx.Token, true) };
+			Assert.True(SpidingManager.AddTask(item));
+			WaitDone(item.TaskName);
+
+			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
+			string[] files = Directory.GetFiles(outDir, "*.txt");
+			Assert.Equal(new string[] { Path.Combine(outDir, "mining " + fx.Token + " first.txt") }, files);
+			string text = File.ReadAllText(files[0], Encoding.Default);
+			Assert.Contains("Subject: mining " + fx.Token + " first\r\n", text);
+			Assert.Contains("\r\n\r\nWrite to alice." + fx.Token + "@mail.example\r\n", text);
+		}
+	}
+}
