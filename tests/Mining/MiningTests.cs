@@ -244,5 +244,42 @@ namespace Veldaren.Tests
 			Assert.Contains("Subject: mining " + fx.Token + " first\r\n", text);
 			Assert.Contains("\r\n\r\nWrite to alice." + fx.Token + "@mail.example\r\n", text);
 		}
+			[Fact]
+		public void Mining_EmailsTask_Unregistered_ShowsTheAddressesAndSavesNone()
+		{
+			TaskViewItem item = Task("emails", new UrlsMiningTask(), "test.spider.text");
+			Assert.True(SpidingManager.AddTask(item));
+			TaskContext ctx = Context(item.TaskName);
+			WaitDone(item.TaskName);
+
+			ListView shown = (ListView)Field(ctx.Form.preViewControl1, "lEmails");
+			string all = string.Empty;
+			foreach (ListViewItem row in shown.Items)
+				all += row.Text + "; ";
+			foreach (string who in new string[] { "alice", "bob", "carol", "dave" })
+				Assert.Contains(who + "." + fx.Token + "@", all);
+			Assert.DoesNotContain("eve." + fx.Token, all);
+			Assert.Contains("Unregistered", shown.Columns[0].Text);
+			// the monitor made the program folder current, as in the program
+			string outDir = Path.Combine(Environment.CurrentDirectory, "Downloads", item.TaskName);
+			Assert.True(Directory.Exists(Path.Combine(outDir, "Temp")));
+			Assert.Empty(Directory.GetFiles(outDir, "*", SearchOption.AllDirectories));
+			Directory.Delete(outDir, true);
+		}
+
+		[Fact]
+		public void Mining_AttachmentsTask_DecodesUuencodedAndYEncFiles()
+		{
+			AttachMiningTask task = new AttachMiningTask();
+			TaskViewItem item = Task("attachments", task, "test.spider.bin");
+			Assert.True(SpidingManager.AddTask(item));
+			TaskContext ctx = Context(item.TaskName);
+			WaitDone(item.TaskName);
+
+			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
+			Assert.Equal(fx.File1, File.ReadAllBytes(Path.Combine(outDir, "u" + fx.Token + ".bin")));
+			Assert.Equal(fx.File2, File.ReadAllBytes(Path.Combine(outDir, "y" + fx.Token + ".bin")));
+			Assert.Equal(fx.File3, File.ReadAllBytes(Path.Combine(outDir, "m" + fx.Token + ".bin")));
+		}
 	}
 }
