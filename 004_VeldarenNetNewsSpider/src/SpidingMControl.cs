@@ -935,10 +935,12 @@ namespace Veldaren.Net.NewsSpider
 				string taskName=lvitem.Text;
 				string outputDir=SpidingManager.GetTaskOutputDir(taskName);
 
-				// Process.Start with a folder path opens it in the Windows shell; a null directory
+				// Process.Start with a folder path opens it in the Windows shell; Mono starts no
+				// shell for a folder, so there the desktop's xdg-open gets it. A null directory
 				// does nothing.
 				if(outputDir!=null)
-					Process.Start(outputDir);
+					if(Environment.OSVersion.Platform==PlatformID.Unix) Process.Start("xdg-open", "\""+outputDir+"\"");
+					else Process.Start(outputDir);
 			}
 			catch
 			{}

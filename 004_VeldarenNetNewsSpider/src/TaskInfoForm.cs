@@ -345,8 +345,10 @@ namespace Veldaren.Net.NewsSpider
 		{
 			try 
 			{
-				// Starting a folder path opens it in the shell; failures are ignored.
-				System.Diagnostics.Process.Start(baseName);
+				// Starting a folder path opens it in the shell (xdg-open under Mono); failures are
+				// ignored.
+				if(Environment.OSVersion.Platform==PlatformID.Unix) System.Diagnostics.Process.Start("xdg-open", "\""+baseName+"\"");
+				else System.Diagnostics.Process.Start(baseName);
 			}
 			catch 
 			{}

@@ -19,13 +19,19 @@ namespace Veldaren.Tests
 	public class MiningFixture
 	{
 		public readonly string Token = Guid.NewGuid().ToString("N").Substring(0, 12);
-		public readonly byte[] File1, File2, File3;
+		public readonly byte[] File1, File2, File3, Picture;
 
 		public MiningFixture()
 		{
 			File1 = Bytes(700, 3);
 			File2 = Bytes(600, 7);
 			File3 = Bytes(900, 11);
+			using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(5, 3))
+			using (MemoryStream ms = new MemoryStream())
+			{
+				bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+				Picture = ms.ToArray();
+			}
 			NNTPlib nn = new NNTPlib();
 			Assert.True(nn.Connect(new ConnectionDirect("127.0.0.1", 119, 10000), null), nn.EI.ErrorMessage);
 			Post(nn, "test.spider.text", "mining " + Token + " first", "Carol <carol." + Token + "@from.example>",
@@ -38,6 +44,8 @@ namespace Veldaren.Tests
 				"begin 644 u" + Token + ".bin\r\n" + Uue(File1) + "end\r\n");
 			Post(nn, "test.spider.bin", "mining " + Token + " \"y" + Token + ".bin\"", "Bin <bin@test.local>",
 				"=ybegin line=128 size=" + File2.Length + " name=y" + Token + ".bin\r\n" + YEnc(File2) + "=yend size=" + File2.Length + "\r\n");
+			Post(nn, "test.spider.bin", "mining " + Token + " \"p" + Token + ".bmp\"", "Bin <bin@test.local>",
+				"begin 644 p" + Token + ".bmp\r\n" + Uue(Picture) + "end\r\n");
 			int[] begins = { 0, 300, 600, 900 };
 			for (int p = 1; p <= 3; p++)
 			{
@@ -235,6 +243,7 @@ namespace Veldaren.Tests
 			TaskViewItem item = Task("content", new ContentMiningTask(), "test.spider.text");
 			item.Task.ContentFilter = new Filter[] { Text("skip-" + fx.Token, false), Text(fx.Token, true) };
 			Assert.True(SpidingManager.AddTask(item));
+			TaskContext ctx = Context(item.TaskName);
 			WaitDone(item.TaskName);
 
 			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
@@ -243,6 +252,17 @@ namespace Veldaren.Tests
 			string text = File.ReadAllText(files[0], Encoding.Default);
 			Assert.Contains("Subject: mining " + fx.Token + " first\r\n", text);
 			Assert.Contains("\r\n\r\nWrite to alice." + fx.Token + "@mail.example\r\n", text);
+
+			// the statistics window: group tree, message log and file log
+			TreeNode group = ((TreeView)Field(ctx.Form, "treeGroups")).Nodes[0];
+			Assert.Equal("test.spider.text", group.Text);
+			Assert.Equal("Done: 2", group.Nodes[0].Text);
+			Assert.Equal("Total: 2", group.Nodes[1].Text);
+			MiningLogControl log = (MiningLogControl)ctx.Form.FileLogger;
+			Assert.True(((ListView)Field(log, "listMessages")).Items.Count >= 2);
+			ListView filesLog = (ListView)Field(log, "listFiles");
+			Assert.Equal("mining " + fx.Token + " first.txt", filesLog.Items[0].Text);
+			Assert.Equal("Ok", filesLog.Items[0].SubItems[5].Text);
 		}
 			[Fact]
 		public void Mining_EmailsTask_Unregistered_ShowsTheAddressesAndSavesNone()
@@ -280,6 +300,117 @@ namespace Veldaren.Tests
 			Assert.Equal(fx.File1, File.ReadAllBytes(Path.Combine(outDir, "u" + fx.Token + ".bin")));
 			Assert.Equal(fx.File2, File.ReadAllBytes(Path.Combine(outDir, "y" + fx.Token + ".bin")));
 			Assert.Equal(fx.File3, File.ReadAllBytes(Path.Combine(outDir, "m" + fx.Token + ".bin")));
+			Assert.Equal(fx.Picture, File.ReadAllBytes(Path.Combine(outDir, "p" + fx.Token + ".bmp")));
+
+			// the last picture is shown in one of the monitor's previews
+			System.Drawing.Image shown = ((PictureBox)Field(ctx.Form.preViewControl1, "pictViewer")).Image
+				?? ((PictureBox)Field(ctx.Form.preViewControl2, "pictViewer")).Image;
+			Assert.NotNull(shown);
+			Assert.Equal(new System.Drawing.Size(5, 3), shown.Size);
+		}
+
+		ListView Rows()
+		{
+			return (ListView)Field(pane, "listOfRunningTasks");
+		}
+
+		void Click(string handler)
+		{
+			pane.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pane, new object[] { null, EventArgs.Empty });
+		}
+
+		[Fact]
+		public void Mining_PauseResumeStopAndRunAgain_FromThePane()
+		{
+			((NumericUpDown)Field(pane, "sizeOfPooledThreads")).Value = 2;
+			Assert.Equal(2, SpidingManager.Pool);
+			TaskViewItem item = Task("pause", new ContentMiningTask(), "test.spider.text");
+			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
+			Assert.True(SpidingManager.AddTask(item));
+			Rows().Items[0].Selected = true;
+			Click("btnPause_Click");
+			Pump(3000);
+			Assert.Equal(TaskContext.ContextState.Paused, SpidingManager.GetTaskState(item.TaskName));
+			Assert.False(Directory.Exists(outDir) && Directory.GetFiles(outDir, "*.txt").Length > 0);
+
+			Click("btnStop_Click");
+			Pump(1000);
+			Assert.Equal(TaskContext.ContextState.Stopped, SpidingManager.GetTaskState(item.TaskName));
+			// the task's log in the pane's upper part
+			ListView notes = (ListView)Field(typeof(LogBook), "logBook").GetType().GetField("listNotes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Field(typeof(LogBook), "logBook"));
+			Assert.Equal("Task forced to be paused...", notes.Items[notes.Items.Count - 2].SubItems[1].Text);
+			Assert.Equal("Task forced to be stopped...", notes.Items[notes.Items.Count - 1].SubItems[1].Text);
+
+			Click("btnRun_Click");
+			WaitDone(item.TaskName);
+			Assert.Equal(2, Directory.GetFiles(outDir, "*.txt").Length);
+		}
+
+		[Fact]
+		public void Mining_RemoveRunningTask_DropsItsRowAndSavesNothing()
+		{
+			TaskViewItem item = Task("remove", new ContentMiningTask(), "test.spider.text");
+			Assert.True(SpidingManager.AddTask(item));
+			SpidingManager.RemoveTask(item.TaskName);
+			Pump(3000);
+			Assert.Equal(TaskContext.ContextState.Unknown, SpidingManager.GetTaskState(item.TaskName));
+			Assert.Equal(0, Rows().Items.Count);
+			Assert.Null(Context(item.TaskName));
+		}
+
+		[Fact]
+		public void Mining_OpenResults_StartsTheDesktopOpenerOnTheFolder()
+		{
+			string bin = Path.Combine(dir, "bin");
+			Directory.CreateDirectory(bin);
+			string opened = Path.Combine(dir, "opened");
+			File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\nprintf %s \"$1\" > '" + opened + "'\n");
+			System.Diagnostics.Process.Start("chmod", "+x '" + Path.Combine(bin, "xdg-open") + "'").WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+			try
+			{
+				TaskViewItem item = Task("open", new ContentMiningTask(), "test.spider.text");
+				item.Task.DownloadDir = Path.Combine(dir, "results");
+				Directory.CreateDirectory(item.Task.DownloadDir);
+				Assert.True(SpidingManager.AddTask(item));
+				SpidingManager.SetTaskState(item.TaskName, TaskContext.ContextState.Stopped);
+				Rows().Items[0].Selected = true;
+				Click("button1_Click");
+				for (int i = 0; i < 100 && !File.Exists(opened); i++)
+					Pump(50);
+				Assert.Equal(item.Task.DownloadDir, File.ReadAllText(opened));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+		}
+
+		[Fact]
+		public void Mining_TaskLeftRunning_IsBackAndResumesAtTheNextStart()
+		{
+			// the first start makes the Data folder
+			SpidingManager.LoadData();
+			TaskViewItem item = Task("resume", new ContentMiningTask(), "test.spider.text");
+			Assert.True(SpidingManager.AddTask(item));
+			SpidingManager.SetTaskState(item.TaskName, TaskContext.ContextState.Running);
+			// the program closes with the task running: the running tasks are saved, and this
+			// process's workers leave the task (StopService's interrupts would end the test host)
+			SpidingManager.SaveData();
+			Context(item.TaskName).State = TaskContext.ContextState.Stopped;
+			((ArrayList)Field(typeof(SpidingManager), "taskCtxz")).Clear();
+			Rows().Items.Clear();
+
+			// the next start, in the order TContainer and the pane run it
+			TreeNode root = new TreeNode();
+			tree.Nodes.Add(root);
+			((IManagerExplorer)pane).SetRootNode(root);
+			SpidingManager.LoadData();
+			SpidingManager.Load2Graphics();
+			Assert.Equal(item.TaskName, Rows().Items[0].Text);
+			WaitDone(item.TaskName);
+			Assert.Equal(2, Directory.GetFiles(Path.Combine(dir, "Downloads", item.TaskName), "*.txt").Length);
 		}
 	}
 }
