@@ -16,7 +16,7 @@ namespace Veldaren.Tests
 	/// one token of this run: text with e-mail addresses to test.spider.text, and uuencoded,
 	/// single and multipart yEnc attachments to test.spider.bin.
 	/// </summary>
-	public class MiningFixture
+	public class MiningFixture : IDisposable
 	{
 		public readonly string Token = Guid.NewGuid().ToString("N").Substring(0, 12);
 		public readonly byte[] File1, File2, File3, Picture;
@@ -58,6 +58,21 @@ namespace Veldaren.Tests
 					+ YEnc(part) + "=yend size=" + count + " part=" + p + "\r\n");
 			}
 			nn.Quit();
+		}
+
+		/// <summary>
+		/// The workers and the pooler are foreground threads that run until StopService, whose
+		/// interrupts end a host without TContainer's policy: they are switched off here instead,
+		/// so that the host can exit and a later StartService starts them again.
+		/// </summary>
+		public void Dispose()
+		{
+			ArrayList sets = (ArrayList)MiningTests.Field(typeof(SpidingManager), "toolsSets");
+			foreach (ToolsSet ts in new ArrayList(sets))
+				ts.State = ToolsSet.ToolsSetState.Off;
+			sets.Clear();
+			((Thread)MiningTests.Field(typeof(SpidingManager), "poolKeeper")).Abort();
+			typeof(SpidingManager).GetField("isSrvRunning", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		}
 
 		static void Post(NNTPlib nn, string group, string subject, string from, string body)
@@ -160,7 +175,7 @@ namespace Veldaren.Tests
 			try { Directory.Delete(dir, true); } catch { }
 		}
 
-		static object Field(object o, string name)
+		internal static object Field(object o, string name)
 		{
 			Type t = o is Type ? (Type)o : o.GetType();
 			return t.GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(o is Type ? null : o);
@@ -393,14 +408,16 @@ namespace Veldaren.Tests
 			// the first start makes the Data folder
 			SpidingManager.LoadData();
 			TaskViewItem item = Task("resume", new ContentMiningTask(), "test.spider.text");
-			Assert.True(SpidingManager.AddTask(item));
-			SpidingManager.SetTaskState(item.TaskName, TaskContext.ContextState.Running);
-			// the program closes with the task running: the running tasks are saved, and this
-			// process's workers leave the task (StopService's interrupts would end the test host)
-			SpidingManager.SaveData();
-			Context(item.TaskName).State = TaskContext.ContextState.Stopped;
-			((ArrayList)Field(typeof(SpidingManager), "taskCtxz")).Clear();
-			Rows().Items.Clear();
+			// the program closes with the task running: the running tasks are saved (under the
+			// task list's lock, so that this process's workers never take the task)
+			lock (Field(typeof(SpidingManager), "syncTasks"))
+			{
+				Assert.True(SpidingManager.AddTask(item));
+				SpidingManager.SetTaskState(item.TaskName, TaskContext.ContextState.Running);
+				SpidingManager.SaveData();
+				((ArrayList)Field(typeof(SpidingManager), "taskCtxz")).Clear();
+				Rows().Items.Clear();
+			}
 
 			// the next start, in the order TContainer and the pane run it
 			TreeNode root = new TreeNode();
