@@ -181,8 +181,9 @@ namespace Veldaren.Net.NewsSpider
                         // NumThreads counts the workers currently inside SpidingProcessor for this
                         // task. The selection above reads it to apply the per-task limit, and
                         // SpidingProcessor reads it to tell when the last worker has found no more
-                        // work.
-                        currCtx.NumThreads += 1;
+                        // work. Workers that start together count one after another, or two
+                        // can count as one and a task ends while a worker is still on it.
+                        lock (syncTasks) currCtx.NumThreads += 1;
 
                         try
                         {
@@ -191,7 +192,7 @@ namespace Veldaren.Net.NewsSpider
                         catch
                         { }
 
-                        currCtx.NumThreads -= 1;
+                        lock (syncTasks) currCtx.NumThreads -= 1;
 
                         // Only the last worker leaving a task marks it Stopped, so other workers
                         // that are still busy on it keep it in the Running state.

@@ -369,7 +369,7 @@ namespace Veldaren.Tests
 			SpidingManager.RemoveTask(item.TaskName);
 			Pump(3000);
 			Assert.Equal(TaskContext.ContextState.Unknown, SpidingManager.GetTaskState(item.TaskName));
-			Assert.Equal(0, Rows().Items.Count);
+			Assert.Empty(Rows().Items);
 			Assert.Null(Context(item.TaskName));
 		}
 
