@@ -40,10 +40,10 @@ namespace Veldaren.Net.NewsSpider
         /// </summary>
         private const int MAX_THREADS_PER_SERVER = 5;
         /// <summary>
-        /// The path is relative, so it resolves against the process current directory. On Windows'
-        /// case-insensitive paths it is the same folder that LoadData creates as "Data".
+        /// The path is relative, so it resolves against the process current directory, inside the
+        /// folder that LoadData creates as "Data".
         /// </summary>
-        private const string StorageFileName = "data/rtasks.xlist";
+        private const string StorageFileName = "Data/rtasks.xlist";
 
         /// <summary>
         /// Looks up the context by case-insensitive name under syncTasks and hands its notes to
