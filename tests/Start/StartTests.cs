@@ -1,0 +1,237 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using ErrorHandlers;
+using Veldaren.Net.NewsSpider;
+using Xunit;
+
+namespace Veldaren.Tests
+{
+    // The start of the program as TContainer joins it: the main control in a window, its stored
+    // data in a fresh Data folder of the current directory, the help file, the error report, and
+    // the running tasks saved at close. Needs an X display (xvfb-run).
+    public class StartTests
+    {
+        static readonly BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        static object Call(object target, string name, params object[] args)
+        {
+            Type t = target as Type ?? target.GetType();
+            return t.GetMethod(name, Any).Invoke(target is Type ? null : target, args);
+        }
+
+        static object Field(Type t, object target, string name)
+        {
+            return t.GetField(name, Any).GetValue(target);
+        }
+
+        // Runs body in a fresh current directory with no server and no running task in memory.
+        static void InTempDir(Action<string> body)
+        {
+            string old = Environment.CurrentDirectory;
+            string dir = Path.Combine(Path.GetTempPath(), "h7start-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            ServerMControl.Servers.Clear();
+            ((ArrayList)Field(typeof(SpidingManager), null, "taskCtxz")).Clear();
+            NewsSpiderControl.registration = new LNSecurity.Registration("4572-30", "all", 15, 50);
+            Environment.CurrentDirectory = dir;
+            try { body(dir); }
+            finally
+            {
+                Environment.CurrentDirectory = old;
+                ServerMControl.Servers.Clear();
+                ((ArrayList)Field(typeof(SpidingManager), null, "taskCtxz")).Clear();
+                try { Directory.Delete(dir, true); } catch { }
+            }
+        }
+
+        // Stores one news server the way the servers pane does, then forgets it in memory.
+        static void StoreServer()
+        {
+            // The Data folder exists by then: SpidingManager.LoadData makes it at every start.
+            Directory.CreateDirectory("Data");
+            ServerMControl smc = new ServerMControl();
+            ServerViewItem item = new ServerViewItem();
+            item.Settings = new ServerSettings();
+            item.Settings.ServerName = "127.0.0.1";
+            item.Settings.Port = 119;
+            ServerMControl.Servers.Add(item);
+            Call(smc, "SaveData");
+            ServerMControl.Servers.Clear();
+        }
+
+        static Form MainWindow(out NewsSpiderControl nsc)
+        {
+            Form f = new Form();
+            f.ClientSize = new System.Drawing.Size(792, 485);
+            nsc = new NewsSpiderControl();
+            nsc.Dock = DockStyle.Fill;
+            nsc.Parent = f;
+            f.Show();
+            Application.DoEvents();
+            return f;
+        }
+
+        [Fact]
+        public void Start_WizardOnlyWhileNoServerIsStored()
+        {
+            InTempDir(dir =>
+            {
+                ServerMControl empty = new ServerMControl();
+                ((IManagerExplorer)empty).SetRootNode(new TreeNode());
+                Assert.True(LChecking.IsWizardNeeded());
+
+                StoreServer();
+                Assert.True(File.Exists(Path.Combine(dir, "Data", "servers.xlist")));
+                ServerMControl stored = new ServerMControl();
+                ((IManagerExplorer)stored).SetRootNode(new TreeNode());
+                Assert.Single(ServerMControl.Servers);
+                Assert.False(LChecking.IsWizardNeeded());
+            });
+        }
+
+        [Fact]
+        public void Start_SixRoots_EachShowsItsPane()
+        {
+            InTempDir(dir =>
+            {
+                StoreServer();
+                NewsSpiderControl nsc;
+                Form f = MainWindow(out nsc);
+                try
+                {
+                    TreeView tree = (TreeView)Field(typeof(NewsSpiderControl), nsc, "treeManagersExplorer");
+                    IManagerExplorer[] panes = (IManagerExplorer[])Field(typeof(NewsSpiderControl), nsc, "mgrComponents");
+                    Assert.Equal(6, tree.Nodes.Count);
+                    Assert.Equal(6, panes.Length);
+                    Assert.Equal("127.0.0.1", tree.Nodes[0].Nodes[0].Text);
+                    for (int i = 0; i < 6; i++)
+                    {
+                        tree.SelectedNode = tree.Nodes[i];
+                        Application.DoEvents();
+                        for (int j = 0; j < 6; j++)
+                            Assert.True(((UserControl)panes[j]).Visible == (i == j), "root " + i + " pane " + j);
+                    }
+                }
+                finally { f.Close(); f.Dispose(); }
+            });
+        }
+
+        static string Chm()
+        {
+            string d = AppDomain.CurrentDomain.BaseDirectory;
+            return Path.GetFullPath(Path.Combine(d, "../../../../005_TContainer/bin/Debug/net48/NGEhelp.chm"));
+        }
+
+        [Fact]
+        public void Help_FileHoldsEveryTopicTheCodeNames()
+        {
+            string src = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Chm()), "../../../../004_VeldarenNetNewsSpider/src"));
+            ProcessStartInfo psi = new ProcessStartInfo("chmls", "list \"" + Chm() + "\"");
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = true;
+            Process p = Process.Start(psi);
+            string listing = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+
+            int topics = 0;
+            foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
+                foreach (Match m in Regex.Matches(File.ReadAllText(file, Encoding.Default), "\"NGEhelp\\.chm\"\\s*,\\s*@?\"(/[^\"]+)\""))
+                {
+                    topics++;
+                    Assert.Contains(" " + m.Groups[1].Value + "\n", listing);
+                }
+            Assert.True(topics >= 9, "topics named: " + topics);
+            Assert.Contains(" /index.html\n", listing);
+        }
+
+        // An exception on the UI thread goes to the handler TContainer registers, which shows
+        // exceptionForm; its report link writes Error.eml beside the program.
+        [Fact]
+        public void ErrorReport_WritesErrorEmlWithTheException()
+        {
+            string eml = Path.Combine(Application.StartupPath, "Error.eml");
+            File.Delete(eml);
+            Exception ex;
+            try { throw new InvalidOperationException("h7 engine failure"); }
+            catch (Exception e) { ex = e; }
+
+            bool shown = false;
+            Timer t = new Timer();
+            t.Interval = 300;
+            t.Tick += delegate
+            {
+                foreach (Form open in new ArrayList(Application.OpenForms))
+                {
+                    if (open is exceptionForm && !shown)
+                    {
+                        shown = true;
+                        Assert.Equal("h7 engine failure", ((TextBox)Field(typeof(exceptionForm), open, "txtMessage")).Text);
+                        Call(open, "lnkReport_LinkClicked", open, new LinkLabelLinkClickedEventArgs(null));
+                    }
+                    // exceptionForm, and the message box shown when no mail program opens the file.
+                    if (open.Modal) open.Close();
+                }
+            };
+            t.Start();
+            object handler = Activator.CreateInstance(typeof(exceptionForm).Assembly.GetType("ErrorHandlers.ThreadExceptionHandler"));
+            Call(handler, "Application_ThreadException", null, new System.Threading.ThreadExceptionEventArgs(ex));
+            t.Stop();
+
+            Assert.True(shown);
+            string[] lines = File.ReadAllLines(eml, Encoding.Default);
+            File.Delete(eml);
+            Assert.Contains("Subject: NGE Error report", lines);
+            string body = Encoding.Default.GetString(Convert.FromBase64String(lines[lines.Length - 1]));
+            Assert.Contains("h7 engine failure", body);
+            Assert.Contains("System.InvalidOperationException", body);
+            Assert.Contains("ErrorReport_WritesErrorEmlWithTheException", body);
+        }
+
+        // TContainer's Closing stops the engine and saves the running tasks; the next start's
+        // LoadData and Load2Graphics show them again.
+        [Fact]
+        public void Close_SavesRunningTasks_NextStartShowsThem()
+        {
+            InTempDir(dir =>
+            {
+                StoreServer();
+                NewsSpiderControl nsc;
+                Form f = MainWindow(out nsc);
+                try
+                {
+                    SpidingManager.LoadData();
+                    TaskViewItem item = new TaskViewItem();
+                    item.TaskName = "h7 saved task";
+                    item.Task = new ContentMiningTask();
+                    item.Task.DownloadDir = "Downloads/h7";
+                    Assert.True(SpidingManager.AddTask(item));
+
+                    SpidingManager.StopService();
+                    SpidingManager.SaveData();
+                    Assert.True(File.Exists(Path.Combine(dir, "Data", "rtasks.xlist")));
+                }
+                finally { f.Close(); f.Dispose(); }
+
+                ((ArrayList)Field(typeof(SpidingManager), null, "taskCtxz")).Clear();
+                f = MainWindow(out nsc);
+                try
+                {
+                    SpidingManager.LoadData();
+                    SpidingManager.Load2Graphics();
+                    ArrayList tasks = (ArrayList)Field(typeof(SpidingManager), null, "taskCtxz");
+                    Assert.Single(tasks);
+                    ListView list = (ListView)Field(typeof(SpidingManager), null, "listRunningTasks");
+                    Assert.Single(list.Items);
+                    Assert.Equal("h7 saved task", list.Items[0].Text);
+                }
+                finally { f.Close(); f.Dispose(); }
+            });
+        }
+    }
+}
