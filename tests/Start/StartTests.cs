@@ -164,19 +164,19 @@ namespace Veldaren.Tests
             bool shown = false;
             Timer t = new Timer();
             t.Interval = 300;
+            // The report runs outside the tick, so that the timer ticks on in the message box that
+            // follows it (no mail program opens the file here); each later tick closes the
+            // topmost dialog.
             t.Tick += delegate
             {
-                foreach (Form open in new ArrayList(Application.OpenForms))
+                Form top = Application.OpenForms[Application.OpenForms.Count - 1];
+                if (top is exceptionForm && !shown)
                 {
-                    if (open is exceptionForm && !shown)
-                    {
-                        shown = true;
-                        Assert.Equal("h7 engine failure", ((TextBox)Field(typeof(exceptionForm), open, "txtMessage")).Text);
-                        Call(open, "lnkReport_LinkClicked", open, new LinkLabelLinkClickedEventArgs(null));
-                    }
-                    // exceptionForm, and the message box shown when no mail program opens the file.
-                    if (open.Modal) open.Close();
+                    shown = true;
+                    Assert.Equal("h7 engine failure", ((TextBox)Field(typeof(exceptionForm), top, "txtMessage")).Text);
+                    top.BeginInvoke(new MethodInvoker(delegate { Call(top, "lnkReport_LinkClicked", top, new LinkLabelLinkClickedEventArgs(null)); }));
                 }
+                else if (shown && top.Modal) top.Close();
             };
             t.Start();
             object handler = Activator.CreateInstance(typeof(exceptionForm).Assembly.GetType("ErrorHandlers.ThreadExceptionHandler"));
@@ -210,6 +210,11 @@ namespace Veldaren.Tests
                     item.TaskName = "h7 saved task";
                     item.Task = new ContentMiningTask();
                     item.Task.DownloadDir = "Downloads/h7";
+                    GroupsListViewItem groups = new GroupsListViewItem();
+                    groups.Name = "h7 groups";
+                    groups.GList = new ManualGroupsList();
+                    groups.GList.GroupsNames.Add("test.spider.text");
+                    item.Task.GroupsItems = new GroupsListViewItem[] { groups };
                     Assert.True(SpidingManager.AddTask(item));
 
                     SpidingManager.StopService();
