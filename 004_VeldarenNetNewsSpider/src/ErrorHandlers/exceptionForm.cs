@@ -165,7 +165,7 @@ namespace ErrorHandlers
 					;
 
 				// Write into file
-				string				fullMessFileName		= Application.StartupPath + @"\Error.eml";
+				string				fullMessFileName		= Path.Combine(Application.StartupPath, "Error.eml");
 				// Written next to the executable and overwritten by every report, in the system's
 				// default code page.
 				StreamWriter		sw						= new StreamWriter(fullMessFileName, false, System.Text.Encoding.Default);
