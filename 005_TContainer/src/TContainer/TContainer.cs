@@ -1,3 +1,4 @@
+extern alias NewsSpider;
 using System;
 using System.Drawing;
 using System.ComponentModel;
@@ -135,7 +136,7 @@ namespace TContainer
         [STAThread]
         static void Main()
         {
-            ErrorHandlers.ThreadExceptionHandler teh = new ErrorHandlers.ThreadExceptionHandler();
+            NewsSpider::ErrorHandlers.ThreadExceptionHandler teh = new NewsSpider::ErrorHandlers.ThreadExceptionHandler();
             // The TContainer constructor runs before the message loop starts, so its exceptions
             // are not routed to this handler.
             Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(teh.Application_ThreadException);
