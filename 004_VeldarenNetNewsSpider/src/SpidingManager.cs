@@ -1711,7 +1711,9 @@ namespace Veldaren.Net.NewsSpider
 
                                         id = IconsHolder.IconsIds.RunningTask;
                                         tctx.LogNotes.AppendNote(new Note("Task is processing...", Color.DarkBlue));
-                                        tctx.Form.Visible = true;
+                                        // A worker thread gets here from the pooler: the form is shown on the
+                                        // thread that made it, as Mono's X11 driver hangs on a cross-thread Show.
+                                        tctx.Form.BeginInvoke(new MethodInvoker(tctx.Form.Show));
                                         break;
                                     }
                                 case TaskContext.ContextState.Stopped:
