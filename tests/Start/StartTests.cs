@@ -216,6 +216,17 @@ namespace Veldaren.Tests
                     groups.GList.GroupsNames.Add("test.spider.text");
                     item.Task.GroupsItems = new GroupsListViewItem[] { groups };
                     Assert.True(SpidingManager.AddTask(item));
+                    // The engine's pooler marks a task Running from a worker thread, which shows
+                    // the task's info form.
+                    System.Threading.Thread worker = new System.Threading.Thread(delegate ()
+                    {
+                        SpidingManager.SetTaskState("h7 saved task", TaskContext.ContextState.Running);
+                    });
+                    worker.Start();
+                    Assert.True(worker.Join(10000), "SetTaskState hangs on a worker thread");
+                    Application.DoEvents();
+                    TaskContext ctx = (TaskContext)((ArrayList)Field(typeof(SpidingManager), null, "taskCtxz"))[0];
+                    Assert.True(ctx.Form.Visible);
 
                     SpidingManager.StopService();
                     SpidingManager.SaveData();
@@ -234,6 +245,7 @@ namespace Veldaren.Tests
                     ListView list = (ListView)Field(typeof(SpidingManager), null, "listRunningTasks");
                     Assert.Single(list.Items);
                     Assert.Equal("h7 saved task", list.Items[0].Text);
+                    Assert.Equal(TaskContext.ContextState.Running, ((TaskContext)tasks[0]).State);
                 }
                 finally { f.Close(); f.Dispose(); }
             });
