@@ -1,7 +1,7 @@
 /*
  * Picks one news server name from a text file for the server settings dialog. The file holds one
- * server a line; blank lines are skipped. Picking a name in the list puts it into tSelectedServer,
- * which the caller reads after an OK result.
+ * server a line (name or name:port, as ImportWizardForm reads it); blank lines are skipped. Picking
+ * a line in the list puts its name into tSelectedServer, which the caller reads after an OK result.
  */
 namespace Veldaren.Net.NewsSpider
 {
@@ -186,8 +186,10 @@ namespace Veldaren.Net.NewsSpider
 
 		private void lstServers_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if( this.lstServers.SelectedItem != null )
-				this.tSelectedServer.Text = (string)this.lstServers.SelectedItem;
+			// A line may name the port too (name:port); the dialog's address box takes the name.
+			string line = (string)this.lstServers.SelectedItem;
+			if( line != null )
+				this.tSelectedServer.Text = line.LastIndexOf(':') > 0 ? line.Substring(0, line.LastIndexOf(':')).Trim() : line;
 		}
 
 		private void lstServers_DoubleClick(object sender, System.EventArgs e)

@@ -80,9 +80,9 @@ namespace Veldaren.Net.NewsSpider
 			// 
 			// btnBrowse
 			// 
-			this.btnBrowse.Location = new System.Drawing.Point(292, 4);
+			this.btnBrowse.Location = new System.Drawing.Point(292, 3);
 			this.btnBrowse.Name = "btnBrowse";
-			this.btnBrowse.Size = new System.Drawing.Size(68, 21);
+			this.btnBrowse.Size = new System.Drawing.Size(68, 23);
 			this.btnBrowse.TabIndex = 2;
 			this.btnBrowse.Text = "&Browse...";
 			this.btnBrowse.Click += new System.EventHandler(this.btnBrowse_Click);
