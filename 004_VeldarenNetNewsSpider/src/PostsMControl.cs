@@ -205,12 +205,17 @@ namespace Veldaren.Net.NewsSpider
 		}
 
 		/// <summary>
-		/// Select brings the pane forward; the pane has no menu, so ShowMenu returns null.
+		/// Select brings the pane forward with the server names as they stand now (a server renamed
+		/// in its properties keeps its place in the list); the pane has no menu, so ShowMenu
+		/// returns null.
 		/// </summary>
 		object IManagerExplorer.ExecuteCmd(TreeNode treeNode, ExCommand cmd)
 		{
 			if(cmd == ExCommand.Select)
+			{
+				this.UpdateServers();
 				this.Visible = true;
+			}
 			return null;
 		}
 		#endregion

@@ -229,6 +229,7 @@ namespace Veldaren.Tests
                 ServerSettingsForm form = (ServerSettingsForm)f;
                 Assert.Equal("localhost", form.ServerName);
                 Assert.False(form.UseAuth);
+                form.ServerName = "localhost2";
                 form.UseAuth = true;
                 form.UserName = "reader";
                 form.Desciption = "edited";
@@ -239,6 +240,10 @@ namespace Veldaren.Tests
             Wait(done, 1);
 
             Assert.Equal("edited", list.Items[1].SubItems[2].Text);
+            Assert.Equal("localhost2", list.Items[1].Text);
+            Assert.Equal("localhost2", root.Nodes[1].Text);
+            ((IManagerExplorer)pmc).ExecuteCmd(null, ExCommand.Select);
+            Assert.Equal(new string[] { "127.0.0.1", "localhost2" }, Combo());
             Assert.Equal("reader", Server(1).UserName);
             Assert.Null(Server(0).UserName);
             Assert.NotEqual(before, Stored());
