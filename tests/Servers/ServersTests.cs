@@ -19,6 +19,8 @@ namespace Veldaren.Tests
     {
         private readonly string oldDir = Environment.CurrentDirectory;
         private readonly string dir = Path.Combine(Path.GetTempPath(), "h8-servers-" + Guid.NewGuid().ToString("N"));
+        // Beside the test folder, not in it: Mono's Open dialog keeps the folder it last showed.
+        private readonly string listFile;
         private Form host;
         private ServerMControl smc;
         private PostsMControl pmc;
@@ -28,6 +30,7 @@ namespace Veldaren.Tests
         public ServersTests()
         {
             NewsSpiderControl.registration = new LNSecurity.Registration("4572-30", "all", 15, 50);
+            listFile = dir + ".txt";
             Directory.CreateDirectory(Path.Combine(dir, "Data"));
             Environment.CurrentDirectory = dir;
             Start();
@@ -38,6 +41,7 @@ namespace Veldaren.Tests
             host.Dispose();
             Environment.CurrentDirectory = oldDir;
             Directory.Delete(dir, true);
+            File.Delete(listFile);
         }
 
         // One program start: the server list is static, as the program holds it once.
@@ -286,11 +290,11 @@ namespace Veldaren.Tests
             Assert.Equal(new string[] { "127.0.0.1", "localhost" }, Combo());
         }
 
-        // Mono's Open dialog starts in the folder it last showed, which an earlier test may have
-        // deleted: the user starts from the test folder.
+        // Mono's Open dialog starts in the folder it last showed, which may be gone: the user
+        // starts from the list's folder.
         private void Open(Form f, string button)
         {
-            Field<OpenFileDialog>(f, "openFileDlg").InitialDirectory = dir;
+            Field<OpenFileDialog>(f, "openFileDlg").InitialDirectory = Path.GetDirectoryName(listFile);
             Click(f, button);
         }
 
@@ -318,13 +322,12 @@ namespace Veldaren.Tests
         public void Servers_ImportFromFile_AddsServersAndReplacesSameName()
         {
             Add("localhost", "reader", "readerpw");
-            string file = Path.Combine(dir, "servers.txt");
-            File.WriteAllText(file, "news1.test.local\r\n\r\n  news2.test.local:563\r\nLOCALHOST\r\nbad.test.local:x\r\n");
+            File.WriteAllText(listFile, "news1.test.local\r\n\r\n  news2.test.local:563\r\nLOCALHOST\r\nbad.test.local:x\r\n");
 
             ArrayList seen = new ArrayList();
             int[] done = Answer(
                 delegate (Form f) { Open(f, "btnBrowse"); },
-                Pick(file),
+                Pick(listFile),
                 delegate (Form f) { Assert.Equal(4, Field<CheckedListBox>(f, "lstServers").CheckedItems.Count); Click(f, "btnImport"); },
                 Box("bad.test.local:x", "OK", seen));
             Click(smc, "btnImportServers");
@@ -336,7 +339,7 @@ namespace Veldaren.Tests
             Assert.Equal("news2.test.local", list.Items[2].Text);
             Assert.Equal(563, Server(2).Port);
             Assert.Null(Server(0).UserName);
-            Assert.Equal("Imported from servers.txt", list.Items[1].SubItems[2].Text);
+            Assert.Equal("Imported from " + Path.GetFileName(listFile), list.Items[1].SubItems[2].Text);
             Assert.Equal(3, Combo().Length);
 
             Start();
@@ -346,14 +349,13 @@ namespace Veldaren.Tests
         [Fact]
         public void Servers_DialogImport_PicksOneName()
         {
-            string file = Path.Combine(dir, "servers.txt");
-            File.WriteAllText(file, "news1.test.local\r\nnews2.test.local:563\r\n");
+            File.WriteAllText(listFile, "news1.test.local\r\nnews2.test.local:563\r\n");
 
             string picked = null;
             int[] done = Answer(
                 delegate (Form f) { Click(((ServerSettingsForm)f).srvSet, "bImport"); },
                 delegate (Form f) { Open(f, "btnOpen"); },
-                Pick(file),
+                Pick(listFile),
                 delegate (Form f)
                 {
                     Field<ListBox>(f, "lstServers").SelectedIndex = 1;
