@@ -326,7 +326,7 @@ namespace Veldaren.Net.NewsSpider
 			this.txtDestinationPath.Name = "txtDestinationPath";
 			this.txtDestinationPath.Size = new System.Drawing.Size(252, 21);
 			this.txtDestinationPath.TabIndex = 10;
-			this.txtDestinationPath.Text = "Downloads\\";
+			this.txtDestinationPath.Text = "Downloads" + Path.DirectorySeparatorChar;
 			// 
 			// lblDownloadDir
 			// 
@@ -488,6 +488,22 @@ namespace Veldaren.Net.NewsSpider
 		internal bool ShouldSave { get { return chkSaveTask.Checked;}}
 
 		/// <summary>
+		/// The download folder typed in or picked in "Download directory". A folder ending in a
+		/// separator, as the default Downloads\ does, gets the task name added: task "news" gives
+		/// Downloads\news.
+		/// </summary>
+		internal string DownloadDir
+		{
+			get
+			{
+				string dir = txtDestinationPath.Text;
+				if (dir.EndsWith(Path.DirectorySeparatorChar.ToString()))
+					dir += txtTaskName.Text;
+				return dir;
+			}
+		}
+
+		/// <summary>
 		/// Property to access to task item, you wanna to create
 		/// contains all data for task creation. If you modifed 
 		/// loaded item ,this property return the edited item.
@@ -619,7 +635,7 @@ namespace Veldaren.Net.NewsSpider
 				folder=for2.Self.Path;
 				// The path becomes the chosen folder plus the task name; for example, C:\Data and
 				// task "news" give C:\Data\news.
-				txtDestinationPath.Text=folder+"\\"+txtTaskName.Text;
+				txtDestinationPath.Text=folder+Path.DirectorySeparatorChar+txtTaskName.Text;
 			}
 			catch
 			{}
@@ -705,9 +721,7 @@ namespace Veldaren.Net.NewsSpider
 				}
 				item.Task.ContentFilter		=contentFilterUI.LoadedFilter;
 				item.Task.SubjectFilter		=subjectFilterUI.LoadedFilter;
-				// The download folder is built from the task name; for example, task "news" gives
-				// Downloads\news.
-				item.Task.DownloadDir		="Downloads\\"+txtTaskName.Text;
+				item.Task.DownloadDir		=DownloadDir;
 				item.Task.Performance		=tPerf.Value;
 				item.Task.SafeOnly			=cSafe.Checked;
 				int nGroupsCount=0;
@@ -799,7 +813,7 @@ namespace Veldaren.Net.NewsSpider
 				}
 				item.Task.ContentFilter		=contentFilterUI.LoadedFilter;
 				item.Task.SubjectFilter		=subjectFilterUI.LoadedFilter;
-				item.Task.DownloadDir		="Downloads\\"+txtTaskName.Text;
+				item.Task.DownloadDir		=DownloadDir;
 				item.Task.Performance		=tPerf.Value;
 				item.Task.SafeOnly			=cSafe.Checked;
 				int nGroupsCount=0;
@@ -905,11 +919,11 @@ namespace Veldaren.Net.NewsSpider
 				// first.
 				if (this.tSrcFolder.Text.Length==0)
 				{
-					if (!Directory.Exists(Application.StartupPath+"\\Downloads\\"+this.txtTaskName.Text))
-						Directory.CreateDirectory(Application.StartupPath+"\\Downloads\\"+this.txtTaskName.Text);
-					if (!Directory.Exists(Application.StartupPath+"\\Downloads\\"+this.txtTaskName.Text+"\\SRC"))
-						Directory.CreateDirectory(Application.StartupPath+"\\Downloads\\"+this.txtTaskName.Text+"\\SRC");
-					this.tSrcFolder.Text=Application.StartupPath+"\\Downloads\\"+this.txtTaskName.Text+"\\SRC";
+					if (!Directory.Exists(Path.Combine(Application.StartupPath,"Downloads",this.txtTaskName.Text)))
+						Directory.CreateDirectory(Path.Combine(Application.StartupPath,"Downloads",this.txtTaskName.Text));
+					if (!Directory.Exists(Path.Combine(Application.StartupPath,"Downloads",this.txtTaskName.Text,"SRC")))
+						Directory.CreateDirectory(Path.Combine(Application.StartupPath,"Downloads",this.txtTaskName.Text,"SRC"));
+					this.tSrcFolder.Text=Path.Combine(Application.StartupPath,"Downloads",this.txtTaskName.Text,"SRC");
 				}
 			}
 			else

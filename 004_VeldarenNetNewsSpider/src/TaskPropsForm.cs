@@ -1,6 +1,6 @@
 /*
  * Hosts the task properties panel in a fixed, centred dialog with Ok, Run and Cancel buttons, and
- * re-exposes the panel's members. Ok and Run accept the dialog; Run also asks the caller to queue
+ * re-exposes the panel's members. The panel is shown tall enough for its "Download directory" row. Ok and Run accept the dialog; Run also asks the caller to queue
  * the task at once. CloserAgent tells which button closed it.
  */
 namespace Veldaren.Net.NewsSpider
@@ -65,12 +65,12 @@ namespace Veldaren.Net.NewsSpider
 			// 
 			this.taskProps.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(204)));
 			this.taskProps.Name = "taskProps";
-			this.taskProps.Size = new System.Drawing.Size(570, 364);
+			this.taskProps.Size = new System.Drawing.Size(570, 480);
 			this.taskProps.TabIndex = 0;
 			// 
 			// btnOk
 			// 
-			this.btnOk.Location = new System.Drawing.Point(376, 372);
+			this.btnOk.Location = new System.Drawing.Point(376, 484);
 			this.btnOk.Name = "btnOk";
 			this.btnOk.Size = new System.Drawing.Size(60, 20);
 			this.btnOk.TabIndex = 1;
@@ -79,7 +79,7 @@ namespace Veldaren.Net.NewsSpider
 			// 
 			// btnRun
 			// 
-			this.btnRun.Location = new System.Drawing.Point(440, 372);
+			this.btnRun.Location = new System.Drawing.Point(440, 484);
 			this.btnRun.Name = "btnRun";
 			this.btnRun.Size = new System.Drawing.Size(60, 20);
 			this.btnRun.TabIndex = 2;
@@ -89,7 +89,7 @@ namespace Veldaren.Net.NewsSpider
 			// btnCancel
 			// 
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.btnCancel.Location = new System.Drawing.Point(504, 372);
+			this.btnCancel.Location = new System.Drawing.Point(504, 484);
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new System.Drawing.Size(60, 20);
 			this.btnCancel.TabIndex = 3;
@@ -100,7 +100,7 @@ namespace Veldaren.Net.NewsSpider
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 14);
 			this.CancelButton = this.btnCancel;
-			this.ClientSize = new System.Drawing.Size(570, 398);
+			this.ClientSize = new System.Drawing.Size(570, 510);
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
 					this.btnOk,
 					this.btnRun,

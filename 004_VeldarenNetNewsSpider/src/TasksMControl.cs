@@ -65,7 +65,7 @@ namespace Veldaren.Net.NewsSpider
     /// <summary>
     /// A relative path, so it is resolved against the process's current working directory.
     /// </summary>
-    private const string StorageFileName = "data/tasks.xlist";
+    private const string StorageFileName = "Data/tasks.xlist";
 
     private System.Windows.Forms.PictureBox pictStatusBox;
 
