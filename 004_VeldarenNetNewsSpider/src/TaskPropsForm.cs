@@ -72,7 +72,7 @@ namespace Veldaren.Net.NewsSpider
 			// 
 			this.btnOk.Location = new System.Drawing.Point(376, 484);
 			this.btnOk.Name = "btnOk";
-			this.btnOk.Size = new System.Drawing.Size(60, 20);
+			this.btnOk.Size = new System.Drawing.Size(60, 23);
 			this.btnOk.TabIndex = 1;
 			this.btnOk.Text = "&Ok";
 			this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
@@ -81,7 +81,7 @@ namespace Veldaren.Net.NewsSpider
 			// 
 			this.btnRun.Location = new System.Drawing.Point(440, 484);
 			this.btnRun.Name = "btnRun";
-			this.btnRun.Size = new System.Drawing.Size(60, 20);
+			this.btnRun.Size = new System.Drawing.Size(60, 23);
 			this.btnRun.TabIndex = 2;
 			this.btnRun.Text = "&Run";
 			this.btnRun.Click += new System.EventHandler(this.btnRun_Click);
@@ -91,7 +91,7 @@ namespace Veldaren.Net.NewsSpider
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnCancel.Location = new System.Drawing.Point(504, 484);
 			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Size = new System.Drawing.Size(60, 20);
+			this.btnCancel.Size = new System.Drawing.Size(60, 23);
 			this.btnCancel.TabIndex = 3;
 			this.btnCancel.Text = "&Cancel";
 			this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
