@@ -383,5 +383,96 @@ namespace Veldaren.Tests
             SpidingManager.RemoveTask(saved);
             SpidingManager.RemoveTask(now);
         }
+
+        static TreeNode Root()
+        {
+            TreeView tree = new TreeView();
+            return tree.Nodes.Add(string.Empty);
+        }
+
+        // Waits while the groups editor loads its server's groups in the background.
+        static void Loaded(GroupsListEditor_New editor)
+        {
+            for (int i = 0; i < 200 && !Field<TextBox>(editor, "txtListName").Enabled; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+
+        [Fact]
+        public void Wizard_ServerGroupsListAndTask_WithBackCancelAndRunNow()
+        {
+            ArrayList oldServers = new ArrayList(ServerMControl.Servers);
+            ServerMControl.Servers.Clear();
+            try
+            {
+                // The server's groups are in the cache already, as the server pane leaves them.
+                Directory.CreateDirectory(Path.Combine(dir, "Data", "Cache"));
+                CacheOperator.LoadData();
+                CacheOperator.AddEntry("127.0.0.1", new ArrayList(new string[] { "test.spider.text", "test.spider.bin" }));
+                ((IManagerExplorer)new ServerMControl()).SetRootNode(Root());
+                GroupsListsView.groupViewItems.Clear();
+                ((IManagerExplorer)new GroupsListsView()).SetRootNode(Root());
+                ((IManagerExplorer)new PostsMControl()).SetRootNode(Root());
+                TreeNode running = new TreeNode();
+                SpidingManager.SetGuiz(running, new ListView());
+
+                TaskWizardForm wizard = new TaskWizardForm();
+                wizard.Show();
+                Button next = Field<Button>(wizard, "bNext"), back = Field<Button>(wizard, "bBack");
+                ServerSettingsControl server = Field<ServerSettingsControl>(wizard, "serverSettingsControl1");
+                GroupsListEditor_New groups = Field<GroupsListEditor_New>(wizard, "groupsListEditor_New1");
+                TaskPropsControl task = Field<TaskPropsControl>(wizard, "taskPropsControl1");
+                server.txtServerName.Text = "127.0.0.1";
+                server.chkDownloadCache.Checked = false;
+                next.PerformClick();
+                Loaded(groups);
+                Assert.True(groups.Visible);
+                back.PerformClick();
+                Assert.True(server.Visible);
+                next.PerformClick();
+                Loaded(groups);
+                Field<TextBox>(groups, "txtListName").Text = "wizlist" + uid;
+                Field<ArrayList>(groups, "selectedGroups").Add("test.spider.bin");
+                next.PerformClick();
+                Assert.True(task.Visible);
+                back.PerformClick();
+                Assert.True(groups.Visible);
+                WhenMessage("Yes");
+                Answering(delegate { next.PerformClick(); });
+                task.txtTaskName.Text = "wiz" + uid;
+                foreach (ListViewItem row in task.listOfGroups.Items)
+                    row.Checked = row.Text == "wizlist" + uid;
+                WhenMessage("Yes");
+                Answering(delegate { next.PerformClick(); });
+
+                Assert.False(wizard.Visible);
+                Assert.Single(ServerMControl.Servers);
+                Assert.Equal("test.spider.bin", Task("wiz" + uid).Task.GroupsItems[0].GList.GroupsNames[0]);
+                Assert.Equal("wiz" + uid, root.Nodes[0].Text);
+                Assert.Equal("wiz" + uid, running.Nodes[0].Text);
+                SpidingManager.RemoveTask("wiz" + uid);
+
+                // Cancel asks first; No stays in the wizard.
+                TaskWizardForm again = new TaskWizardForm();
+                again.Show();
+                WhenMessage("No");
+                WhenMessage("Yes");
+                Answering(delegate
+                {
+                    Field<Button>(again, "bCancel").PerformClick();
+                    Assert.True(again.Visible);
+                    Field<Button>(again, "bCancel").PerformClick();
+                });
+                Assert.Equal(EndedBy.Exit, again.Ender);
+                Assert.False(again.Visible);
+            }
+            finally
+            {
+                ServerMControl.Servers.Clear();
+                ServerMControl.Servers.AddRange(oldServers);
+            }
+        }
     }
 }
