@@ -80,11 +80,6 @@ namespace Veldaren.Tests
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        static void Call(object o, string name, params object[] args)
-        {
-            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-        }
-
         static void Press(Control owner, string text)
         {
             foreach (Control c in owner.Controls)
@@ -198,7 +193,7 @@ namespace Veldaren.Tests
             list.Focus();
             if (!include)
             {
-                Field<ListView>(ui, "lstMain").Items[0].Selected = true;
+                list.Items[0].Selected = true;
                 Press(ui, "Operator");
             }
         }
