@@ -1,5 +1,6 @@
 // Stand-in for the Shell32 COM interop's folder picker: BrowseForFolder lets the user pick a
-// folder with Windows Forms' own FolderBrowserDialog and gives null when the user cancels.
+// folder with Windows Forms' own FolderBrowserDialog and gives null when the user cancels or
+// picks a node that has no path (Mono's virtual Desktop).
 using System.Windows.Forms;
 
 namespace Shell32
@@ -11,7 +12,7 @@ namespace Shell32
             using (FolderBrowserDialog dlg = new FolderBrowserDialog())
             {
                 dlg.Description = Title;
-                if (dlg.ShowDialog() != DialogResult.OK) return null;
+                if (dlg.ShowDialog() != DialogResult.OK || dlg.SelectedPath.Length == 0) return null;
                 return new Folder2(dlg.SelectedPath);
             }
         }
