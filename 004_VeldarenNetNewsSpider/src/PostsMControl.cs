@@ -206,8 +206,7 @@ namespace Veldaren.Net.NewsSpider
 
 		/// <summary>
 		/// Select brings the pane forward with the server names as they stand now (a server renamed
-		/// in its properties keeps its place in the list); the pane has no menu, so ShowMenu
-		/// returns null.
+		/// in its properties keeps its place in the list); ShowMenu gives the pane's one command.
 		/// </summary>
 		object IManagerExplorer.ExecuteCmd(TreeNode treeNode, ExCommand cmd)
 		{
@@ -215,6 +214,14 @@ namespace Veldaren.Net.NewsSpider
 			{
 				this.UpdateServers();
 				this.Visible = true;
+			}
+			else if(cmd == ExCommand.ShowMenu)
+			{
+				Veldaren.GuiEx.MenuItemEx postItem = new Veldaren.GuiEx.MenuItemEx();
+				postItem.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
+				postItem.Text = "Post message";
+				postItem.Click += new EventHandler(this.btnPost_Click);
+				return new ContextMenu(new MenuItem[] {postItem});
 			}
 			return null;
 		}
