@@ -205,12 +205,24 @@ namespace Veldaren.Net.NewsSpider
 		}
 
 		/// <summary>
-		/// Select brings the pane forward; the pane has no menu, so ShowMenu returns null.
+		/// Select brings the pane forward with the server names as they stand now (a server renamed
+		/// in its properties keeps its place in the list); ShowMenu gives the pane's one command.
 		/// </summary>
 		object IManagerExplorer.ExecuteCmd(TreeNode treeNode, ExCommand cmd)
 		{
 			if(cmd == ExCommand.Select)
+			{
+				this.UpdateServers();
 				this.Visible = true;
+			}
+			else if(cmd == ExCommand.ShowMenu)
+			{
+				Veldaren.GuiEx.MenuItemEx postItem = new Veldaren.GuiEx.MenuItemEx();
+				postItem.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
+				postItem.Text = "Post message";
+				postItem.Click += new EventHandler(this.btnPost_Click);
+				return new ContextMenu(new MenuItem[] {postItem});
+			}
 			return null;
 		}
 		#endregion
