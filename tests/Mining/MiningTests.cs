@@ -213,7 +213,13 @@ namespace Veldaren.Tests
 			DateTime end = DateTime.Now.AddSeconds(90);
 			while (SpidingManager.GetTaskState(name) != TaskContext.ContextState.Unknown)
 			{
-				Assert.True(DateTime.Now < end, "task " + name + " did not finish");
+				if (DateTime.Now >= end)
+				{
+					string states = string.Empty;
+					foreach (TaskContext c in Contexts())
+						states += " " + c.TaskItem.TaskName + ": " + c.State + (c.IsEmpty ? " empty" : string.Empty) + ", " + c.NumThreads + " workers;";
+					Assert.True(false, "task " + name + " did not finish;" + states);
+				}
 				Application.DoEvents();
 				Thread.Sleep(20);
 			}
