@@ -432,8 +432,11 @@ namespace Veldaren.Tests
 			SpidingManager.LoadData();
 			SpidingManager.Load2Graphics();
 			Assert.Equal(item.TaskName, Rows().Items[0].Text);
-			WaitDone(item.TaskName);
-			Assert.Equal(2, Directory.GetFiles(Path.Combine(dir, "Downloads", item.TaskName), "*.txt").Length);
+			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
+			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir, "*.txt").Length == 2); i++)
+				Pump(50);
+			Assert.True(Directory.Exists(outDir), "no results; " + SpidingManager.GetTaskState(item.TaskName));
+			Assert.Equal(2, Directory.GetFiles(outDir, "*.txt").Length);
 		}
 	}
 }
