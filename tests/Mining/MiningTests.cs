@@ -429,8 +429,12 @@ namespace Veldaren.Tests
 			TreeNode root = new TreeNode();
 			tree.Nodes.Add(root);
 			((IManagerExplorer)pane).SetRootNode(root);
-			SpidingManager.LoadData();
-			SpidingManager.Load2Graphics();
+			// at a start no worker is there before the rows are: this process's idle ones wait
+			lock (Field(typeof(SpidingManager), "syncTasks"))
+			{
+				SpidingManager.LoadData();
+				SpidingManager.Load2Graphics();
+			}
 			Assert.Equal(item.TaskName, Rows().Items[0].Text);
 			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
 			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir, "*.txt").Length == 2); i++)
