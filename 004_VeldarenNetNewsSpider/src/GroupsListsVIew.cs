@@ -32,7 +32,7 @@ namespace Veldaren.Net.NewsSpider
 		/// Relative path, so it resolves against the process's current directory, both when reading
 		/// and when writing.
 		/// </summary>
-		private const string StorageFileName = "data/groups.xlist";
+		private const string StorageFileName = "Data/groups.xlist";
 
 		// Static objects.
 		internal static GroupsListsView groupsListViewSt = null;

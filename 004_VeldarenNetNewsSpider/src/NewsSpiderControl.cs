@@ -490,8 +490,8 @@ namespace Veldaren.Net.NewsSpider
 			TaskWizardForm wizard = new TaskWizardForm();
 			if( !Directory.Exists( "Data" ) )
 				Directory.CreateDirectory( "Data" );
-			if( !Directory.Exists( "Data\\Cache" ) )
-				Directory.CreateDirectory( "Data\\Cache" );
+			if( !Directory.Exists( Path.Combine( "Data", "Cache" ) ) )
+				Directory.CreateDirectory( Path.Combine( "Data", "Cache" ) );
 			wizard.Ender = EndedBy.CloseBox;
 			SuccessorCrutch.IsSucceed = false;
 			wizard.ShowDialog( spiderCtrl );

@@ -59,7 +59,7 @@ namespace Veldaren.Net.NewsSpider
 		/// <summary>
 		/// Файл хранения списка серверов
 		/// </summary>
-		private const string StorageFileName = "data/servers.xlist";
+		private const string StorageFileName = "Data/servers.xlist";
 
 		/// <summary>
 		/// список объектов вида серверов
