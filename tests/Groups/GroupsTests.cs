@@ -287,7 +287,8 @@ namespace Veldaren.Tests
             Assert.Equal(count, CacheOperator.GetGroups(Server, null).Count);
         }
 
-        // Rows of an advListView come from its entries on the control's update timer.
+        // Rows of an advListView come from its entries on the control's update timer; the tests
+        // dispose the editor after use, which stops that timer.
         private static bool Shown(advListView lv)
         {
             return lv.Items.Count > 0 && ((ListView)lv).Items.Count == lv.Items.Count;
@@ -351,6 +352,7 @@ namespace Veldaren.Tests
                 }))
             {
                 Call(view, "btnAdd_Click");
+                if (ed != null) ed.ParentForm.Dispose();
                 s.Done();
                 Assert.Equal("You must specify the name for this groups list!", s.Messages[0]);
                 Assert.Equal("Cache of that group is empty, download groups list?", s.Messages[1]);
@@ -416,6 +418,7 @@ namespace Veldaren.Tests
                 Steps.Answer(DialogResult.Yes)))
             {
                 Call(view, "btnProperties_Click");
+                if (ed != null) ed.ParentForm.Dispose();
                 s.Done();
             }
 
