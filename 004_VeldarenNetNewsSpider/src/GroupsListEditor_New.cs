@@ -1,10 +1,10 @@
 /*
  * Lets the user pick a news server, name and describe a groups list, and subscribe or unsubscribe
  * that server's groups across three views: all, subscribed and new. Choosing a server or opening
- * an existing list sets or loads selectedGroups, then starts a background thread that redraws the
- * views from the groups cache. If the cache has no list, the user is offered a download. After a
- * redraw, a second thread asks the server for groups created since the cache was last updated, at
- * most once per calendar day, and adds each one to the cache and to the all and new views.
+ * an existing list sets or loads selectedGroups, then redraws the views from the groups cache on
+ * the editor's thread once its window exists. If the cache has no list, the user is offered a
+ * download. After a redraw, a second thread asks the server for groups created since the cache
+ * was last updated, at most once per calendar day, and adds each one to the cache and to the all and new views.
  * selectedGroups is what btnSave stores into the new list item, and checkGroup keeps the views'
  * check flags in step with it.
  */
@@ -917,14 +917,24 @@ namespace Veldaren.Net.NewsSpider
 		}
 
 		/// <summary>
-		/// The loading label shows and the name box is locked while the redraw runs on a new
-		/// thread; forcedRedraw restores both when it ends.
+		/// The loading label shows and the name box is locked until the redraw has run;
+		/// forcedRedraw restores both when it ends. The redraw fills the views and may open the
+		/// download dialogs, so it runs on the editor's own thread once its window exists.
 		/// </summary>
 		private void forceRedraw()
 		{
 			labLoading.Visible=true;
 			txtListName.Enabled=false;
-			new Thread(new ThreadStart(forcedRedraw)).Start();
+			if(IsHandleCreated)
+				BeginInvoke(new ThreadStart(forcedRedraw));
+			else
+				HandleCreated+=new EventHandler(redrawOnHandle);
+		}
+
+		private void redrawOnHandle(object sender, EventArgs e)
+		{
+			HandleCreated-=new EventHandler(redrawOnHandle);
+			BeginInvoke(new ThreadStart(forcedRedraw));
 		}
 
 		private void forcedRedraw()
