@@ -4,9 +4,9 @@
  * an existing list sets or loads selectedGroups, then redraws the views from the groups cache on
  * the editor's thread once its window exists. If the cache has no list, the user is offered a
  * download. After a redraw, a second thread asks the server for groups created since the cache
- * was last updated, at most once per calendar day, and adds each one to the cache and to the all and new views.
- * selectedGroups is what btnSave stores into the new list item, and checkGroup keeps the views'
- * check flags in step with it.
+ * was last updated, at most once per calendar day, and adds each one to the cache and to the all
+ * and new views. selectedGroups is what btnSave stores into the new list item, and checkGroup
+ * keeps the views' check flags in step with it.
  */
 using System;
 using System.Threading;
