@@ -26,6 +26,8 @@ namespace Veldaren.Tests
         private PostsMControl pmc;
         private TreeNode root;
         private ListView list;
+        // Windows that other tests left open before this one started.
+        private readonly int othersOpen = Application.OpenForms.Count;
 
         public ServersTests()
         {
@@ -125,10 +127,10 @@ namespace Veldaren.Tests
             return done;
         }
 
-        private static void Wait(int[] done, int count)
+        private void Wait(int[] done, int count)
         {
             DateTime end = DateTime.Now.AddSeconds(30);
-            while (done[0] < count || Application.OpenForms.Count > 1)
+            while (done[0] < count || Application.OpenForms.Count > othersOpen + 1)
             {
                 if (DateTime.Now > end)
                 {
