@@ -354,15 +354,24 @@ namespace Veldaren.Tests
             File.WriteAllText(listFile, "news1.test.local\r\nnews2.test.local:563\r\n");
 
             string picked = null;
+            Action<Form> choose = null;
+            // The list fills when the Open dialog has returned: until then the step waits its turn.
+            choose = delegate (Form f)
+            {
+                ListBox servers = Field<ListBox>(f, "lstServers");
+                if (servers.Items.Count < 2)
+                {
+                    f.BeginInvoke((MethodInvoker)delegate { choose(f); });
+                    return;
+                }
+                servers.SelectedIndex = 1;
+                Press(f, "Ok");
+            };
             int[] done = Answer(
                 delegate (Form f) { Click(((ServerSettingsForm)f).srvSet, "bImport"); },
                 delegate (Form f) { Open(f, "btnOpen"); },
                 Pick(listFile),
-                delegate (Form f)
-                {
-                    Field<ListBox>(f, "lstServers").SelectedIndex = 1;
-                    Press(f, "Ok");
-                },
+                choose,
                 delegate (Form f)
                 {
                     picked = ((ServerSettingsForm)f).ServerName;
