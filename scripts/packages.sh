@@ -4,7 +4,7 @@ set -euo pipefail
 export DEBIAN_FRONTEND=noninteractive
 apt-get update -q
 apt-get install -y -q --no-install-recommends mono-devel libmono-system-windows-forms4.0-cil \
-    xvfb xauth x11-utils locales gcc libc6-dev libx11-dev microsocks xchm fp-utils-3.2.2 fonts-wine fontconfig
+    xvfb xauth x11-utils locales gcc libc6-dev libx11-dev microsocks xchm fp-utils-3.2.2 fonts-wine fontconfig xdg-utils
 # The forms are laid out for Tahoma: Wine's metric twin of it, made known to fontconfig.
 if [ ! -f /etc/fonts/conf.d/70-wine-fonts.conf ]; then
     printf '<?xml version="1.0"?>\n<!DOCTYPE fontconfig SYSTEM "fonts.dtd">\n<fontconfig><dir>/usr/share/wine/fonts</dir></fontconfig>\n' > /etc/fonts/conf.d/70-wine-fonts.conf
