@@ -24,7 +24,7 @@ namespace TContainer
             this.label1.Name = "label1";
             this.label1.Size = new System.Drawing.Size(360, 24);
             this.label1.TabIndex = 1;
-            this.label1.Text = "Fast Newsgroup Extractor is loading...";
+            this.label1.Text = "Loading...";
             this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             //
             // Loading
