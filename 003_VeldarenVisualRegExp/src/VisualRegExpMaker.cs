@@ -88,6 +88,7 @@ namespace Veldaren.VisualRegExp
 				{
 					components.Dispose();
 				}
+				advForm.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -397,6 +398,7 @@ namespace Veldaren.VisualRegExp
 				this.InsertNode2_Xml_n_Tree(TreeNodeType.Text,corrPos,
 					LogicalNodeType.Not, inRange.Data, inRange.ScreenName, pNode,chNode,pElem,chElem);
 			}
+			inRange.Dispose();
 
 			// 5.  Select current tree view
 			this.mainTree.Focus();
@@ -559,6 +561,7 @@ namespace Veldaren.VisualRegExp
 					xElement.SetAttribute(TreeXmlizer.sValue, inRange.Data);
 					tNode.Text=inRange.ScreenName;
 				}
+				inRange.Dispose();
 			}
 			// Context node is [Logical]
 			else if(ndType==(TreeNodeType.Logical).ToString())

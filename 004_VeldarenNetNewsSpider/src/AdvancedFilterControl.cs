@@ -283,6 +283,7 @@ namespace Veldaren.Net.NewsSpider
 				lstFilters.Insert (0, ft);
 				lstMain.Items.Insert (0, lItem);
 			}
+			theForm.Dispose ();
 		}
 
 		private void btnInsertName_Click(object sender, System.EventArgs e)
@@ -384,6 +385,7 @@ namespace Veldaren.Net.NewsSpider
 				
 				lItem.Text = tempScreen;
 			}
+			theForm.Dispose ();
 		}
 		
 		private void ChangeTextItem (Filter ft, ListViewItem lItem)

@@ -301,6 +301,58 @@ namespace Veldaren.Tests
             Assert.Single(root.Nodes);
         }
 
+        // Mono's finalizer of an undisposed modal window lays out its owner on the finalizer thread
+        // and ends the process: each window of the builder is disposed when it closes.
+        [Fact]
+        public void RegexFilter_NewAndReEdited_LeavesNoWindowToTheFinalizer()
+        {
+            List<WeakReference> windows = new List<WeakReference>();
+            for (int k = 0; k < 3; k++)
+            {
+                string name = "rgx" + k + uid;
+                Add(name, 0, delegate(TaskPropsControl p) { Press(OnTop(p.contentFilterUI), "Regex"); });
+                WhenRegex("price");
+                Answering(delegate { Field<Button>(pane, "btnAdd").PerformClick(); });
+
+                Select(k);
+                When<TaskPropsForm>(delegate(TaskPropsForm f)
+                {
+                    AdvancedFilterControl ui = OnTop(f.taskProps.contentFilterUI);
+                    Field<ListView>(ui, "lstMain").Items[0].Selected = true;
+                    ui.GetType().GetMethod("ChangeItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ui, null);
+                    Press(f, "Ok");
+                });
+                When<VisualRegExpMaker>(delegate(VisualRegExpMaker maker)
+                {
+                    windows.Add(new WeakReference(maker));
+                    TreeView tree = Field<TreeView>(maker, "mainTree");
+                    tree.SelectedNode = tree.Nodes[0];
+                    Press(maker, "Change current");
+                });
+                When<RegExpWordWindow>(delegate(RegExpWordWindow wordWindow)
+                {
+                    windows.Add(new WeakReference(wordWindow));
+                    Field<TextBox>(wordWindow, "txtWord").Text = "offer";
+                    wordWindow.Close();
+                });
+                WhenMessage("Yes");
+                When<VisualRegExpMaker>(delegate(VisualRegExpMaker maker) { maker.Close(); });
+                WhenMessage("Yes");
+                Answering(delegate { Field<Button>(pane, "btnProperties").PerformClick(); });
+                Assert.Matches(Task(name).Task.ContentFilter[0].ScreenName, "an offer");
+            }
+
+            for (int i = 0; i < 3; i++)
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Application.DoEvents();
+            }
+            foreach (WeakReference w in windows)
+                Assert.True(!w.IsAlive || ((Form)w.Target).IsDisposed, w.Target + " was left undisposed");
+            Assert.Equal(3, TasksMControl.tasksList.Count);
+        }
+
         [Fact]
         public void Edit_Remove_AndBackAtNextStart()
         {
