@@ -183,6 +183,8 @@ namespace Veldaren.Net.NewsSpider
 		{
 			try
 			{
+				// The worker hands its counts to the window's thread, so the window is made first.
+				this.CreateHandle();
 				workerThread							= new Thread(new ThreadStart(WorkerProc));
 				workerThread.Start();
 			}
@@ -244,7 +246,7 @@ namespace Veldaren.Net.NewsSpider
 			}
 			// Runs after success and failure alike; btnCancel_Click reads this text to tell a
 			// finished run from an early stop.
-			this.btnCancel.Text						= "Finish";
+			this.BeginInvoke((MethodInvoker)delegate{ this.btnCancel.Text = "Finish"; });
 		}
 
 		private void OnAddGroup(Object sender, EventArgs evArg)
@@ -253,11 +255,17 @@ namespace Veldaren.Net.NewsSpider
 			{
 				// sender carries the GroupItem; a sender of any other type throws and is ignored.
 				innerStorage.Add((GroupItem)sender);
-				this.txtLastRecieved.Text					= innerStorage.Count.ToString();
+				string received = innerStorage.Count.ToString();
 				// totalGroups started as the cached count, so txtTotal shows the cache plus new
 				// groups, while txtLastRecieved shows only this run's.
 				totalGroups++;
-				this.txtTotal.Text							= totalGroups.ToString();
+				string total = totalGroups.ToString();
+				// The boxes are changed on the window's thread.
+				this.BeginInvoke((MethodInvoker)delegate
+				{
+					this.txtLastRecieved.Text				= received;
+					this.txtTotal.Text						= total;
+				});
 			}
 			catch
 			{

@@ -6,6 +6,7 @@
  * preview.
  */
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -38,6 +39,16 @@ namespace Veldaren.Net.NewsSpider
 		public MiningLogControl()
 		{
 			InitializeComponent();
+			pendingTimer.Interval = 200;
+			pendingTimer.Tick += new EventHandler(RunPending);
+			pendingTimer.Start();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				pendingTimer.Dispose();
+			base.Dispose(disposing);
 		}
 
 		#region Component Designer generated code
@@ -140,22 +151,77 @@ namespace Veldaren.Net.NewsSpider
 		#endregion
 
 		/// <summary>
-		/// Runs the call on the UI thread without making the worker wait; calls made before the
+		/// The workers' calls waiting for the UI thread, each a delegate and its arguments.
+		/// </summary>
+		private ArrayList pending = new ArrayList();
+
+		/// <summary>
+		/// Runs the workers' calls on the UI thread, five times a second.
+		/// </summary>
+		private Timer pendingTimer = new Timer();
+
+		/// <summary>
+		/// Hands the call to the UI thread without making the worker wait; calls made before the
 		/// window exists run in place.
 		/// </summary>
 		private bool OnUiThread(Delegate proc, params object[] args)
 		{
 			if (!this.InvokeRequired)
 				return false;
-			this.BeginInvoke(proc, args);
+			lock (pending)
+				pending.Add(new object[]{ proc, args });
 			return true;
 		}
 
 		/// <summary>
+		/// Mono's list lays out all of its rows again for each row added; between BeginUpdate and
+		/// EndUpdate it does so once for all the calls waiting, and the window has time to paint.
+		/// </summary>
+		private void RunPending(object sender, EventArgs e)
+		{
+			object[] calls;
+			lock (pending)
+			{
+				if (pending.Count == 0)
+					return;
+				calls = pending.ToArray();
+				pending.Clear();
+			}
+			listMessages.BeginUpdate();
+			listFiles.BeginUpdate();
+			scrolledTo = new Hashtable();
+			try
+			{
+				foreach (object[] call in calls)
+					((Delegate)call[0]).DynamicInvoke((object[])call[1]);
+			}
+			finally
+			{
+				listFiles.EndUpdate();
+				listMessages.EndUpdate();
+				Hashtable rows = scrolledTo;
+				scrolledTo = null;
+				foreach (ListViewItem item in rows.Values)
+					ScrollTo(item);
+			}
+		}
+
+		/// <summary>
+		/// The row each list last scrolled to in a batch of RunPending, shown when the batch ends:
+		/// a list does not scroll between BeginUpdate and EndUpdate.
+		/// </summary>
+		private Hashtable scrolledTo = null;
+
+		/// <summary>
 		/// Scrolling a list that is not on screen can throw on Mono; the row is there anyway.
 		/// </summary>
-		private static void ScrollTo(ListViewItem item)
+		private void ScrollTo(ListViewItem item)
 		{
+			if (scrolledTo != null)
+			{
+				scrolledTo[item.ListView] = item;
+				return;
+			}
 			try
 			{
 				item.EnsureVisible();
@@ -163,13 +229,11 @@ namespace Veldaren.Net.NewsSpider
 			catch{}
 		}
 
-		private static ListViewItem FindRow(ListView list, string key)
-		{
-			foreach (ListViewItem item in list.Items)
-				if (item.Text == key)
-					return item;
-			return null;
-		}
+		/// <summary>
+		/// The rows by message number and by file name, so that an update finds its row at once.
+		/// </summary>
+		private Hashtable messageRows = new Hashtable();
+		private Hashtable fileRows = new Hashtable();
 
 		private static void ShowState(ListViewItem item, MessageCompleted spc)
 		{
@@ -184,6 +248,7 @@ namespace Veldaren.Net.NewsSpider
 				return;
 			ListViewItem item = new ListViewItem(new string[]{ msgNum, subject, bytesRecieved.ToString(), estimatedSize.ToString(), group, string.Empty });
 			listMessages.Items.Add(item);
+			messageRows[msgNum] = item;
 			ScrollTo(item);
 		}
 
@@ -191,7 +256,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			if (OnUiThread(new UpdateStatisticsProc(UpdateStatistics), msgNum, bytesRecieved))
 				return;
-			ListViewItem item = FindRow(listMessages, msgNum);
+			ListViewItem item = (ListViewItem)messageRows[msgNum];
 			if (item != null)
 				item.SubItems[2].Text = bytesRecieved.ToString();
 		}
@@ -200,7 +265,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			if (OnUiThread(new SetMessageCompleteProc(SetMessageComplete), msgNum, spc))
 				return;
-			ListViewItem item = FindRow(listMessages, msgNum);
+			ListViewItem item = (ListViewItem)messageRows[msgNum];
 			if (item != null)
 				ShowState(item, spc);
 		}
@@ -215,11 +280,12 @@ namespace Veldaren.Net.NewsSpider
 			if (OnUiThread(new AddFileProc(AddFile), fileName, partSize, estimatedSize, numParts, partsOnDisk))
 				return;
 			string[] cells = new string[]{ fileName, partSize.ToString(), estimatedSize.ToString(), numParts.ToString(), partsOnDisk.ToString(), string.Empty };
-			ListViewItem item = FindRow(listFiles, fileName);
+			ListViewItem item = (ListViewItem)fileRows[fileName];
 			if (item == null)
 			{
 				item = new ListViewItem(cells);
 				listFiles.Items.Add(item);
+				fileRows[fileName] = item;
 			}
 			else
 			{
@@ -234,7 +300,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			if (OnUiThread(new SetFileCompleteProc(SetFileComplete), fileName, spc, SelectFile))
 				return;
-			ListViewItem item = FindRow(listFiles, fileName);
+			ListViewItem item = (ListViewItem)fileRows[fileName];
 			if (item == null)
 				return;
 			ShowState(item, spc);

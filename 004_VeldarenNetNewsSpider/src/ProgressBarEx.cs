@@ -51,6 +51,12 @@ namespace Veldaren.Net.NewsSpider
 
 		public void Close()
 		{
+			// The bar is closed on the thread that made it; a worker hands the call over.
+			if(ctrl.InvokeRequired)
+			{
+				ctrl.BeginInvoke(new RefreshHandler(Close));
+				return;
+			}
 			try
 			{
 				refreshTimer.Stop();

@@ -195,8 +195,10 @@ namespace Veldaren.Net.NewsSpider
                         lock (syncTasks) currCtx.NumThreads -= 1;
 
                         // Only the last worker leaving a task marks it Stopped, so other workers
-                        // that are still busy on it keep it in the Running state.
-                        if (currCtx.NumThreads == 0) 
+                        // that are still busy on it keep it in the Running state. A worker switched
+                        // Off (the service stops as the program closes) leaves the task as it is,
+                        // to be saved and resumed at the next start.
+                        if (currCtx.NumThreads == 0 && thisToolsSet.State == ToolsSet.ToolsSetState.On) 
                         {
                             SetTaskState(currCtx.TaskItem.TaskName, TaskContext.ContextState.Stopped);
                         }
@@ -355,9 +357,10 @@ namespace Veldaren.Net.NewsSpider
                             {
                                 // RemoveTask sets the task Stopped, closes its form, drops its
                                 // rows and calls Quit on every worker connection tied to the task,
-                                // this one included. The try keeps the file move below from being
-                                // skipped when the removal throws.
-                                RemoveTask(taskCtx.TaskItem.TaskName);
+                                // this one included; it runs on the thread that made the rows and
+                                // the form. The try keeps the file move below from being skipped
+                                // when the removal throws.
+                                listRunningTasks.Invoke((MethodInvoker)delegate { RemoveTask(taskCtx.TaskItem.TaskName); });
                             }
                             catch
                             {
@@ -1164,10 +1167,14 @@ namespace Veldaren.Net.NewsSpider
                                     }
                             }
 
-                            ctx.itemNode.ImageIndex = (int)id;
-                            ctx.itemNode.SelectedImageIndex = (int)id;
+                            TaskContext iconCtx = ctx;
+                            OnUiThread(delegate
+                            {
+                                iconCtx.itemNode.ImageIndex = (int)id;
+                                iconCtx.itemNode.SelectedImageIndex = (int)id;
 
-                            ctx.LVItem.ImageIndex = (int)id;
+                                iconCtx.LVItem.ImageIndex = (int)id;
+                            });
 
                             Thread.Sleep(10);
                         }
@@ -1723,10 +1730,15 @@ namespace Veldaren.Net.NewsSpider
                                     }
                             }
 
-                            rootNode.Nodes[idx].ImageIndex = (int)id;
-                            rootNode.Nodes[idx].SelectedImageIndex = (int)id;
+                            TreeNode node = rootNode.Nodes[idx];
+                            ListViewItem row = listRunningTasks.Items[idx];
+                            OnUiThread(delegate
+                            {
+                                node.ImageIndex = (int)id;
+                                node.SelectedImageIndex = (int)id;
 
-                            listRunningTasks.Items[idx].ImageIndex = (int)id;
+                                row.ImageIndex = (int)id;
+                            });
                         }
                         idx++;
                     }
@@ -1889,6 +1901,16 @@ namespace Veldaren.Net.NewsSpider
         {
             listRunningTasks = listView;
             SpidingManager.rootNode = rootNode;
+        }
+
+        /// <summary>
+        /// Changes the task rows and nodes on the thread that made them: at once on that thread,
+        /// handed over to it from the pooler and the workers.
+        /// </summary>
+        private static void OnUiThread(MethodInvoker change)
+        {
+            if (listRunningTasks.InvokeRequired) listRunningTasks.BeginInvoke(change);
+            else change();
         }
 
         /// <summary>

@@ -83,9 +83,18 @@ namespace Veldaren.Net.NewsSpider
 			try
 			{
 				NumFilesDone+= numItems;
-				listItem.SubItems[ 4].Text= numFilesDone.ToString();
+				OnUiThread(delegate{ listItem.SubItems[ 4].Text= numFilesDone.ToString(); });
 			}
 			catch{}
+		}
+
+		/// <summary>
+		/// The row is changed on the thread that made it; the workers hand their changes over.
+		/// </summary>
+		private void OnUiThread(MethodInvoker change)
+		{
+			if(listItem.ListView.InvokeRequired) listItem.ListView.BeginInvoke(change);
+			else change();
 		}
 
 		///
@@ -154,7 +163,7 @@ namespace Veldaren.Net.NewsSpider
 						if(counter <= 0)
 						{
 							NumGroupsDone += 1;
-							listItem.SubItems[ 2].Text= NumGroupsDone.ToString();
+							OnUiThread(delegate{ listItem.SubItems[ 2].Text= NumGroupsDone.ToString(); });
 						}
 					}
 					double percentf = numGroupsDone*100.0/totalGroups;
@@ -560,7 +569,7 @@ namespace Veldaren.Net.NewsSpider
 				numOfThreads = value;
 				try
 				{
-					listItem.SubItems[ 5].Text= numOfThreads.ToString();
+					OnUiThread(delegate{ listItem.SubItems[ 5].Text= numOfThreads.ToString(); });
 				}
 				catch{}
 			}

@@ -337,8 +337,8 @@ namespace Veldaren.Net.NewsSpider
 		// MAILS
 		internal void AddMails(string mails, int count)
 		{
-			// Mail addresses always go to the first preview control.
-			this.preViewControl1.AddMails(mails, count);
+			// Mail addresses always go to the first preview control, on the thread that made it.
+			this.BeginInvoke((MethodInvoker)delegate{ this.preViewControl1.AddMails(mails, count); });
 		}
 
 		private void btnOpenResults_Click(object sender, System.EventArgs e)
@@ -382,9 +382,9 @@ namespace Veldaren.Net.NewsSpider
 
 		internal void AddGroupStat(string groupName, int msgCount)
 		{
-			// Invoke blocks the calling worker thread until the UI thread has run the update, and
-			// it needs the window handle to exist.
-			this.Invoke(new groupsStat(this.threadSafeAdd), new object[]{groupName, msgCount});
+			// BeginInvoke queues the update for the UI thread without holding the worker, and it
+			// needs the window handle to exist.
+			this.BeginInvoke(new groupsStat(this.threadSafeAdd), new object[]{groupName, msgCount});
 		}
 
 		private void threadSafeAdd(string groupName, int msgs)
@@ -419,7 +419,7 @@ namespace Veldaren.Net.NewsSpider
 
 		internal void UpdateGroupStat(string groupName, int msgDone)
 		{
-			this.Invoke(new groupsStat(this.threadSafeUpdate), new object[]{groupName, msgDone});
+			this.BeginInvoke(new groupsStat(this.threadSafeUpdate), new object[]{groupName, msgDone});
 		}
 
 		/// <summary>

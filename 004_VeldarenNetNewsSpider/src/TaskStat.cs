@@ -5,6 +5,7 @@
  * index.
  */
 using System;
+using System.Windows.Forms;
 
 namespace Veldaren.Net.NewsSpider
 {
@@ -15,72 +16,105 @@ namespace Veldaren.Net.NewsSpider
 		{
 			this.tif = tif;
 		}
+		/// <summary>
+		/// The window is changed on the thread that made it; the pooler and the workers hand
+		/// their values over to it.
+		/// </summary>
+		private void OnUiThread(MethodInvoker change)
+		{
+			if(tif.InvokeRequired) tif.BeginInvoke(change);
+			else change();
+		}
 		int IRunTaskStat.DoneOfGroups
 		{
 			set
 			{
-				// A value outside pDone's range makes ProgressBar.Value throw; the empty catch
-				// drops that error, after the panel text has already changed.
-				try
+				OnUiThread(delegate
 				{
-					tif.statusBar1.Panels[2].Text = "Done(%): "+value.ToString();
-					tif.pDone.Value = value;
-				}
-				catch{}
+					// A value outside pDone's range makes ProgressBar.Value throw; the empty catch
+					// drops that error, after the panel text has already changed.
+					try
+					{
+						tif.statusBar1.Panels[2].Text = "Done(%): "+value.ToString();
+						tif.pDone.Value = value;
+					}
+					catch{}
+				});
 			}
 		}
 		TaskContext.ContextState IRunTaskStat.State
 		{
 			set
 			{
-				tif.Text = "Statistics   "+"("+value.ToString()+")";
+				OnUiThread(delegate
+				{
+					tif.Text = "Statistics   "+"("+value.ToString()+")";
+				});
 			}
 		}
 		int IRunTaskStat.DecodingSpool
 		{
 			set
 			{
-				// Raising Maximum first keeps Value within range: a spool of 50 on a bar whose
-				// Maximum is 40 sets Maximum to 51 and then Value to 50.
-				if(value > tif.pSpool.Maximum) tif.pSpool.Maximum=value+1;
-				tif.pSpool.Value = value;
+				OnUiThread(delegate
+				{
+					// Raising Maximum first keeps Value within range: a spool of 50 on a bar whose
+					// Maximum is 40 sets Maximum to 51 and then Value to 50.
+					if(value > tif.pSpool.Maximum) tif.pSpool.Maximum=value+1;
+					tif.pSpool.Value = value;
+				});
 			}
 		}
 		double IRunTaskStat.AverageSpeed
 		{
 			set
 			{
-				// The value is divided by 1024 and rounded to two decimals, so 153600 shows as
-				// 150.
-				tif.statusBar1.Panels[1].Text = "Kbps: "+Math.Round((value/1024), 2);
+				OnUiThread(delegate
+				{
+					// The value is divided by 1024 and rounded to two decimals, so 153600 shows as
+					// 150.
+					tif.statusBar1.Panels[1].Text = "Kbps: "+Math.Round((value/1024), 2);
+				});
 			}
 		}
 		string IRunTaskStat.TaskName
 		{
 			set
 			{
-				tif.statusBar1.Panels[0].Text = "TaskName: "+value;
+				OnUiThread(delegate
+				{
+					tif.statusBar1.Panels[0].Text = "TaskName: "+value;
+				});
 			}
 		}
 		int IRunTaskStat.TotalGroups
 		{
 			set
 			{
-				tif.statusBar1.Panels[5].Text = "Total groups: "+value.ToString();
+				OnUiThread(delegate
+				{
+					tif.statusBar1.Panels[5].Text = "Total groups: "+value.ToString();
+				});
 			}
 		}
 		int IRunTaskStat.TotalGroupsDone
 		{
 			set
 			{
-				tif.statusBar1.Panels[4].Text = "Group done: "+value.ToString();
+				OnUiThread(delegate
+				{
+					tif.statusBar1.Panels[4].Text = "Group done: "+value.ToString();
+				});
 			}
 		}
 		int IRunTaskStat.TotalItemsDone
 		{
 			set
 			{
-				tif.statusBar1.Panels[6].Text = "Item Done: "+value.ToString();
+				OnUiThread(delegate
+				{
+					tif.statusBar1.Panels[6].Text = "Item Done: "+value.ToString();
+				});
 			}
 		}
 	}

@@ -24,6 +24,7 @@ namespace Veldaren.Tests
         private readonly DateTime started = DateTime.Now;
         private bool busy;
         internal readonly ArrayList Messages = new ArrayList();
+        internal string Counts;
         internal string Failure;
 
         internal Steps(params Func<Steps, bool>[] list)
@@ -93,11 +94,13 @@ namespace Veldaren.Tests
             };
         }
 
-        // Presses Finish once the cache dialog's download thread is through.
+        // Presses Finish once the cache dialog's download thread is through, noting the counts
+        // the dialog shows: "received/total".
         internal static bool FinishDownload(Steps s)
         {
             Form f = Find("CacheOperatorForm");
             if (f == null || ((Button)GroupsTests.F(f, "btnCancel")).Text != "Finish") return false;
+            s.Counts = ((TextBox)GroupsTests.F(f, "txtLastRecieved")).Text + "/" + ((TextBox)GroupsTests.F(f, "txtTotal")).Text;
             Click(f, "btnCancel");
             return true;
         }
@@ -109,9 +112,13 @@ namespace Veldaren.Tests
         private readonly string oldDir = Environment.CurrentDirectory;
         private readonly string dir = Path.Combine(Path.GetTempPath(), "h9-groups-" + Guid.NewGuid().ToString("N"));
         private readonly Form host = new Form();
+        // What the last download dialog showed at its end: "received/total".
+        private string shownCounts;
 
         public GroupsTests()
         {
+            // A control changed from a thread other than its own throws.
+            Control.CheckForIllegalCrossThreadCalls = true;
             NewsSpiderControl.registration = new LNSecurity.Registration("4572-30", "all", 15, 50);
             Directory.CreateDirectory(Path.Combine(dir, Path.Combine("Data", "Cache")));
             Environment.CurrentDirectory = dir;
@@ -125,6 +132,7 @@ namespace Veldaren.Tests
         public void Dispose()
         {
             host.Dispose();
+            Control.CheckForIllegalCrossThreadCalls = false;
             Environment.CurrentDirectory = oldDir;
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }
@@ -211,6 +219,7 @@ namespace Veldaren.Tests
             {
                 Call(cash, "btnNewCache_Click");
                 s.Done();
+                shownCounts = s.Counts;
             }
             return cash;
         }
@@ -227,6 +236,8 @@ namespace Veldaren.Tests
             Assert.Equal(DateTime.Now.ToShortDateString(), rows.Items[0].SubItems[1].Text);
             Assert.Equal(Server, root.Nodes[0].Text);
             Assert.Contains("test.spider.text", Names(CacheOperator.GetGroups(Server, null)));
+            int count = CacheOperator.GetGroups(Server, null).Count;
+            Assert.Equal(count + "/" + count, shownCounts);
             Assert.Equal(2, Directory.GetFiles(Path.Combine("Data", "Cache")).Length);
         }
 

@@ -13,11 +13,13 @@ namespace Veldaren.Tests
 {
 	/// <summary>
 	/// Posts the articles the mining tasks fetch (scripts/inn2-setup.sh), under subjects that hold
-	/// one token of this run: text with e-mail addresses to test.spider.text, and uuencoded,
-	/// single and multipart yEnc attachments to test.spider.bin.
+	/// one token of this run: text with e-mail addresses to test.spider.text, uuencoded, single
+	/// and multipart yEnc attachments to test.spider.bin, and Bulk short articles to
+	/// test.spider.misc.
 	/// </summary>
 	public class MiningFixture : IDisposable
 	{
+		public const int Bulk = 400;
 		public readonly string Token = Guid.NewGuid().ToString("N").Substring(0, 12);
 		public readonly byte[] File1, File2, File3, Picture;
 
@@ -57,6 +59,8 @@ namespace Veldaren.Tests
 					+ "=ypart begin=" + (from + 1) + " end=" + (from + count) + "\r\n"
 					+ YEnc(part) + "=yend size=" + count + " part=" + p + "\r\n");
 			}
+			for (int i = 0; i < Bulk; i++)
+				Post(nn, "test.spider.misc", "mining " + Token + " bulk " + i.ToString("0000"), "Bulk <bulk@test.local>", "article " + i + "\r\n");
 			nn.Quit();
 		}
 
@@ -147,6 +151,9 @@ namespace Veldaren.Tests
 		public MiningTests(MiningFixture fx)
 		{
 			this.fx = fx;
+			// A control changed from a thread other than its own throws, as Mono's X11 driver
+			// may crash or hang on such a change.
+			Control.CheckForIllegalCrossThreadCalls = true;
 			Directory.CreateDirectory(dir);
 			Environment.CurrentDirectory = dir;
 			NewsSpiderControl.registration = new LNSecurity.Registration("4572-30", "all", 15, 50);
@@ -171,6 +178,7 @@ namespace Veldaren.Tests
 			((System.Timers.Timer)Field(pane, "logTimmer")).Stop();
 			Pump(300);
 			host.Dispose();
+			Control.CheckForIllegalCrossThreadCalls = false;
 			Environment.CurrentDirectory = oldDir;
 			try { Directory.Delete(dir, true); } catch { }
 		}
@@ -284,6 +292,31 @@ namespace Veldaren.Tests
 			ListView filesLog = (ListView)Field(log, "listFiles");
 			Assert.Equal("mining " + fx.Token + " first.txt", filesLog.Items[0].Text);
 			Assert.Equal("Ok", filesLog.Items[0].SubItems[5].Text);
+		}
+
+		[Fact]
+		public void Mining_ContentTask_OverHundredsOfArticles_WithItsMonitorOpen()
+		{
+			TaskViewItem item = Task("bulk", new ContentMiningTask(), "test.spider.misc");
+			Assert.True(SpidingManager.AddTask(item));
+			TaskContext ctx = Context(item.TaskName);
+			SpidingManager.ShowTaskInfoByName(item.TaskName);
+			Assert.True(ctx.Form.Visible);
+			WaitDone(item.TaskName);
+
+			Assert.Equal(MiningFixture.Bulk, Directory.GetFiles(Path.Combine(dir, "Downloads", item.TaskName), "*.txt").Length);
+			TreeNode group = ((TreeView)Field(ctx.Form, "treeGroups")).Nodes[0];
+			Assert.Equal("Done: " + MiningFixture.Bulk, group.Nodes[0].Text);
+			MiningLogControl log = (MiningLogControl)ctx.Form.FileLogger;
+			// a row for each article fetched and each file written, besides the group's headers
+			int fetched = 0;
+			foreach (ListViewItem row in ((ListView)Field(log, "listMessages")).Items)
+				if (row.SubItems[5].Text == "Ok") fetched++;
+			Assert.Equal(MiningFixture.Bulk, fetched);
+			ListView files = (ListView)Field(log, "listFiles");
+			Assert.Equal(MiningFixture.Bulk, files.Items.Count);
+			foreach (ListViewItem row in files.Items)
+				Assert.Equal("Ok", row.SubItems[5].Text);
 		}
 			[Fact]
 		public void Mining_EmailsTask_Unregistered_ShowsTheAddressesAndSavesNone()
@@ -413,34 +446,43 @@ namespace Veldaren.Tests
 		{
 			// the first start makes the Data folder
 			SpidingManager.LoadData();
-			TaskViewItem item = Task("resume", new ContentMiningTask(), "test.spider.text");
-			// the program closes with the task running: the running tasks are saved (under the
-			// task list's lock, so that this process's workers never take the task)
+			TaskViewItem item = Task("resume", new ContentMiningTask(), "test.spider.misc");
+			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
+			Assert.True(SpidingManager.AddTask(item));
+			TaskContext ctx = Context(item.TaskName);
+			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir).Length >= 20); i++)
+				Pump(50);
+
+			// the program closes with the task running: StopService switches every worker off,
+			// then the running tasks are saved (its interrupts, which end a host without
+			// TContainer's policy, are left out)
+			ArrayList sets = (ArrayList)Field(typeof(SpidingManager), "toolsSets");
+			lock (Field(typeof(SpidingManager), "syncTools"))
+				foreach (ToolsSet ts in sets)
+					ts.State = ToolsSet.ToolsSetState.Off;
+			for (int i = 0; i < 600 && ctx.NumThreads > 0; i++)
+				Pump(50);
+			Assert.Equal(0, ctx.NumThreads);
+			Assert.True(Directory.GetFiles(outDir).Length < MiningFixture.Bulk, "the task ended before the close");
+			Assert.Equal(TaskContext.ContextState.Running, SpidingManager.GetTaskState(item.TaskName));
+			SpidingManager.SaveData();
+
+			// the next start, in the order TContainer and the pane run it, with new workers
 			lock (Field(typeof(SpidingManager), "syncTasks"))
 			{
-				Assert.True(SpidingManager.AddTask(item));
-				SpidingManager.SetTaskState(item.TaskName, TaskContext.ContextState.Running);
-				SpidingManager.SaveData();
 				((ArrayList)Field(typeof(SpidingManager), "taskCtxz")).Clear();
 				Rows().Items.Clear();
-			}
-
-			// the next start, in the order TContainer and the pane run it
-			TreeNode root = new TreeNode();
-			tree.Nodes.Add(root);
-			((IManagerExplorer)pane).SetRootNode(root);
-			// at a start no worker is there before the rows are: this process's idle ones wait
-			lock (Field(typeof(SpidingManager), "syncTasks"))
-			{
+				TreeNode root = new TreeNode();
+				tree.Nodes.Add(root);
+				((IManagerExplorer)pane).SetRootNode(root);
 				SpidingManager.LoadData();
 				SpidingManager.Load2Graphics();
+				lock (Field(typeof(SpidingManager), "syncTools"))
+					sets.Clear();
 			}
 			Assert.Equal(item.TaskName, Rows().Items[0].Text);
-			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
-			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir, "*.txt").Length == 2); i++)
-				Pump(50);
-			Assert.True(Directory.Exists(outDir), "no results; " + SpidingManager.GetTaskState(item.TaskName));
-			Assert.Equal(2, Directory.GetFiles(outDir, "*.txt").Length);
+			WaitDone(item.TaskName);
+			Assert.Equal(MiningFixture.Bulk, Directory.GetFiles(outDir, "*.txt").Length);
 		}
 	}
 }
