@@ -170,12 +170,13 @@ namespace Veldaren.Net.NewsSpider
 					progressBar.Update((int)percentf);
 			
 							
-					// check for repead restituting
+					// check for repead restituting; the parts of a split group share their name and
+					// numbers, so the entry of this very part is taken
 					int i = 0;
 					bool found = false;
 					foreach(GettedGroupEntry ggent in gettedGroups)
 					{
-						if(ggent.listName.ToLower() == listName.ToLower()  &&  ggent.groupItem.GroupName ==  groupItem.GroupName)
+						if(ggent.listName.ToLower() == listName.ToLower()  &&  ggent.groupItem.GroupName ==  groupItem.GroupName  &&  ggent.groupItem == groupItem)
 							if(ggent.groupItem.FirstKnown == groupItem.FirstKnown  ||
 								ggent.groupItem.LastKnown == groupItem.LastKnown)
 							{
@@ -469,13 +470,14 @@ namespace Veldaren.Net.NewsSpider
 					if(empty)
 						empty = false;
 
-					// Restituation of groups
+					// Restituation of groups: the entry of this very part, as the parts of a split
+					// group share their name
 					int i = 0;
 					bool found = false;
 					foreach(GettedGroupEntry ggent in gettedGroups)
 					{
 						if(ggent.listName.ToLower() == listName.ToLower()  &&  
-							ggent.groupItem.GroupName.ToLower() ==  groupItem.GroupName.ToLower())
+							ggent.groupItem.GroupName.ToLower() ==  groupItem.GroupName.ToLower()  &&  ggent.groupItem == groupItem)
 						{
 							found = true;
 							break;

@@ -441,6 +441,39 @@ namespace Veldaren.Tests
 			}
 		}
 
+		/// <summary>
+		/// A group of more than ten articles is split into parts that share its name; a part that
+		/// is done, or handed back by a worker, must be told from the others.
+		/// </summary>
+		[Fact]
+		public void Mining_GroupParts_DoneAndHandedBack_EachComesBackOnce()
+		{
+			TaskViewItem item = Task("parts", new ContentMiningTask(), "test.spider.misc");
+			TaskContext ctx;
+			GroupItem[] parts = new GroupItem[3];
+			string list = null;
+			// under the task list's lock no worker takes the task
+			lock (Field(typeof(SpidingManager), "syncTasks"))
+			{
+				Assert.True(SpidingManager.AddTask(item));
+				ctx = Context(item.TaskName);
+				for (int i = 0; i < parts.Length; i++)
+				{
+					ServerSettings ss;
+					NNTPlib headers;
+					Assert.Equal(TaskContext.WPSt.Succeed, ctx.GetWorkingPlan(out ss, out parts[i], out list, out headers));
+					if (headers != null) headers.Quit();
+				}
+				ctx.RemoveName(list, parts[1]);
+				ctx.RestituteName(list, parts[2]);
+				ctx.RestituteAll();
+				ctx.State = TaskContext.ContextState.Stopped;
+			}
+
+			ArrayList back = ((GroupsListViewItem)Field(ctx, "gettedList")).GList.GroupsNames;
+			Assert.Equal(new object[] { parts[2], parts[0] }, back.ToArray());
+		}
+
 		[Fact]
 		public void Mining_TaskLeftRunning_IsBackAndResumesAtTheNextStart()
 		{
