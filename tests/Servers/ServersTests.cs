@@ -437,5 +437,18 @@ namespace Veldaren.Tests
             Wait(done, 1);
             Assert.True(Field<Button>(pmc, "btnPost").Enabled);
         }
+
+        // The dialog is laid out for Tahoma 8.25 pt, 14 px a line: with that font its Save keeps
+        // the designed 60 x 20, room for Mono to draw the caption.
+        [Fact]
+        public void Servers_Dialog_KeepsItsDesignedButtonSize()
+        {
+            using (ServerSettingsForm form = new ServerSettingsForm())
+            {
+                form.Show();
+                Assert.Equal(14, form.Font.Height);
+                Assert.Equal(new System.Drawing.Size(60, 20), Field<Button>(form, "btnApply").Size);
+            }
+        }
     }
 }
