@@ -51,7 +51,7 @@ namespace TContainer
             // from another thread.
             pre = new Loading();
             pre.Show();
-            pre.Refresh();
+            Application.DoEvents();
             loadThread = new Thread(new ThreadStart(lload));
             loadThread.Start();
             InitializeComponent();
