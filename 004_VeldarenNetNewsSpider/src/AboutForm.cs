@@ -81,7 +81,8 @@ namespace Veldaren.Net.NewsSpider
             this.linkLabel1.TabIndex = 3;
             this.linkLabel1.TabStop = true;
             this.linkLabel1.Text = "http://www.veldaren.example/";
-            this.linkLabel1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            // Mono draws a link label's text whole only from its top left corner.
+            this.linkLabel1.TextAlign = System.Drawing.ContentAlignment.TopLeft;
             this.linkLabel1.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
             // 
             // AboutForm
