@@ -1168,7 +1168,7 @@ namespace Veldaren.Net.NewsSpider
                             }
 
                             TaskContext iconCtx = ctx;
-                            OnUiThread(delegate
+                            OnUiThread(listRunningTasks, delegate
                             {
                                 iconCtx.itemNode.ImageIndex = (int)id;
                                 iconCtx.itemNode.SelectedImageIndex = (int)id;
@@ -1732,7 +1732,7 @@ namespace Veldaren.Net.NewsSpider
 
                             TreeNode node = rootNode.Nodes[idx];
                             ListViewItem row = listRunningTasks.Items[idx];
-                            OnUiThread(delegate
+                            OnUiThread(listRunningTasks, delegate
                             {
                                 node.ImageIndex = (int)id;
                                 node.SelectedImageIndex = (int)id;
@@ -1904,12 +1904,13 @@ namespace Veldaren.Net.NewsSpider
         }
 
         /// <summary>
-        /// Changes the task rows and nodes on the thread that made them: at once on that thread,
-        /// handed over to it from the pooler and the workers.
+        /// Changes a window of the engine (the task rows and nodes, a task's row cells, its
+        /// monitor) on the thread that made owner: at once on that thread, handed over to it
+        /// from the pooler and the workers.
         /// </summary>
-        private static void OnUiThread(MethodInvoker change)
+        internal static void OnUiThread(Control owner, MethodInvoker change)
         {
-            if (listRunningTasks.InvokeRequired) listRunningTasks.BeginInvoke(change);
+            if (owner.InvokeRequired) owner.BeginInvoke(change);
             else change();
         }
 

@@ -83,18 +83,9 @@ namespace Veldaren.Net.NewsSpider
 			try
 			{
 				NumFilesDone+= numItems;
-				OnUiThread(delegate{ listItem.SubItems[ 4].Text= numFilesDone.ToString(); });
+				SpidingManager.OnUiThread(listItem.ListView, delegate{ listItem.SubItems[ 4].Text= numFilesDone.ToString(); });
 			}
 			catch{}
-		}
-
-		/// <summary>
-		/// The row is changed on the thread that made it; the workers hand their changes over.
-		/// </summary>
-		private void OnUiThread(MethodInvoker change)
-		{
-			if(listItem.ListView.InvokeRequired) listItem.ListView.BeginInvoke(change);
-			else change();
 		}
 
 		///
@@ -163,7 +154,7 @@ namespace Veldaren.Net.NewsSpider
 						if(counter <= 0)
 						{
 							NumGroupsDone += 1;
-							OnUiThread(delegate{ listItem.SubItems[ 2].Text= NumGroupsDone.ToString(); });
+							SpidingManager.OnUiThread(listItem.ListView, delegate{ listItem.SubItems[ 2].Text= NumGroupsDone.ToString(); });
 						}
 					}
 					double percentf = numGroupsDone*100.0/totalGroups;
@@ -571,7 +562,7 @@ namespace Veldaren.Net.NewsSpider
 				numOfThreads = value;
 				try
 				{
-					OnUiThread(delegate{ listItem.SubItems[ 5].Text= numOfThreads.ToString(); });
+					SpidingManager.OnUiThread(listItem.ListView, delegate{ listItem.SubItems[ 5].Text= numOfThreads.ToString(); });
 				}
 				catch{}
 			}

@@ -1,11 +1,10 @@
 /*
  * Implements IRunTaskStat's write-only properties by writing each value straight into a
- * TaskInfoForm's caption, status bar panels and progress bars. Callers holding only the interface
- * can therefore update the statistics window, and each property owns one fixed status bar panel
- * index.
+ * TaskInfoForm's caption, status bar panels and progress bars, on the window's thread. Callers
+ * holding only the interface can therefore update the statistics window from any thread, and each
+ * property owns one fixed status bar panel index.
  */
 using System;
-using System.Windows.Forms;
 
 namespace Veldaren.Net.NewsSpider
 {
@@ -16,20 +15,11 @@ namespace Veldaren.Net.NewsSpider
 		{
 			this.tif = tif;
 		}
-		/// <summary>
-		/// The window is changed on the thread that made it; the pooler and the workers hand
-		/// their values over to it.
-		/// </summary>
-		private void OnUiThread(MethodInvoker change)
-		{
-			if(tif.InvokeRequired) tif.BeginInvoke(change);
-			else change();
-		}
 		int IRunTaskStat.DoneOfGroups
 		{
 			set
 			{
-				OnUiThread(delegate
+				SpidingManager.OnUiThread(tif, delegate
 				{
 					// A value outside pDone's range makes ProgressBar.Value throw; the empty catch
 					// drops that error, after the panel text has already changed.
@@ -46,7 +36,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			set
 			{
-				OnUiThread(delegate
+				SpidingManager.OnUiThread(tif, delegate
 				{
 					tif.Text = "Statistics   "+"("+value.ToString()+")";
 				});
@@ -56,7 +46,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			set
 			{
-				OnUiThread(delegate
+				SpidingManager.OnUiThread(tif, delegate
 				{
 					// Raising Maximum first keeps Value within range: a spool of 50 on a bar whose
 					// Maximum is 40 sets Maximum to 51 and then Value to 50.
@@ -69,7 +59,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			set
 			{
-				OnUiThread(delegate
+				SpidingManager.OnUiThread(tif, delegate
 				{
 					// The value is divided by 1024 and rounded to two decimals, so 153600 shows as
 					// 150.
@@ -81,7 +71,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			set
 			{
-				OnUiThread(delegate
+				SpidingManager.OnUiThread(tif, delegate
 				{
 					tif.statusBar1.Panels[0].Text = "TaskName: "+value;
 				});
@@ -91,7 +81,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			set
 			{
-				OnUiThread(delegate
+				SpidingManager.OnUiThread(tif, delegate
 				{
 					tif.statusBar1.Panels[5].Text = "Total groups: "+value.ToString();
 				});
@@ -101,7 +91,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			set
 			{
-				OnUiThread(delegate
+				SpidingManager.OnUiThread(tif, delegate
 				{
 					tif.statusBar1.Panels[4].Text = "Group done: "+value.ToString();
 				});
@@ -111,7 +101,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			set
 			{
-				OnUiThread(delegate
+				SpidingManager.OnUiThread(tif, delegate
 				{
 					tif.statusBar1.Panels[6].Text = "Item Done: "+value.ToString();
 				});
