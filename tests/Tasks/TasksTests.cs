@@ -353,6 +353,30 @@ namespace Veldaren.Tests
             Assert.Equal(3, TasksMControl.tasksList.Count);
         }
 
+        // The term window is laid out for Comic Sans MS 9 pt, a line of 17 px, and puts in the page
+        // of the type chosen after it has been scaled to the font it got. The page keeps its designed
+        // size, so it is cut off unless that font leaves the window at its designed scale.
+        [Fact]
+        public void RegexFilter_TermWindow_ShowsTheListPageWhole()
+        {
+            System.Drawing.Rectangle page = default, management = default, chars = default;
+            Add("lst" + uid, 0, delegate(TaskPropsControl p) { Press(OnTop(p.contentFilterUI), "Regex"); });
+            When<VisualRegExpMaker>(delegate(VisualRegExpMaker maker) { Press(maker, "Word"); });
+            When<RegExpWordWindow>(delegate(RegExpWordWindow wordWindow)
+            {
+                Field<ComboBox>(wordWindow, "cmbReType").SelectedIndex = 2;
+                page = Field<TabPage>(wordWindow, "tabXList").ClientRectangle;
+                management = Field<GroupBox>(wordWindow, "groupBox1").Bounds;
+                chars = Field<ComboBox>(wordWindow, "cmbChrs").Bounds;
+                wordWindow.Close();
+            });
+            WhenMessage("No");
+            When<VisualRegExpMaker>(delegate(VisualRegExpMaker maker) { maker.Close(); });
+            WhenMessage("No");
+            Answering(delegate { Field<Button>(pane, "btnAdd").PerformClick(); });
+            Assert.True(page.Contains(management) && page.Contains(chars), page + " cuts off " + management + " or " + chars);
+        }
+
         [Fact]
         public void Edit_Remove_AndBackAtNextStart()
         {
