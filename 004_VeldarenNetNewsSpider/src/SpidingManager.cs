@@ -140,7 +140,7 @@ namespace Veldaren.Net.NewsSpider
 
             if (thisToolsSet == null) return;
 
-            // The thread is stored so that StopService can interrupt and abort it later.
+            // The thread is stored so that StopService can wait for it and abort it later.
             thisToolsSet.Thread = Thread.CurrentThread;
 
             while (thisToolsSet.State == ToolsSet.ToolsSetState.On)
@@ -597,9 +597,17 @@ namespace Veldaren.Net.NewsSpider
                     taskCtx.Form.UpdateGroupStat(toolsSet.Group.GroupName, ++quantity);
 
                     // With no article returned, the method drops the group and returns when the
-                    // last error code is 999; for any other code it skips just this article.
+                    // last error code is 999; for any other code it skips just this article. A set
+                    // switched Off lost its connection to StopService's Quit, so the group goes
+                    // back to the task, to be saved and resumed at the next start.
                     if (arMsg1 == null || arMsg1.Count <= 0)
                     {
+                        if (toolsSet.State == ToolsSet.ToolsSetState.Off)
+                        {
+                            taskCtx.RestituteName(toolsSet.ListName, toolsSet.Group);
+                            return;
+                        }
+
                         if (nn.EI.ErrorCode == 999)
                         {
                             taskCtx.LogNotes.AppendNote(new Note("Connection to the news server lost", Color.Red));
@@ -1261,7 +1269,7 @@ namespace Veldaren.Net.NewsSpider
 
         /// <summary>
         /// Under syncState, aborts the pooler. For each worker set it switches the set Off, calls
-        /// Quit on its connection, then interrupts and aborts its thread; after that the set list
+        /// Quit on its connection, then waits for its thread and aborts it; after that the set list
         /// is cleared. Finally it calls RestituteAll on every task context and clears the running
         /// flag. SaveData runs after the lock is released, so the saved list reflects the stopped
         /// state.
@@ -1275,14 +1283,10 @@ namespace Veldaren.Net.NewsSpider
                     if (!isSrvRunning) return;
 
                     // Parallell pool keeper
+                    // Abort alone wakes a sleeping thread; an Interrupt just before it makes
+                    // Mono end the process (an assertion on the ThreadAbortException).
                     try
                     {
-                        try
-                        {
-                            poolKeeper.Interrupt();
-                        }
-                        catch
-                        { }
                         poolKeeper.Abort();
                     }
                     catch
@@ -1303,14 +1307,11 @@ namespace Veldaren.Net.NewsSpider
                             }
                             catch { }
 
+                            // The worker leaves by itself and hands its group back; only one
+                            // that has not left within a second is aborted.
                             try
                             {
-                                try
-                                {
-                                    toolsSet.Thread.Interrupt();
-                                }
-                                catch
-                                { }
+                                toolsSet.Thread.Join(1000);
                                 toolsSet.Thread.Abort();
                             }
                             catch { }

@@ -486,19 +486,12 @@ namespace Veldaren.Tests
 			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir).Length >= 20); i++)
 				Pump(50);
 
-			// the program closes with the task running: StopService switches every worker off,
-			// then the running tasks are saved (its interrupts, which end a host without
-			// TContainer's policy, are left out)
-			ArrayList sets = (ArrayList)Field(typeof(SpidingManager), "toolsSets");
-			lock (Field(typeof(SpidingManager), "syncTools"))
-				foreach (ToolsSet ts in sets)
-					ts.State = ToolsSet.ToolsSetState.Off;
-			for (int i = 0; i < 600 && ctx.NumThreads > 0; i++)
-				Pump(50);
+			// the program closes with the task running, as TContainer's Closing does it: the
+			// workers' fetches are cut, each worker leaves by itself, and the running tasks are saved
+			SpidingManager.StopService();
 			Assert.Equal(0, ctx.NumThreads);
 			Assert.True(Directory.GetFiles(outDir).Length < MiningFixture.Bulk, "the task ended before the close");
 			Assert.Equal(TaskContext.ContextState.Running, SpidingManager.GetTaskState(item.TaskName));
-			SpidingManager.SaveData();
 
 			// the next start, in the order TContainer and the pane run it, with new workers
 			lock (Field(typeof(SpidingManager), "syncTasks"))
@@ -510,8 +503,6 @@ namespace Veldaren.Tests
 				((IManagerExplorer)pane).SetRootNode(root);
 				SpidingManager.LoadData();
 				SpidingManager.Load2Graphics();
-				lock (Field(typeof(SpidingManager), "syncTools"))
-					sets.Clear();
 			}
 			Assert.Equal(item.TaskName, Rows().Items[0].Text);
 			WaitDone(item.TaskName);
