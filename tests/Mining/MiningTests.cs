@@ -65,8 +65,8 @@ namespace Veldaren.Tests
 		}
 
 		/// <summary>
-		/// The workers and the pooler are foreground threads that run until StopService, whose
-		/// interrupts end a host without TContainer's policy: they are switched off here instead,
+		/// The workers and the pooler are foreground threads that run until StopService, which
+		/// also saves the running tasks in the current folder: they are switched off here instead,
 		/// so that the host can exit and a later StartService starts them again.
 		/// </summary>
 		public void Dispose()

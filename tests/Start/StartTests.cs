@@ -233,9 +233,8 @@ namespace Veldaren.Tests
                     TaskContext ctx = (TaskContext)((ArrayList)Field(typeof(SpidingManager), null, "taskCtxz"))[0];
                     Assert.True(ctx.Form.Visible);
 
-                    // Closing runs StopService first, whose interrupted workers end with an
-                    // exception that only TContainer's legacy policy keeps from ending the process
-                    // (this test host has none); its SaveData is what brings the tasks back.
+                    // Closing runs StopService and then SaveData, which is what brings the tasks
+                    // back.
                     SpidingManager.SaveData();
                     Assert.True(File.Exists(Path.Combine(dir, "Data", "rtasks.xlist")));
                 }
