@@ -1065,7 +1065,8 @@ namespace Veldaren.Net.NewsSpider
 
         /// <summary>
         /// Returns false at once when the worker's ToolsSet is Off. While the task is Paused it
-        /// polls every 100 ms. A task that leaves the pause as Queued is switched to Running here.
+        /// polls every 100 ms, and returns false when the set is switched Off meanwhile. A task
+        /// that leaves the pause as Queued is switched to Running here.
         /// A Stopped or Unknown task ends the caller's work.
         /// </summary>
         private static bool CanNextStep(ToolsSet toolsSet, TaskContext taskCtx)
@@ -1081,6 +1082,9 @@ namespace Veldaren.Net.NewsSpider
             {
                 wasInPause = true;
                 Thread.Sleep(100);
+
+                // StopService may switch the set Off while the task is paused.
+                if (toolsSet.State == ToolsSet.ToolsSetState.Off) return false;
             }
 
             if (wasInPause && taskCtx.State == TaskContext.ContextState.Queued)
