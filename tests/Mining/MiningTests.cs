@@ -508,5 +508,24 @@ namespace Veldaren.Tests
 			WaitDone(item.TaskName);
 			Assert.Equal(MiningFixture.Bulk, Directory.GetFiles(outDir, "*.txt").Length);
 		}
+
+		[Fact]
+		public void Mining_ClosedWhilePaused_EveryWorkerLeavesByItself()
+		{
+			TaskViewItem item = Task("paused", new ContentMiningTask(), "test.spider.misc");
+			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
+			Assert.True(SpidingManager.AddTask(item));
+			TaskContext ctx = Context(item.TaskName);
+			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir).Length >= 20); i++)
+				Pump(50);
+			Rows().Items[0].Selected = true;
+			Click("btnPause_Click");
+			Pump(1000);
+
+			// workers waiting in the pause leave at the close, none is aborted
+			SpidingManager.StopService();
+			Assert.Equal(0, ctx.NumThreads);
+			Assert.Equal(TaskContext.ContextState.Paused, SpidingManager.GetTaskState(item.TaskName));
+		}
 	}
 }
