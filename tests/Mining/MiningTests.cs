@@ -474,6 +474,16 @@ namespace Veldaren.Tests
 			Assert.Equal(new object[] { parts[2], parts[0] }, back.ToArray());
 		}
 
+		/// <summary>
+		/// Keeps the UI thread answering the workers until the task has written 20 files, at most
+		/// 90 seconds: the workers are then fetching, well before the task ends.
+		/// </summary>
+		static void WaitMidRun(string outDir)
+		{
+			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir).Length >= 20); i++)
+				Pump(50);
+		}
+
 		[Fact]
 		public void Mining_TaskLeftRunning_IsBackAndResumesAtTheNextStart()
 		{
@@ -483,8 +493,7 @@ namespace Veldaren.Tests
 			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
 			Assert.True(SpidingManager.AddTask(item));
 			TaskContext ctx = Context(item.TaskName);
-			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir).Length >= 20); i++)
-				Pump(50);
+			WaitMidRun(outDir);
 
 			// the program closes with the task running, as TContainer's Closing does it: the
 			// workers' fetches are cut, each worker leaves by itself, and the running tasks are saved
@@ -516,8 +525,7 @@ namespace Veldaren.Tests
 			string outDir = Path.Combine(dir, "Downloads", item.TaskName);
 			Assert.True(SpidingManager.AddTask(item));
 			TaskContext ctx = Context(item.TaskName);
-			for (int i = 0; i < 1800 && !(Directory.Exists(outDir) && Directory.GetFiles(outDir).Length >= 20); i++)
-				Pump(50);
+			WaitMidRun(outDir);
 			Rows().Items[0].Selected = true;
 			Click("btnPause_Click");
 			Pump(1000);
