@@ -260,8 +260,9 @@ namespace Veldaren.Net.NewsSpider
 				// groups, while txtLastRecieved shows only this run's.
 				totalGroups++;
 				string total = totalGroups.ToString();
-				// The boxes are changed on the window's thread.
-				this.BeginInvoke((MethodInvoker)delegate
+				// The boxes are changed on the window's thread, and the worker waits for each change,
+				// so the window's queue holds no backlog of counts ahead of a click on Stop.
+				this.Invoke((MethodInvoker)delegate
 				{
 					this.txtLastRecieved.Text				= received;
 					this.txtTotal.Text						= total;
@@ -287,7 +288,7 @@ namespace Veldaren.Net.NewsSpider
 				// straight to closing.
 				nntpAgent.Quit();
 				nntpAgent						= null;
-				workerThread.Interrupt();
+				// Abort alone: on Mono an Interrupt just before it can end the whole process.
 				workerThread.Abort();
 			}
 			catch
