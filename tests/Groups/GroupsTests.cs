@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -263,6 +265,73 @@ namespace Veldaren.Tests
             Assert.Contains(name, names);
             Assert.True(names.Count > before);
             Assert.Contains("test.spider.text", names);
+        }
+
+        // A news server on loopback whose LIST sends 30,000 groups at once, faster than a window
+        // shows them.
+        private static void ListServer(TcpListener l)
+        {
+            using (TcpClient c = l.AcceptTcpClient())
+            {
+                StreamReader r = new StreamReader(c.GetStream());
+                StreamWriter w = new StreamWriter(c.GetStream());
+                w.Write("200 ready\r\n"); w.Flush();
+                try
+                {
+                    for (string line; (line = r.ReadLine()) != null; )
+                    {
+                        if (!line.StartsWith("LIST")) { w.Write("200 ok\r\n"); w.Flush(); continue; }
+                        w.Write("215 list follows\r\n");
+                        for (int i = 0; i < 30000; i++) w.Write("list.group." + i + " 10 1 y\r\n");
+                        w.Write(".\r\n"); w.Flush();
+                    }
+                }
+                catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void Cache_StopMidDownload_ClosesAtOnceAndStoresNothing()
+        {
+            // Another loopback address: the chooser tells its rows apart by name.
+            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
+            l.Start();
+            System.Threading.Thread server = new System.Threading.Thread(() => ListServer(l));
+            server.IsBackground = true;
+            server.Start();
+            AddServer("127.0.0.2");
+            ((ServerViewItem)ServerMControl.Servers[2]).Settings.Port = ((IPEndPoint)l.LocalEndpoint).Port;
+            GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
+            DateTime pressed = DateTime.MaxValue;
+            TimeSpan closing;
+            using (Steps s = new Steps(
+                st =>
+                {
+                    Form f = Steps.Find("ServerChooserForm");
+                    if (f == null) return false;
+                    ((CheckedListBox)F(f, "lstServers")).SetItemChecked(2, true);
+                    Steps.Click(f, "btnOk");
+                    return true;
+                },
+                st =>
+                {
+                    Form f = Steps.Find("CacheOperatorForm");
+                    if (f == null || int.Parse("0" + ((TextBox)F(f, "txtLastRecieved")).Text) < 3000) return false;
+                    pressed = DateTime.Now;
+                    Steps.Click(f, "btnCancel");
+                    return true;
+                }))
+            {
+                Call(cash, "btnNewCache_Click");
+                closing = DateTime.Now - pressed;
+                s.Done();
+            }
+            Assert.True(server.Join(5000));
+            l.Stop();
+
+            Assert.True(closing < TimeSpan.FromSeconds(2), "closed after " + closing);
+            Assert.Equal(0, Rows(cash, "lstCashedGroups").Items.Count);
+            Assert.Equal(new[] { Path.Combine(Path.Combine("Data", "Cache"), "CacheIndex.xlist") }, Directory.GetFiles(Path.Combine("Data", "Cache")));
         }
 
         [Fact]
