@@ -96,6 +96,19 @@ namespace Veldaren.Tests
             };
         }
 
+        // Checks one server in the cache's server chooser and accepts it.
+        internal static Func<Steps, bool> Choose(int server)
+        {
+            return s =>
+            {
+                Form f = Find("ServerChooserForm");
+                if (f == null) return false;
+                ((CheckedListBox)GroupsTests.F(f, "lstServers")).SetItemChecked(server, true);
+                Click(f, "btnOk");
+                return true;
+            };
+        }
+
         // Presses Finish once the cache dialog's download thread is through, noting the counts
         // the dialog shows: "received/total".
         internal static bool FinishDownload(Steps s)
@@ -209,14 +222,7 @@ namespace Veldaren.Tests
         {
             GroupsListCash cash = Pane<GroupsListCash>(root);
             using (Steps s = new Steps(
-                st =>
-                {
-                    Form f = Steps.Find("ServerChooserForm");
-                    if (f == null) return false;
-                    ((CheckedListBox)F(f, "lstServers")).SetItemChecked(0, true);
-                    Steps.Click(f, "btnOk");
-                    return true;
-                },
+                Steps.Choose(0),
                 Steps.FinishDownload))
             {
                 Call(cash, "btnNewCache_Click");
@@ -305,14 +311,7 @@ namespace Veldaren.Tests
             DateTime pressed = DateTime.MaxValue;
             TimeSpan closing;
             using (Steps s = new Steps(
-                st =>
-                {
-                    Form f = Steps.Find("ServerChooserForm");
-                    if (f == null) return false;
-                    ((CheckedListBox)F(f, "lstServers")).SetItemChecked(2, true);
-                    Steps.Click(f, "btnOk");
-                    return true;
-                },
+                Steps.Choose(2),
                 st =>
                 {
                     Form f = Steps.Find("CacheOperatorForm");
