@@ -305,13 +305,14 @@ namespace Veldaren.Tests
             System.Threading.Thread server = new System.Threading.Thread(() => ListServer(l));
             server.IsBackground = true;
             server.Start();
+            int row = ServerMControl.Servers.Count;
             AddServer("127.0.0.2");
-            ((ServerViewItem)ServerMControl.Servers[2]).Settings.Port = ((IPEndPoint)l.LocalEndpoint).Port;
+            ((ServerViewItem)ServerMControl.Servers[row]).Settings.Port = ((IPEndPoint)l.LocalEndpoint).Port;
             GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
             DateTime pressed = DateTime.MaxValue;
             TimeSpan closing;
             using (Steps s = new Steps(
-                Steps.Choose(2),
+                Steps.Choose(row),
                 st =>
                 {
                     Form f = Steps.Find("CacheOperatorForm");
