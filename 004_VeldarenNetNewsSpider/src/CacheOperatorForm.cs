@@ -218,7 +218,10 @@ namespace Veldaren.Net.NewsSpider
 				}
 				catch(Exception e)
 				{
-					MessageBox.Show("Remote server forced this connection to be closed. ("+nntpAgent.EI.ErrorCode+" "+nntpAgent.EI.ErrorMessage+")", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					string text = "Remote server forced this connection to be closed. ("+nntpAgent.EI.ErrorCode+" "+nntpAgent.EI.ErrorMessage+")";
+					// Shown on the window's thread, over the dialog that owns it: a box of the worker's own
+					// stayed behind the dialog, and a Stop pressed then aborted the worker inside it.
+					this.Invoke((MethodInvoker)delegate{ MessageBox.Show(this, text, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning); });
 					throw e;
 				}
 
