@@ -335,6 +335,43 @@ namespace Veldaren.Tests
         }
 
         [Fact]
+        public void Cache_ServerDown_WarnsOverTheDialogAndStoresNothing()
+        {
+            // A port on which nothing listens any more.
+            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            int row = ServerMControl.Servers.Count;
+            AddServer("127.0.0.2");
+            ((ServerViewItem)ServerMControl.Servers[row]).Settings.Port = port;
+            GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
+            Form dialog = null, owner = null;
+            using (Steps s = new Steps(
+                Steps.Choose(row),
+                st =>
+                {
+                    // The warning comes before "Finish": a run that reaches "Finish" with no box
+                    // on this thread fails the checks below.
+                    dialog = Steps.Find("CacheOperatorForm");
+                    Form box = Steps.Find("MessageBoxForm");
+                    if (box == null) return dialog != null && ((Button)F(dialog, "btnCancel")).Text == "Finish";
+                    if (!box.InvokeRequired) owner = box.Owner;
+                    return Steps.Answer(DialogResult.OK)(st);
+                },
+                Steps.FinishDownload))
+            {
+                Call(cash, "btnNewCache_Click");
+                s.Done();
+                Assert.Contains("666", (string)Assert.Single(s.Messages));
+            }
+
+            Assert.Same(dialog, owner);
+            Assert.Equal(0, Rows(cash, "lstCashedGroups").Items.Count);
+            Assert.Equal(new[] { Path.Combine(Path.Combine("Data", "Cache"), "CacheIndex.xlist") }, Directory.GetFiles(Path.Combine("Data", "Cache")));
+        }
+
+        [Fact]
         public void Cache_Remove_DropsRowNodeAndFile()
         {
             TreeNode root = new TreeNode();
