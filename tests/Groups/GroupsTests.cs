@@ -172,13 +172,15 @@ namespace Veldaren.Tests
             t.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
         }
 
-        private static void AddServer(string name)
+        // Adds a stored server and returns its row in the lists.
+        private static int AddServer(string name, int port = 119)
         {
             ServerViewItem it = new ServerViewItem();
             ServerSettings ss = new ServerSettings();
             ss.ServerName = name;
+            ss.Port = port;
             it.Settings = ss;
-            ServerMControl.Servers.Add(it);
+            return ServerMControl.Servers.Add(it);
         }
 
         // What a new process starts with: the stores are read again from the data files.
@@ -305,9 +307,7 @@ namespace Veldaren.Tests
             System.Threading.Thread server = new System.Threading.Thread(() => ListServer(l));
             server.IsBackground = true;
             server.Start();
-            int row = ServerMControl.Servers.Count;
-            AddServer("127.0.0.2");
-            ((ServerViewItem)ServerMControl.Servers[row]).Settings.Port = ((IPEndPoint)l.LocalEndpoint).Port;
+            int row = AddServer("127.0.0.2", ((IPEndPoint)l.LocalEndpoint).Port);
             GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
             DateTime pressed = DateTime.MaxValue;
             TimeSpan closing;
@@ -342,9 +342,7 @@ namespace Veldaren.Tests
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
-            int row = ServerMControl.Servers.Count;
-            AddServer("127.0.0.2");
-            ((ServerViewItem)ServerMControl.Servers[row]).Settings.Port = port;
+            int row = AddServer("127.0.0.2", port);
             GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
             Form dialog = null, owner = null;
             using (Steps s = new Steps(
