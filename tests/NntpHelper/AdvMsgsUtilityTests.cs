@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using Veldaren.Net.Nntp;
 using Veldaren.Net.Nntp.Helper;
 using Xunit;
@@ -150,6 +151,28 @@ namespace Veldaren.Tests
 				}
 				Assert.Equal(file, File.ReadAllBytes(Path.Combine(dir, "parts.bin")));
 				Assert.False(Directory.Exists(Path.Combine(Path.Combine(dir, "Temp"), "parts.bin")));
+			}
+			finally
+			{
+				if(Directory.Exists(dir))
+					Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void EmptyPartFoundAtStart_CountsAsMissing()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "nntphelper-" + Guid.NewGuid().ToString("N"));
+			string parts = Path.Combine(Path.Combine(dir, "Temp.wo"), "empty.bin");
+			try
+			{
+				Directory.CreateDirectory(parts);
+				File.Create(Path.Combine(parts, "600.max")).Close();
+				File.Create(Path.Combine(parts, "0")).Close();
+				UUECollector col = new UUECollector(dir);
+				Task<bool> join = Task.Run(() => col.JoinParts(true, "empty.bin"));
+				Assert.True(join.Wait(10000));
+				Assert.False(join.Result);
 			}
 			finally
 			{

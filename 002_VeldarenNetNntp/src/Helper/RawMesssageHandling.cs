@@ -374,7 +374,8 @@ namespace Veldaren.Net.Nntp.Helper
 							{
 								if(cnt2++ % 60 == 0)
 									System.Threading.Thread.Sleep(1);
-								if(!((Hashtable)DirStruct[f]).ContainsKey(index.ToString()))
+								// a part of length zero counts as missing: it would never move the index on
+								if(!((Hashtable)DirStruct[f]).ContainsKey(index.ToString()) || (int)((Hashtable)DirStruct[f])[index.ToString()] == 0)
 								{
 									all = false;
 									break;
