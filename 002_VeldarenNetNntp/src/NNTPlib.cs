@@ -681,14 +681,21 @@ namespace Veldaren.Net.Nntp
                 System.Threading.Thread.Sleep(2);
             }
 
-            // This list loop has no timeout check. It runs until "." arrives or the connection
-            // drops.
+            // This list loop runs until "." arrives, the connection drops or 60 seconds pass
+            // with nothing received.
             while (true)
             {
                 // Check for connection state. If failed - return null
                 if (!SO.Connected)
                 {
                     EI = EP.GetErrorInfo("999 Connection Lost");
+                    return null;
+                }
+
+                // If timeout elapsed too much...
+                if (SO.Timeout.TotalSeconds > 60)
+                {
+                    EI = EP.GetErrorInfo("999 TimeOut elapsed");
                     return null;
                 }
 
@@ -1684,8 +1691,9 @@ namespace Veldaren.Net.Nntp
             try
             {
 
-                // Checking the connection state
-                if (sok.Available < 0)
+                // Checking the connection state: readable with nothing to read means the other
+                // side has closed the connection
+                if (sok.Poll(0, System.Net.Sockets.SelectMode.SelectRead) && sok.Available == 0)
                     Connected = false;
 
                 // Seems it wrong

@@ -1,7 +1,12 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Veldaren.Net.Nntp;
 using Xunit;
 
@@ -45,6 +50,30 @@ namespace Veldaren.Tests
             NNTPlib nn = new NNTPlib();
             Assert.True(nn.Connect(new ConnectionDirect(NntpLibFixture.Host, NntpLibFixture.Port, 10000), ap), nn.EI.ErrorMessage);
             return nn;
+        }
+
+        /// <summary>
+        /// A news server on the given loopback port (0: a free one) for one connection: it reads
+        /// the client's first two lines, then greets, sends the reply and closes the connection.
+        /// </summary>
+        private static int ServeOnce(int port, string reply)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            new Thread(delegate()
+            {
+                Socket s = listener.AcceptSocket();
+                listener.Stop();
+                byte[] b = new byte[1024];
+                int lines = 0, n;
+                while (lines < 2 && (n = s.Receive(b)) > 0)
+                    for (int i = 0; i < n; i++)
+                        if (b[i] == '\n') lines++;
+                s.Send(Encoding.Default.GetBytes("200 ready\r\n" + reply));
+                s.Shutdown(SocketShutdown.Both);
+                s.Close();
+            }) { IsBackground = true }.Start();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
         private static ArticleItem Fetch(NNTPlib nn, ArticleParams ap)
@@ -230,6 +259,19 @@ namespace Veldaren.Tests
             nn.Quit();
             Assert.Contains(fx.MsgId, since.ToArray());
             Assert.Empty(later);
+        }
+
+        [Fact]
+        public void NntpLib_NewNews_ServerClosesInTheList_IsConnectionLost()
+        {
+            int port = ServeOnce(0, "200 reader\r\n230 list follows\r\n" + fx.MsgId + "\r\n");
+            NNTPlib nn = new NNTPlib();
+            Assert.True(nn.Connect(new ConnectionDirect(NntpLibFixture.Host, port, 10000), null), nn.EI.ErrorMessage);
+            Task<ArrayList> news = Task.Run(() => nn.NewNews(NntpLibFixture.Group, fx.Before));
+            Assert.True(news.Wait(10000));
+            Assert.Null(news.Result);
+            Assert.Equal(999, nn.EI.ErrorCode);
+            nn.Quit();
         }
 
         [Fact]
