@@ -232,7 +232,7 @@ namespace Veldaren.Net.Nntp
                 if (MessageItem == "" || MessageItem == null)
                     continue;
                 // If end of list coming...
-                if (MessageItem == ".")
+                if (MessageItem == SocketOperation.EndOfReply)
                     break;
 
                 // Comparing number of fields in received NNTP-item
@@ -338,7 +338,7 @@ namespace Veldaren.Net.Nntp
                     continue;
 
                 // If end of list coming...
-                if (MessageItem == ".")
+                if (MessageItem == SocketOperation.EndOfReply)
                     return;
 
                 // Comparing number of fields in received NNTP-item
@@ -706,7 +706,7 @@ namespace Veldaren.Net.Nntp
                 if (MessageItem != null)
                 {
                     // If end of list coming, break the cycle
-                    if (MessageItem == ".")
+                    if (MessageItem == SocketOperation.EndOfReply)
                         break;
 
                     // Adding received item to the list
@@ -803,7 +803,7 @@ namespace Veldaren.Net.Nntp
                 if (MessageItem != null)
                 {
                     // Sampling the buffer
-                    if (MessageItem == ".")
+                    if (MessageItem == SocketOperation.EndOfReply)
                     {
                         // At the end the full size from xover is reported, not the number of
                         // characters received, so the progress display reaches its target.
@@ -956,7 +956,7 @@ namespace Veldaren.Net.Nntp
                 {
 
                     // If end of the article - return success
-                    if (MessageItem == ".")
+                    if (MessageItem == SocketOperation.EndOfReply)
                     {
                         if (UpdateMessageStat != null) UpdateMessageStat(MsgId, AI.Size);
                         break;
@@ -1057,7 +1057,7 @@ namespace Veldaren.Net.Nntp
                 if (MessageItem != null)
                 {
                     // And chec for end of response...
-                    if (MessageItem == ".")
+                    if (MessageItem == SocketOperation.EndOfReply)
                     {
                         if (UpdateMessageStat != null) UpdateMessageStat(MsgId, AI.Size);
                         break;
@@ -1242,7 +1242,7 @@ namespace Veldaren.Net.Nntp
                 if (MessageItem != null)
                 {
                     // If end of xover list - break
-                    if (MessageItem == ".")
+                    if (MessageItem == SocketOperation.EndOfReply)
                         break;
 
                     // Fill subject and size
@@ -1368,7 +1368,7 @@ namespace Veldaren.Net.Nntp
                 if (MessageItem != null)
                 {
                     // if end of list - break
-                    if (MessageItem == ".")
+                    if (MessageItem == SocketOperation.EndOfReply)
                         break;
 
                     // Do response parsing and fill passing holder
@@ -1433,6 +1433,12 @@ namespace Veldaren.Net.Nntp
         /// </summary>
         private object SyncBuf = new object();
         private StringBuilder Buffer = new StringBuilder();
+
+        /// <summary>
+        /// The queued end of a multi-line reply (the lone "." line). A queued line never holds
+        /// CRLF, so no data line can equal it.
+        /// </summary>
+        public const string EndOfReply = ".\r\n";
 
         /// <summary>
         /// Processing queue. Server may send to local socket the multiply lines in one chank. Thats why we make this collection
@@ -1600,10 +1606,12 @@ namespace Veldaren.Net.Nntp
                                 if (iterant++ % 80 == 0) System.Threading.Thread.Sleep(1);
 
                                 // NNTP dot-stuffing: a data line starting with a dot arrives with
-                                // an extra dot, so ".." is cut to "." here. A lone "." is left
-                                // untouched because it marks the end of a multi-line reply, and
-                                // every reader loop stops on it.
-                                if (items[i].StartsWith(".."))
+                                // an extra dot, so ".." is cut to "." here. A lone "." marks the
+                                // end of a multi-line reply and is queued as EndOfReply, which
+                                // every reader loop stops on, so a data line "." is kept.
+                                if (items[i] == ".")
+                                    items[i] = EndOfReply;
+                                else if (items[i].StartsWith(".."))
                                     items[i] = items[i].Remove(0, 1);
                                 BB.Enqueue(items[i]);
                             }

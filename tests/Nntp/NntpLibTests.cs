@@ -30,7 +30,7 @@ namespace Veldaren.Tests
             NNTPlib nn = NntpLibTests.Open(null);
             Assert.True(nn.PostMessage("From: Tester <tester@test.local>\r\nNewsgroups: " + Group +
                 "\r\nSubject: " + Subject + "\r\nMessage-ID: " + MsgId +
-                "\r\n\r\nfirst body line \u00fc\r\n..dotted line\r\nlast body line"), nn.EI.ErrorMessage);
+                "\r\n\r\nfirst body line \u00fc\r\n..dotted line\r\n..\r\nlast body line"), nn.EI.ErrorMessage);
             Number = nn.ChangeGroup(Group).LastKnown;
             nn.Quit();
         }
@@ -226,7 +226,7 @@ namespace Veldaren.Tests
                 Assert.Equal("s", ai.Subject);
                 Assert.False(ai.Content.StartsWith("\r\n"));
                 Assert.Equal(head, ai.Content.Contains("Subject: " + fx.Subject + "\r\n"));
-                Assert.Equal(body, ai.Content.Contains("first body line \u00fc\r\n.dotted line\r\nlast body line\r\n"));
+                Assert.Equal(body, ai.Content.Contains("first body line \u00fc\r\n.dotted line\r\n.\r\nlast body line\r\n"));
             }
             Assert.Equal(byNum.Content, byId.Content);
         }
