@@ -80,6 +80,19 @@ namespace Veldaren.Tests
 			return Encoding.Default.GetBytes(new AdvMsgsUtility().DecodeMessage(item));
 		}
 
+		// Part p of a yEnc file cut at begins, as SplitMessage gives it; without sections
+		// (no total=) it is placed by its offset alone.
+		static AttachItem YEncPart(string name, byte[] file, int[] begins, int p, bool sections)
+		{
+			int from = begins[p - 1], count = begins[p] - from;
+			ArticleItem ai = Article(name + " (" + p + "/" + (begins.Length - 1) + ")",
+				"=ybegin part=" + p + (sections ? " total=" + (begins.Length - 1) : "") + " line=128 size=" + file.Length + " name=" + name + "\r\n"
+				+ "=ypart begin=" + (from + 1) + " end=" + (from + count) + "\r\n"
+				+ YEnc(Slice(file, from, count))
+				+ "=yend size=" + count + " part=" + p + "\r\n");
+			return Assert.Single(new AdvMsgsUtility().SplitMessage(ai).AI);
+		}
+
 		[Fact]
 		public void UuencodedArticle_IsCutOutAndDecodedToTheFile()
 		{
@@ -151,6 +164,31 @@ namespace Veldaren.Tests
 				}
 				Assert.Equal(file, File.ReadAllBytes(Path.Combine(dir, "parts.bin")));
 				Assert.False(Directory.Exists(Path.Combine(Path.Combine(dir, "Temp"), "parts.bin")));
+			}
+			finally
+			{
+				if(Directory.Exists(dir))
+					Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void MultipartParts_APartThatCannotBeRead_StayAndTheJoinFails()
+		{
+			byte[] file = MakeFile();
+			int[] begins = { 0, 300, 600 };
+			string dir = Path.Combine(Path.GetTempPath(), "nntphelper-" + Guid.NewGuid().ToString("N"));
+			string parts = Path.Combine(Path.Combine(dir, "Temp"), "lost.bin");
+			try
+			{
+				UUECollector col = new UUECollector(dir);
+				int n = 0;
+				col.AddToStorage(YEncPart("lost.bin", file, begins, 1, true), ref n);
+				File.Delete(Path.Combine(parts, "1"));
+				col.AddToStorage(YEncPart("lost.bin", file, begins, 2, true), ref n);
+				Assert.False(col.JoinParts(false, "lost.bin"));
+				Assert.True(File.Exists(Path.Combine(parts, "2")));
+				Assert.False(File.Exists(Path.Combine(dir, "lost.bin")));
 			}
 			finally
 			{

@@ -321,6 +321,8 @@ namespace Veldaren.Net.Nntp.Helper
 									}
 									catch
 									{
+										FileContent = null;
+										return false; // the parts stay for a later join
 									}
 									finally
 									{
@@ -398,6 +400,8 @@ namespace Veldaren.Net.Nntp.Helper
 									}
 									catch
 									{
+										FileContent = null;
+										return false; // the parts stay for a later join
 									}
 									finally
 									{
