@@ -173,6 +173,34 @@ namespace Veldaren.Tests
 		}
 
 		[Fact]
+		public void PartsWithoutSections_AreStoredAndJoinedByOffset()
+		{
+			byte[] file = MakeFile();
+			int[] begins = { 0, 254, 508, 600 };
+			string dir = Path.Combine(Path.GetTempPath(), "nntphelper-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				UUECollector col = new UUECollector(dir);
+				for(int p = 1 ; p <= 3 ; p++)
+				{
+					AttachItem item = YEncPart("offsets.bin", file, begins, p, false);
+					Assert.Equal(0, item.Sections_Count);
+					Assert.Equal(begins[p - 1], item.offset);
+					int parts = 0;
+					Assert.Equal(begins[p] - begins[p - 1], col.AddToStorage(item, ref parts));
+					Assert.Equal(p == 3, col.JoinParts(true, "offsets.bin"));
+				}
+				Assert.Equal(file, File.ReadAllBytes(Path.Combine(dir, "offsets.bin")));
+				Assert.False(Directory.Exists(Path.Combine(Path.Combine(dir, "Temp.wo"), "offsets.bin")));
+			}
+			finally
+			{
+				if(Directory.Exists(dir))
+					Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
 		public void MultipartParts_APartThatCannotBeRead_StayAndTheJoinFails()
 		{
 			byte[] file = MakeFile();

@@ -260,8 +260,11 @@ namespace Veldaren.Net.Nntp.Helper
 			{
 				if(!DirStruct.ContainsKey(AI.FileName))
 					DirStruct.Add(AI.FileName,new Hashtable());
-				if(!((Hashtable)DirStruct[AI.FileName]).ContainsKey(AI.Section))
-					((Hashtable)DirStruct[AI.FileName]).Add(AI.Section,AI.total_size);
+				// filed as ReadStructW and ReadStructWO file them: by section number, or else by offset with the stored length
+				if(AI.Sections_Count>0)
+					((Hashtable)DirStruct[AI.FileName])[AI.Section] = AI.total_size;
+				else
+					((Hashtable)DirStruct[AI.FileName])[AI.offset.ToString()] = FileSize;
 				if(!DirMax.ContainsKey(AI.FileName))
 				{
 					if(AI.Sections_Count>0)
