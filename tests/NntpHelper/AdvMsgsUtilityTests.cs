@@ -225,6 +225,34 @@ namespace Veldaren.Tests
 			}
 		}
 
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void JoinedFileThatCannotBeWritten_KeepsThePartsAndFails(bool woParts)
+		{
+			byte[] file = MakeFile();
+			int[] begins = { 0, 300, 600 };
+			string name = woParts ? "blocked-wo.bin" : "blocked.bin";
+			string dir = Path.Combine(Path.GetTempPath(), "nntphelper-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				Directory.CreateDirectory(Path.Combine(dir, name)); // a folder holds the joined file's place
+				UUECollector col = new UUECollector(dir);
+				int n = 0;
+				for(int p = 1 ; p <= 2 ; p++)
+				{
+					col.AddToStorage(YEncPart(name, file, begins, p, !woParts), ref n);
+					Assert.False(col.JoinParts(woParts, name));
+				}
+				Assert.Equal(2, Directory.GetFiles(Path.Combine(Path.Combine(dir, woParts ? "Temp.wo" : "Temp"), name), "*.").Length);
+			}
+			finally
+			{
+				if(Directory.Exists(dir))
+					Directory.Delete(dir, true);
+			}
+		}
+
 		[Fact]
 		public void EmptyPartFoundAtStart_CountsAsMissing()
 		{

@@ -338,7 +338,6 @@ namespace Veldaren.Net.Nntp.Helper
 								}
 								// clean memory sync entry
 								DirStruct.Remove(f);
-								Directory.Delete(DirName,true); // clean dir
 								if(doubleFix.ContainsKey(f.ToLower()))
 								{
 									int tt = (int)doubleFix[f.ToLower()];
@@ -358,6 +357,7 @@ namespace Veldaren.Net.Nntp.Helper
 								}
 								catch
 								{
+									Joined = false;
 								}
 								finally
 								{
@@ -367,6 +367,8 @@ namespace Veldaren.Net.Nntp.Helper
 										fs = null;
 									}
 								}
+								if(Joined)
+									Directory.Delete(DirName,true); // clean dir once the file is written
 								FileContent = null;
 
 							}
@@ -419,7 +421,6 @@ namespace Veldaren.Net.Nntp.Helper
 								while(max > index);
 								// clean memory sync entry
 								DirStruct.Remove(f);
-								Directory.Delete(DirName,true); // clean dir
 								if(doubleFix.ContainsKey(f.ToLower()))
 								{
 									int tt = (int)doubleFix[f.ToLower()];
@@ -439,6 +440,7 @@ namespace Veldaren.Net.Nntp.Helper
 								}
 								catch
 								{
+									Joined = false;
 								}
 								finally
 								{
@@ -448,6 +450,8 @@ namespace Veldaren.Net.Nntp.Helper
 										fs = null;
 									}
 								}
+								if(Joined)
+									Directory.Delete(DirName,true); // clean dir once the file is written
 								FileContent = null;
 							}
 						}
