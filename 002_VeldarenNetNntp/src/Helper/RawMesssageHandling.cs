@@ -353,7 +353,8 @@ namespace Veldaren.Net.Nntp.Helper
 								try
 								{
 									fs = File.Open(TempDir+".."+Sep+f,FileMode.Create);
-									fs.Write(Encoding.Default.GetBytes(FileContent.ToString()),0,FileContent.Length);
+									byte[] content = Encoding.Default.GetBytes(FileContent.ToString());
+									fs.Write(content,0,content.Length);
 								}
 								catch
 								{
@@ -436,7 +437,8 @@ namespace Veldaren.Net.Nntp.Helper
 								try
 								{
 									fs = File.Open(woTempDir+".."+Sep+f,FileMode.Create);
-									fs.Write(Encoding.Default.GetBytes(FileContent.ToString()),0,FileContent.Length);
+									byte[] content = Encoding.Default.GetBytes(FileContent.ToString());
+									fs.Write(content,0,content.Length);
 								}
 								catch
 								{
