@@ -18,8 +18,8 @@ namespace Veldaren.Net.Nntp
 			base(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp)
 		{
 			server = server_;
-			username = username_;
-			password = password_;
+			username = Octets(username_);
+			password = Octets(password_);
 		}
 
 		public bool Connect(string target, int port)
@@ -71,7 +71,7 @@ namespace Veldaren.Net.Nntp
 			iport += (char)Int32.Parse(high, System.Globalization.NumberStyles.HexNumber);
 			iport += (char)Int32.Parse(low, System.Globalization.NumberStyles.HexNumber);
 
-			protocol = "\x0005" + "\x0001" + "\x0000" + "\x0003" + (char)target.Length + target + iport;
+			protocol = "\x0005" + "\x0001" + "\x0000" + "\x0003" + (char)Octets(target).Length + Octets(target) + iport;
 			byte[] send = GetBytes(protocol);
 
 			Send(send);
@@ -87,9 +87,17 @@ namespace Veldaren.Net.Nntp
 			return System.Text.Encoding.Default.GetString(in_, in_offset, in_len);
 		}
 		
+		// The request goes out one char a byte (ISO-8859-1 maps chars 0-255 to themselves), so
+		// the length and port bytes stay as they are
 		private static byte[] GetBytes(string in_)
 		{
-			return System.Text.Encoding.Default.GetBytes(in_);
+			return System.Text.Encoding.GetEncoding(28591).GetBytes(in_);
+		}
+
+		// A name or password in the machine's code page, one char a byte, so its length counts bytes
+		private static string Octets(string in_)
+		{
+			return System.Text.Encoding.GetEncoding(28591).GetString(System.Text.Encoding.Default.GetBytes(in_));
 		}
 	}
 	enum SocksReturn

@@ -134,6 +134,15 @@ namespace Veldaren.Tests
         }
 
         [Fact]
+        public void NntpLib_ConnectSocks5_PortBytesFrom0x80()
+        {
+            int port = ServeOnce(0x8080, "");
+            NNTPlib nn = new NNTPlib();
+            Assert.True(nn.Connect(new ConnectionSocks5(NntpLibFixture.Host, port, 10000, "127.0.0.1:1080", "", ""), null), nn.EI.ErrorMessage);
+            nn.Quit();
+        }
+
+        [Fact]
         public void NntpLib_ConnectSocks5_WrongProxyLogin_Fails()
         {
             NNTPlib nn = new NNTPlib();
