@@ -621,8 +621,8 @@ namespace Veldaren.Net.HttpEx
        
         private void DownloadingProcessor()
         {
-            // Exceptions, including the ThreadAbortException from StopService, end the worker
-            // silently.
+            // The ThreadAbortException from StopService ends the worker silently. A task's own
+            // exception is reported by the catch around the task below.
             try
             {
                 // Зажигаем индекс работника и бежим к месту работы
@@ -660,13 +660,30 @@ namespace Veldaren.Net.HttpEx
                     // maxRedirections is checked against it.
                     taskCtx.tracePath=new ArrayList();
 
-                    if(taskCtx.realTask is HttpFindEndPointTask)
+                    try
                     {
-                        ProcessFindingTask(taskCtx);
+                        if(taskCtx.realTask is HttpFindEndPointTask)
+                        {
+                            ProcessFindingTask(taskCtx);
+                        }
+                        else if(taskCtx.realTask is HttpDownloadResourceTask)
+                        {
+                            ProcessDownloadingTask(taskCtx);
+                        }
                     }
-                    else if(taskCtx.realTask is HttpDownloadResourceTask)
+                    catch(ThreadAbortException)
                     {
-                        ProcessDownloadingTask(taskCtx);
+                        // StopService re-queues the task; the abort goes on at the end of this block.
+                    }
+                    catch
+                    {
+                        // Any other exception fails this task with no HTTP code, and the worker goes
+                        // on with the next one.
+                        ErrorInfo erInfo=new ErrorInfo();
+                        erInfo.errorType=ErrorType.FailedHttpLevel;
+                        erInfo.httpCode=HttpStatusCode.Unused;
+
+                        RaiseError(taskCtx,erInfo);
                     }
                 
                     // Clears per-task state so StopService does not re-queue a task that is

@@ -177,6 +177,19 @@ namespace Veldaren.Tests
 		}
 
 		[Fact]
+		public void HttpExTaskThatThrowsFailsWithAnEvent()
+		{
+			HttpDownloadResourceTask noUrl = NewTask<HttpDownloadResourceTask>(root + "page", HttpTaskMethod.Get);
+			noUrl.EndPoint.Url = null;
+			mgr.StartService();
+			mgr.AddTask(noUrl);
+			DownloadCompleteEventArg failed = Next<DownloadCompleteEventArg>();
+			Assert.Same(noUrl, failed.realTask);
+			Assert.False(failed.succeed);
+			Assert.Equal(ErrorType.FailedHttpLevel, failed.errorInfo.errorType);
+		}
+
+		[Fact]
 		public void HttpExFailuresReportTheirLevel()
 		{
 			mgr.StartService();
