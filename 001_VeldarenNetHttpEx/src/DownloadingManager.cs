@@ -398,7 +398,8 @@ namespace Veldaren.Net.HttpEx
         }
 
 		/// <summary>
-		/// Drops waiting tasks and undelivered events. Tasks already in progress continue.
+		/// Drops waiting tasks and undelivered events. Tasks already in progress continue: a
+		/// worker waiting for a dropped redirect or before-download event is released.
 		/// </summary>
 		public void Clear()
 		{
@@ -407,6 +408,11 @@ namespace Veldaren.Net.HttpEx
 			{
 				try
 				{
+					foreach(object theEvent in storedEvents)
+					{
+						if(theEvent is RedirectEventArg) ((RedirectEventArg)theEvent).waiter.Set();
+						else if(theEvent is BeforeDownloadEventArg) ((BeforeDownloadEventArg)theEvent).waiter.Set();
+					}
 					storedEvents.Clear();
 				}
 				catch{}
@@ -511,6 +517,8 @@ namespace Veldaren.Net.HttpEx
 				{
 					lock(eventsSyncro)
 					{
+						// Clear or StopService may have emptied the list since the count above.
+						if(storedEvents.Count==0) continue;
 						object theEvent=storedEvents[0];
 						storedEvents.RemoveAt(0);
 						

@@ -21,6 +21,7 @@ namespace Veldaren.Tests
 		private DownloadingManager mgr = new DownloadingManager();
 		private BlockingCollection<EventArgs> events = new BlockingCollection<EventArgs>();
 		private string redirectTo = null;
+		private ConcurrentQueue<string> hits = new ConcurrentQueue<string>();
 
 		public HttpExTests()
 		{
@@ -64,6 +65,7 @@ namespace Veldaren.Tests
 			HttpListenerContext ctx = (HttpListenerContext)o;
 			HttpListenerResponse resp = ctx.Response;
 			string path = ctx.Request.Url.AbsolutePath;
+			hits.Enqueue(path);
 			string body = "<html>" + path + "</html>";
 			if(path == "/r1") { resp.StatusCode = 302; resp.RedirectLocation = root + "r2"; }
 			else if(path == "/r2") { resp.StatusCode = 301; resp.RedirectLocation = "/page"; }
@@ -84,6 +86,14 @@ namespace Veldaren.Tests
 			T task = new T();
 			task.EndPoint = ep;
 			return task;
+		}
+
+		private int Hits(string path)
+		{
+			int n = 0;
+			foreach(string p in hits)
+				if(p == path) n++;
+			return n;
 		}
 
 		private T Next<T>() where T : EventArgs
@@ -162,6 +172,21 @@ namespace Veldaren.Tests
 			mgr.AddTask(t1);
 			mgr.Clear();
 			Assert.Equal(0, mgr.TaskQueueLength);
+		}
+
+		[Fact]
+		public void HttpExClearLetsATaskWaitingForItsEventsGoOn()
+		{
+			mgr.StartService();
+			mgr.AddTask(NewTask<HttpDownloadResourceTask>(root + "r1", HttpTaskMethod.Get));
+			DateTime end = DateTime.Now.AddSeconds(15);
+			while(Hits("/r1") == 0 && DateTime.Now < end)
+				Thread.Sleep(1);
+
+			// Each Clear drops the redirect or before-download event the task's worker waits on.
+			while(Hits("/page") < 2 && DateTime.Now < end)
+				mgr.Clear();
+			Assert.Equal(2, Hits("/page"));
 		}
 
 		[Fact]
