@@ -1025,11 +1025,22 @@ namespace Veldaren.Net.HttpEx
 						MakeNextStep(taskCtx);
                     }
                 
-                    // Any other status (neither success nor redirect) ends the step here with no
-                    // event raised.
+                    // A cancelled redirect ends the step here with no event raised.
                     return;
                 }
-                
+
+                // Any other status (neither success nor redirect) fails the task with its code.
+                ErrorInfo errInfo=new ErrorInfo();
+                errInfo.errorType=ErrorType.FailedHttpLevel;
+                errInfo.httpCode=rHttpsDriver==null ? rhParser.HttpCode : rHttpsDriver.webResp.StatusCode;
+
+                try
+                {
+                    rHttpsDriver.webResp.Close();
+                }
+                catch{}
+
+                RaiseError(taskCtx,errInfo);
             }
             else
             {

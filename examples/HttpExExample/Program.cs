@@ -52,7 +52,7 @@ namespace HttpExExample
 				mgr.AddTask(task);
 			}
 
-			// A status that is neither success nor redirect raises no event: give up after 30 s.
+			// Give up on the tasks still unanswered after 30 s.
 			while(pending > 0 && answered.WaitOne(30000))
 			{}
 			mgr.StopService();

@@ -70,6 +70,7 @@ namespace Veldaren.Tests
 			if(path == "/r1") { resp.StatusCode = 302; resp.RedirectLocation = root + "r2"; }
 			else if(path == "/r2") { resp.StatusCode = 301; resp.RedirectLocation = "/page"; }
 			else if(path == "/loop") { resp.StatusCode = 302; resp.RedirectLocation = "/loop"; }
+			else if(path == "/missing") resp.StatusCode = 404;
 			else if(path == "/form") body = ctx.Request.HttpMethod + " " + new StreamReader(ctx.Request.InputStream).ReadToEnd();
 			byte[] b = Encoding.ASCII.GetBytes(body);
 			resp.ContentType = "text/html";
@@ -228,6 +229,20 @@ namespace Veldaren.Tests
 			Assert.False(loop.succeed);
 			Assert.Equal(HttpStatusCode.Conflict, loop.errorInfo.httpCode);
 			Assert.Equal(51, loop.tracePath.Count);
+		}
+
+		[Fact]
+		public void HttpExNotFoundFailsTheTaskWithItsCode()
+		{
+			mgr.StartService();
+			mgr.AddTask(NewTask<HttpDownloadResourceTask>(root + "missing", HttpTaskMethod.Get));
+			DownloadCompleteEventArg missing = Next<DownloadCompleteEventArg>();
+			Assert.False(missing.succeed);
+			Assert.Equal(ErrorType.FailedHttpLevel, missing.errorInfo.errorType);
+			Assert.Equal(HttpStatusCode.NotFound, missing.errorInfo.httpCode);
+
+			mgr.AddTask(NewTask<HttpFindEndPointTask>(root + "missing", HttpTaskMethod.Get));
+			Assert.Equal(HttpStatusCode.NotFound, Next<EndPointReachedEventArg>().errorInfo.httpCode);
 		}
 	}
 }
