@@ -951,20 +951,9 @@ namespace Veldaren.Net.HttpEx
                                 if(qq)
                                 {
                                     // Пришел неполный URL для редиректа , он представлен как (в некоторых случаях) : /D/... , ...., D/... , /.. , ..
+                                    // It is resolved against the current URL, as on the plain HTTP path.
 
-                                    string constructedUrl=taskCtx.currentTask.EndPoint.Url.Uri.AbsoluteUri;
-                                    string constructedUrl2=taskCtx.currentTask.EndPoint.Url.Uri.PathAndQuery;
-
-                                    // Убиваем конец URL-а - с того места где начинается путь и запрос он уже не нужен
-                                    if(constructedUrl2.Length>1)
-                                    {
-                                        int constructedUrl1End=constructedUrl.IndexOf('/',9);
-                                        if(constructedUrl1End>9)
-                                        {
-                                            constructedUrl=constructedUrl.Substring(0,constructedUrl1End+1);
-                                        }
-                                    }
-                                    redirEventArg.Url=constructedUrl;
+                                    redirEventArg.Url=new Uri(taskCtx.currentTask.EndPoint.Url.Uri,rHttpsDriver.webResp.Headers["Location"]).AbsoluteUri;
                                 }
                                 else
                                 {
