@@ -99,12 +99,12 @@ namespace Veldaren.Net.HttpEx
 		}
 
 		/// <summary>
-		/// Hashes by reference while == compares Ids, so equal tasks can hash differently in a
+		/// Hashes the Id, as == compares Ids, so a task and its copy find each other in a
 		/// Hashtable.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return taskId.GetHashCode();
 		}
 
 		public static bool operator == (HttpTask t1, HttpTask t2)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
@@ -123,6 +124,20 @@ namespace Veldaren.Tests
 			Assert.Equal("text/html", done.resInfo.contentType);
 			Assert.Equal(18, done.resInfo.contenLength);
 			Assert.Equal(new object[] { root + "r1", root + "r2", root + "page" }, done.tracePath.ToArray());
+		}
+
+		[Fact]
+		public void HttpExEventTaskIsFoundInAHashtableOfAddedTasks()
+		{
+			HttpDownloadResourceTask task = NewTask<HttpDownloadResourceTask>(root + "page", HttpTaskMethod.Get);
+			Hashtable added = new Hashtable();
+			added[task] = "page";
+			mgr.StartService();
+			mgr.AddTask(task);
+
+			DownloadCompleteEventArg done = Next<DownloadCompleteEventArg>();
+			Assert.NotSame(task, done.currentTask);
+			Assert.Equal("page", added[done.currentTask]);
 		}
 
 		[Fact]
