@@ -62,6 +62,7 @@ namespace Veldaren.Net.HttpEx
 		public bool MakePostRequest(UriCracker3 uri)
 		{
 			bool bResult = false;
+			Socket sock = null;
 			try
 			{
 				IUriCracker uriObj = (IUriCracker)uri;
@@ -71,7 +72,7 @@ namespace Veldaren.Net.HttpEx
 					= Dns.Resolve(uriObj.Host).AddressList[0];
 				IPEndPoint dstPoint = new IPEndPoint(dstAddr, uriObj.Port);
 
-				Socket sock = new Socket(AddressFamily.InterNetwork, 
+				sock = new Socket(AddressFamily.InterNetwork, 
 					SocketType.Stream, ProtocolType.Tcp);
 				// The socket is stored in the context before Connect, so other code can close it
 				// to abort a blocked call.
@@ -151,7 +152,6 @@ namespace Veldaren.Net.HttpEx
 				httpPosPkt = null;
 				byteArr1 = null;
 				sock = null;
-				// Every exit before this one leaves the socket open.
 				GC.Collect();
 				return true;
 			}
@@ -159,12 +159,19 @@ namespace Veldaren.Net.HttpEx
 			{
 				bResult = false;
 			}
+			finally
+			{
+				// Closes the socket on every exit, the early returns included.
+				if(sock != null)
+					sock.Close();
+			}
 			return bResult;
 		}
 
 		public bool MakeGetRequest(UriCracker3 uri)
 		{
 			bool bResult = false;
+			Socket sock = null;
 			try
 			{
 				IUriCracker uriObj = (IUriCracker)uri;
@@ -174,7 +181,7 @@ namespace Veldaren.Net.HttpEx
 					= Dns.Resolve(uriObj.Host).AddressList[0];
 				IPEndPoint dstPoint = new IPEndPoint(dstAddr, uriObj.Port);
 
-				Socket sock = new Socket(AddressFamily.InterNetwork, 
+				sock = new Socket(AddressFamily.InterNetwork, 
 					SocketType.Stream, ProtocolType.Tcp);
 				taskCtx.workers.wSock = sock;
 
@@ -231,6 +238,12 @@ namespace Veldaren.Net.HttpEx
 			catch(Exception)
 			{
 				bResult = false;
+			}
+			finally
+			{
+				// Closes the socket on every exit, the early returns included.
+				if(sock != null)
+					sock.Close();
 			}
 			return bResult;
 		}
@@ -346,6 +359,7 @@ namespace Veldaren.Net.HttpEx
 			ref string strData, int dirtyTimeout /*In Milliseconds*/)
 		{
 			bool bResult = false;
+			Socket sock = null;
 			try
 			{
 				IUriCracker uriObj = (IUriCracker)uri;
@@ -355,7 +369,7 @@ namespace Veldaren.Net.HttpEx
 					= Dns.Resolve(uriObj.Host).AddressList[0];
 				IPEndPoint dstPoint = new IPEndPoint(dstAddr, uriObj.Port);
 
-				Socket sock = new Socket(AddressFamily.InterNetwork, 
+				sock = new Socket(AddressFamily.InterNetwork, 
 					SocketType.Stream, ProtocolType.Tcp);
 
 				sock.Connect(dstPoint);
@@ -539,6 +553,12 @@ namespace Veldaren.Net.HttpEx
 			{
 				bResult = false;
 			}
+			finally
+			{
+				// Closes the socket on every exit, the early returns included.
+				if(sock != null)
+					sock.Close();
+			}
 			return bResult;
 		}
 
@@ -553,6 +573,7 @@ namespace Veldaren.Net.HttpEx
 			ref string strData, int dirtyTimeout /*In Milliseconds*/)
 		{
 			bool bResult = false;
+			Socket sock = null;
 
 			try
 			{
@@ -565,7 +586,7 @@ namespace Veldaren.Net.HttpEx
 				IPEndPoint dstPoint = 
 					new IPEndPoint(dstAddr, uriObj.Port);
 
-				Socket sock = new Socket(AddressFamily.InterNetwork, 
+				sock = new Socket(AddressFamily.InterNetwork, 
 					SocketType.Stream, ProtocolType.Tcp);
 
 				sock.Connect(dstPoint);
@@ -761,6 +782,12 @@ namespace Veldaren.Net.HttpEx
 			catch(Exception)
 			{
 				bResult = false;
+			}
+			finally
+			{
+				// Closes the socket on every exit, the early returns included.
+				if(sock != null)
+					sock.Close();
 			}
 			return bResult;
 		}
