@@ -619,8 +619,9 @@ namespace Veldaren.Net.HttpEx
 				sock.Receive(resBytes);
 				resParser.RawData = resBytes;
 
+				// Without 100 Continue no body is sent and no data comes back.
 				if(resParser.HttpCode != HttpStatusCode.Continue)
-					return true;
+					return false;
 
 				//send the form body
 				int len2 = httpPosPkt.PostData.Length;
