@@ -83,6 +83,8 @@ namespace Veldaren.Net.HttpEx
             }
             catch
             {
+                // Aborting the request closes a request stream left open and its connection.
+                request.Abort();
                 return false;
             }
 			return true;
