@@ -1,9 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using Veldaren.Net;
@@ -18,6 +21,7 @@ namespace Veldaren.Tests
 	public class HttpExTests : IDisposable
 	{
 		private HttpListener listener = new HttpListener();
+		private TcpListener tls = null;
 		private string root;
 		private DownloadingManager mgr = new DownloadingManager();
 		private BlockingCollection<EventArgs> events = new BlockingCollection<EventArgs>();
@@ -40,6 +44,8 @@ namespace Veldaren.Tests
 		{
 			mgr.StopService();
 			listener.Close();
+			if(tls != null) tls.Stop();
+			ServicePointManager.ServerCertificateValidationCallback = null;
 		}
 
 		private static int FreePort()
@@ -88,6 +94,63 @@ namespace Veldaren.Tests
 			T task = new T();
 			task.EndPoint = ep;
 			return task;
+		}
+
+		/// <summary>
+		/// A certificate for CN=127.0.0.1 made by openssl, in a PKCS#12 form that Mono reads.
+		/// </summary>
+		private static X509Certificate2 SelfSignedCert()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(dir);
+			foreach(string args in new string[] {
+				"req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 2 -subj /CN=127.0.0.1",
+				"pkcs12 -export -inkey key.pem -in cert.pem -out cert.pfx -passout pass: -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1" })
+				Process.Start(new ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false }).WaitForExit();
+			X509Certificate2 cert = new X509Certificate2(Path.Combine(dir, "cert.pfx"), "");
+			Directory.Delete(dir, true);
+			return cert;
+		}
+
+		/// <summary>
+		/// Starts a TLS server on 127.0.0.1 and returns its root URL. /dir/r answers a redirect to
+		/// the relative "page", a POST gets its method and body back, anything else an empty page.
+		/// Requests trust its certificate and no other.
+		/// </summary>
+		private string StartTls()
+		{
+			X509Certificate2 cert = SelfSignedCert();
+			tls = new TcpListener(IPAddress.Loopback, 0);
+			tls.Start();
+			new Thread(() =>
+			{
+				try
+				{
+					while(true)
+					{
+						SslStream ssl = new SslStream(new NetworkStream(tls.AcceptSocket(), true));
+						ssl.AuthenticateAsServer(cert);
+						StreamReader r = new StreamReader(ssl, Encoding.ASCII);
+						string[] request = r.ReadLine().Split(' ');
+						int length = 0;
+						for(string h = r.ReadLine(); h != ""; h = r.ReadLine())
+						{
+							if(h.StartsWith("Content-Length:")) length = int.Parse(h.Substring(15));
+							if(h == "Expect: 100-continue") ssl.Write(Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"), 0, 25);
+						}
+						char[] body = new char[length];
+						for(int n = 0; n < length; n += r.Read(body, n, length - n)) {}
+						string page = request[0] == "POST" ? "POST " + new string(body) : "";
+						string answer = request[1] == "/dir/r" ? "302 Found\r\nLocation: page" : "200 OK";
+						byte[] b = Encoding.ASCII.GetBytes("HTTP/1.1 " + answer + "\r\nContent-Length: " + page.Length + "\r\nConnection: close\r\n\r\n" + page);
+						ssl.Write(b, 0, b.Length);
+						ssl.Close();
+					}
+				}
+				catch {}
+			}) { IsBackground = true }.Start();
+			ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => c.GetCertHashString() == cert.GetCertHashString();
+			return "https://127.0.0.1:" + ((IPEndPoint)tls.LocalEndpoint).Port + "/";
 		}
 
 		private int Hits(string path)
@@ -152,6 +215,30 @@ namespace Veldaren.Tests
 			Assert.Same(task, reached.realTask);
 			Assert.Equal(root + "page", reached.currentTask.EndPoint.Url.Uri.AbsoluteUri);
 			Assert.Equal(3, reached.tracePath.Count);
+		}
+
+		[Fact]
+		public void HttpExHttpsRedirectFollowsARelativeLocation()
+		{
+			string https = StartTls();
+			mgr.StartService();
+			mgr.AddTask(NewTask<HttpFindEndPointTask>(https + "dir/r", HttpTaskMethod.Get));
+
+			EndPointReachedEventArg reached = Next<EndPointReachedEventArg>();
+			Assert.True(reached.succeed);
+			Assert.Equal(https + "dir/page", reached.currentTask.EndPoint.Url.Uri.AbsoluteUri);
+		}
+
+		[Fact]
+		public void HttpExHttpsPostsAForm()
+		{
+			string https = StartTls();
+			mgr.StartService();
+			mgr.AddTask(NewTask<HttpDownloadResourceTask>(https + "form?a=1&b=two", HttpTaskMethod.Post));
+
+			DownloadCompleteEventArg done = Next<DownloadCompleteEventArg>();
+			Assert.True(done.succeed);
+			Assert.Equal("POST a=1&b=two", done.data);
 		}
 
 		[Fact]
