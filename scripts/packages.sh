@@ -5,7 +5,7 @@ export DEBIAN_FRONTEND=noninteractive
 apt-get update -q
 apt-get install -y -q --no-install-recommends mono-devel libmono-system-windows-forms4.0-cil \
     xvfb xauth x11-utils locales gcc libc6-dev libx11-dev microsocks xchm fp-utils-3.2.2 fonts-wine fontconfig \
-    python3-fonttools fonts-dejavu-core fonts-liberation2 xdg-utils
+    python3-fonttools fonts-dejavu-core fonts-liberation2 xdg-utils openssl
 # The forms are laid out for Tahoma, a line 14 px at 8.25 pt: Wine's metric twin of it. Wine's copy
 # asks for its typographic metrics, whose line gap makes a line one em (11 px) for libgdiplus; the
 # copy made here takes Windows' line spacing (win ascent and descent) into that gap, so libgdiplus
