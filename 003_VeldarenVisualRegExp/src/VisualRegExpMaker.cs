@@ -176,7 +176,7 @@ namespace Veldaren.VisualRegExp
 			if(pNode!=null)
 				pNode.Nodes.Insert(iEof, tNode);	// Insert in middle
 			else	
-				mainTree.Nodes.Add(tNode);	// Insert to root
+				mainTree.Nodes.Insert(iEof, tNode);	// Insert to root
 		}
 
 
@@ -326,7 +326,7 @@ namespace Veldaren.VisualRegExp
 			if(pNode!=null)
 				pNode.Nodes.Insert(ePos, tNode);	// Insert in parental node
 			else	
-				mainTree.Nodes.Add(tNode);			// Insert to root
+				mainTree.Nodes.Insert(ePos, tNode);	// Insert to root
 
 
 			// Now we must hang up stepsons object rounds (in case where we move logicals)

@@ -234,5 +234,28 @@ namespace Veldaren.Tests
             again.Close();
             Assert.False(((IRegExpMgr)again).Accepted);
         }
+
+        [Fact]
+        public void Dialog_TermAddedWithNothingSelected_StandsWhereItsXmlIs()
+        {
+            TreeXmlizer tx = new TreeXmlizer(null);
+            Text(tx, "0", Word("a"));
+
+            VisualRegExpMaker maker = new VisualRegExpMaker();
+            ((IRegExpMgr)maker).XmlData = tx.Document.OuterXml;
+            maker.Show();
+            TreeView tree = Field<TreeView>(maker, "mainTree");
+            tree.SelectedNode = null;
+            Field<Button>(maker, "btnAnd").PerformClick();
+
+            // The new term is the first element of the root, so it is the first node too.
+            XmlElement root = Field<TreeXmlizer>(maker, "treeXmlz").Document.DocumentElement;
+            Assert.Equal("And", ((XmlElement)root.FirstChild).GetAttribute("ScreenName"));
+            Assert.Equal(2, tree.Nodes.Count);
+            Assert.Equal("And", tree.Nodes[0].Text);
+
+            WhenModal(delegate(Form box) { Press(box, "No"); });
+            maker.Close();
+        }
     }
 }
