@@ -198,10 +198,11 @@ namespace Veldaren.VisualRegExp
             {
                 // Connectors go only between non-empty pieces; "Or" over children "a" and "b"
                 // gives "(a|b)".
-                if (reExp.Length > 0)
-                    reExp += Term.TermConnector.GetFor(logicalType);
                 Term childTerm = new Term(childElem);
-                reExp += childTerm.Evaluate();
+                string childExp = childTerm.Evaluate();
+                if (reExp.Length > 0 && childExp.Length > 0)
+                    reExp += Term.TermConnector.GetFor(logicalType);
+                reExp += childExp;
             }
 
             //Add term prologue/trailler to define term evaluation sequences.

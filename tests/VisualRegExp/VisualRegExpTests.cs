@@ -143,6 +143,21 @@ namespace Veldaren.Tests
             Assert.Equal("(ok)", Generate(tx, true, false));
         }
 
+        [Fact]
+        public void EmptyLaterTerm_AddsNoAlternative()
+        {
+            TreeXmlizer tx = new TreeXmlizer(null);
+            Logical(tx, "0", LogicalNodeType.Or);
+            Text(tx, "0.0", Word("ok"));
+            Text(tx, "0.1", Range("a", ""));
+            Logical(tx, "0.2", LogicalNodeType.Not);
+
+            string re = Generate(tx, true, false);
+
+            Assert.Equal("(ok)", re);
+            Assert.DoesNotMatch(re, "nothing here");
+        }
+
         // ---- the dialog (needs a display) ----
 
         static T Field<T>(object o, string name)
