@@ -520,7 +520,9 @@ namespace Veldaren.VisualRegExp
 
 		private void btnChange_Click(object sender, System.EventArgs e)
 		{
-			this.ProcessNodeChanging();
+			// With nothing selected there is no term to change
+			if(this.mainTree.SelectedNode!=null)
+				this.ProcessNodeChanging();
 			this.UpdatePreview();
 		}
 

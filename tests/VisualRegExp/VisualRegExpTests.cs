@@ -272,5 +272,22 @@ namespace Veldaren.Tests
             WhenModal(delegate(Form box) { Press(box, "No"); });
             maker.Close();
         }
+
+        [Fact]
+        public void Dialog_ChangeWithNothingSelected_ChangesNothing()
+        {
+            VisualRegExpMaker maker = new VisualRegExpMaker();
+            maker.Show();
+            TreeView tree = Field<TreeView>(maker, "mainTree");
+            tree.SelectedNode = null;
+
+            Field<Button>(maker, "btnChange").PerformClick();
+
+            Assert.Empty(tree.Nodes);
+            Assert.Equal(string.Empty, Field<TextBox>(maker, "txtPreview").Text);
+
+            WhenModal(delegate(Form box) { Press(box, "No"); });
+            maker.Close();
+        }
     }
 }
