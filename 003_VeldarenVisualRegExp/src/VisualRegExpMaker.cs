@@ -123,7 +123,9 @@ namespace Veldaren.VisualRegExp
 				xDoc.LoadXml(this.xmlString);
 
 				XmlTreezer	tNodeCollector=new XmlTreezer(mainTree,xDoc,imgLocicals);
-				tNodeCollector.LoadDoc2View();
+				// A tree saved empty has no term to load
+				if(xDoc.DocumentElement.HasChildNodes)
+					tNodeCollector.LoadDoc2View();
 
 				// Create a worker around these xml tree structure
 				treeXmlz	= new TreeXmlizer(mainTree,xDoc);

@@ -289,5 +289,23 @@ namespace Veldaren.Tests
             WhenModal(delegate(Form box) { Press(box, "No"); });
             maker.Close();
         }
+
+        [Fact]
+        public void Dialog_ReopensATreeSavedEmpty()
+        {
+            VisualRegExpMaker maker = new VisualRegExpMaker();
+            maker.Show();
+            WhenModal(delegate(Form box) { Press(box, "Yes"); });
+            maker.Close();
+
+            VisualRegExpMaker again = new VisualRegExpMaker();
+            ((IRegExpMgr)again).XmlData = ((IRegExpMgr)maker).XmlData;
+            WhenModal(delegate(Form box) { Press(box, "No"); });
+            again.Show();
+            Assert.Empty(Field<TreeView>(again, "mainTree").Nodes);
+            Assert.Equal(string.Empty, Field<TextBox>(again, "txtPreview").Text);
+
+            again.Close();
+        }
     }
 }
