@@ -289,8 +289,9 @@ namespace Veldaren.VisualRegExp
                             char lCh = range.LastChar[0];
                             fChar = (fCh < lCh ? fCh : lCh).ToString();
                             lChar = (fCh > lCh ? fCh : lCh).ToString();
+                            // A last character "]" is escaped, or it would close the class.
                             reExp = @"[" + (isNegativeRange ? @"^" : string.Empty)
-                                + Regex.Escape(fChar) + "-" + Regex.Escape(lChar)
+                                + Regex.Escape(fChar) + "-" + Regex.Escape(lChar).Replace("]", @"\]")
                                     + (advChars ? "\r\t\n" : "") + @"]";
                         }
             // Quantifiers are applied only to lists and ranges; words and numbers always match

@@ -107,6 +107,18 @@ namespace Veldaren.Tests
         }
 
         [Fact]
+        public void RangeEndingInBracket_KeepsItsClass()
+        {
+            TreeXmlizer tx = new TreeXmlizer(null);
+            Text(tx, "0", Range("]", "A"));
+
+            string re = "^" + Generate(tx, false, false) + "$";
+
+            Assert.Matches(re, "Z]");
+            Assert.DoesNotMatch(re, "a");
+        }
+
+        [Fact]
         public void AdvancedOptions_IgnoreCaseAndSpecialChars()
         {
             TreeXmlizer tx = new TreeXmlizer(null);
