@@ -102,11 +102,18 @@ namespace Veldaren.VisualRegExp
 			txtWriter.Indentation	= 4;
 			
 			XmlDocument	xDoc=new XmlDocument();
-			xDoc.LoadXml(data);
-			xDoc.WriteTo(txtWriter);
+			try
+			{
+				xDoc.LoadXml(data);
+				xDoc.WriteTo(txtWriter);
 
-			txtWriter.Flush();
-			txtWriter.Close();
+				txtWriter.Flush();
+			}
+			finally
+			{
+				// The file is closed even when the data cannot be parsed or written.
+				txtWriter.Close();
+			}
 
 			txtWriter=null;
 			xDoc=null;
