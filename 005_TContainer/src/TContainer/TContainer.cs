@@ -47,8 +47,8 @@ namespace TContainer
                 else
                     System.Diagnostics.Process.GetCurrentProcess().Kill();
             }
-            // The splash is shown and painted before the slow load, and lload keeps repainting it
-            // from another thread.
+            // The splash is shown and painted before the slow load, and lload keeps posting
+            // repaints to it from another thread.
             pre = new Loading();
             pre.Show();
             Application.DoEvents();
@@ -79,12 +79,13 @@ namespace TContainer
         {
             try
             {
-                // Repaints every 50 ms until the constructor sets pre to null. Any exception also
-                // ends the loop.
+                // Posts a repaint every 50 ms until the constructor sets pre to null; the splash is
+                // repainted on its own thread when that thread handles its messages. Any exception
+                // also ends the loop.
                 while (pre != null)
                 {
                     Thread.Sleep(50);
-                    pre.Refresh();
+                    pre.BeginInvoke(new MethodInvoker(pre.Refresh));
                 }
             }
             catch (Exception) { };
