@@ -287,10 +287,16 @@ namespace Veldaren.Net.NewsSpider
 		{
 			try
 			{
-				// Before StartGetting nntpAgent is null, so this throws and the catch skips
-				// straight to closing.
+				// Until the worker has made its agent and begun to connect, the agent or its
+				// connection is null and Quit throws; the worker is aborted all the same.
 				nntpAgent.Quit();
 				nntpAgent						= null;
+			}
+			catch
+			{
+			}
+			try
+			{
 				// Abort alone: on Mono an Interrupt just before it can end the whole process.
 				workerThread.Abort();
 			}
