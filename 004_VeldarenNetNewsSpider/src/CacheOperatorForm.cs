@@ -155,6 +155,7 @@ namespace Veldaren.Net.NewsSpider
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "News groups cache";
 			this.TopMost = true;
+			this.Closed += new System.EventHandler(this.CacheOperatorForm_Closed);
 			this.ResumeLayout(false);
 
 		}
@@ -307,6 +308,27 @@ namespace Veldaren.Net.NewsSpider
 			// pressing Stop earlier leaves it false.
 			if(this.btnCancel.Text=="Finish")	accepted	= !excepted;
 			this.Close();
+		}
+
+		private void CacheOperatorForm_Closed(object sender, System.EventArgs e)
+		{
+			// The title-bar close box ends a run still going as Stop does, so no worker or
+			// connection outlives the dialog; after Stop or Finish there is nothing left to end.
+			try
+			{
+				nntpAgent.Quit();
+				nntpAgent						= null;
+			}
+			catch
+			{
+			}
+			try
+			{
+				workerThread.Abort();
+			}
+			catch
+			{
+			}
 		}
 	}
 }

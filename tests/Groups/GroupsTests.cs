@@ -335,6 +335,40 @@ namespace Veldaren.Tests
         }
 
         [Fact]
+        public void Cache_CloseBoxMidDownload_EndsTheRunAndStoresNothing()
+        {
+            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
+            l.Start();
+            System.Threading.Thread server = new System.Threading.Thread(() => ListServer(l));
+            server.IsBackground = true;
+            server.Start();
+            int row = AddServer("127.0.0.2", ((IPEndPoint)l.LocalEndpoint).Port);
+            GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
+            System.Threading.Thread worker = null;
+            using (Steps s = new Steps(
+                Steps.Choose(row),
+                st =>
+                {
+                    Form f = Steps.Find("CacheOperatorForm");
+                    if (f == null || int.Parse("0" + ((TextBox)F(f, "txtLastRecieved")).Text) < 3000) return false;
+                    worker = (System.Threading.Thread)F(f, "workerThread");
+                    // What the title-bar close box does.
+                    f.BeginInvoke((MethodInvoker)f.Close);
+                    return true;
+                }))
+            {
+                Call(cash, "btnNewCache_Click");
+                s.Done();
+            }
+            Assert.True(worker.Join(5000), "the download runs on after the close");
+            Assert.True(server.Join(5000), "the connection stays open after the close");
+            l.Stop();
+
+            Assert.Equal(0, Rows(cash, "lstCashedGroups").Items.Count);
+            Assert.Equal(new[] { Path.Combine(Path.Combine("Data", "Cache"), "CacheIndex.xlist") }, Directory.GetFiles(Path.Combine("Data", "Cache")));
+        }
+
+        [Fact]
         public void Cache_ServerDown_WarnsOverTheDialogAndStoresNothing()
         {
             // A port on which nothing listens any more.
