@@ -96,9 +96,10 @@ namespace Veldaren.Net.NewsSpider
 					{
 						// remove from caching list
 						xmlElements.RemoveAt(i);
-						// remove from index document
-						XmlElement xCache	= (XmlElement)xDoc.DocumentElement.ChildNodes[i];
-						xDoc.DocumentElement.RemoveChild(xCache);
+						// remove from index document, by the entry's own node: one added since the
+						// last SaveData is not in it yet
+						if(null!=xElm.ParentNode)
+							xElm.ParentNode.RemoveChild(xElm);
 
 						string guid			= xElm.GetElementsByTagName(XmlSpcs.GUID.ToString()).Item(0).InnerText;
 						// The break means only the first matching entry and its file are removed.

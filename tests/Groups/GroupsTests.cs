@@ -423,6 +423,16 @@ namespace Veldaren.Tests
         }
 
         [Fact]
+        public void Cache_RemoveBeforeSave_DropsEntryAndFile()
+        {
+            CacheOperator.AddEntry(Server, new ArrayList(new[] { new GroupItem("test.spider.text", 3, 1, true) }));
+            CacheOperator.RemoveEntry(Server);
+
+            Assert.False(CacheOperator.IsContain(Server));
+            Assert.Empty(Directory.GetFiles(Path.Combine("Data", "Cache")));
+        }
+
+        [Fact]
         public void Cache_KeptOnDisk_BackAtNextStart()
         {
             NewEntry(new TreeNode());
