@@ -513,7 +513,8 @@ namespace Veldaren.Net.NewsSpider
 			this.lServers.Items.Add(new ListViewItem(groupsVItem.GList.ServerSettings.ServerName,1));
 			serverSettings=groupsVItem.GList.ServerSettings;
 
-			selectedGroups=groupsVItem.GList.GroupsNames;
+			// A copy: the list keeps its groups until btnSave stores the edited ones.
+			selectedGroups=new ArrayList(groupsVItem.GList.GroupsNames);
 			this.forceRedraw();
 			lServers.Enabled=false;
 		}

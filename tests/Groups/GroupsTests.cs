@@ -587,6 +587,52 @@ namespace Veldaren.Tests
             Assert.Contains("DescriptionParam=\"two groups\"", File.ReadAllText(Path.Combine("Data", "groups.xlist")));
         }
 
+        // Opens the saved list 0 in the editor, takes the steps on its all-groups tab once its views
+        // are shown, presses the button the steps name, then takes the steps that follow.
+        private static void Edit(GroupsListsView view, Func<GroupsListEditor_New, string> steps, params Func<Steps, bool>[] then)
+        {
+            view.listGroups.Items[0].Selected = true;
+            GroupsListEditor_New ed = null;
+            List<Func<Steps, bool>> list = new List<Func<Steps, bool>>();
+            list.Add(st =>
+            {
+                Form f = Steps.Find("GroupsListEdForm_New");
+                if (f == null) return false;
+                ed = (GroupsListEditor_New)F(f, "groupsListEditor1");
+                return Shown(ed.lAll) && Shown(ed.lSubscribed);
+            });
+            list.Add(st =>
+            {
+                ((TabControl)F(ed, "tabControl1")).SelectedIndex = 1;
+                Steps.Click(ed.ParentForm, steps(ed));
+                return true;
+            });
+            list.AddRange(then);
+            using (Steps s = new Steps(list.ToArray()))
+            {
+                Call(view, "btnProperties_Click");
+                if (ed != null) ed.ParentForm.Dispose();
+                s.Done();
+            }
+        }
+
+        [Fact]
+        public void Lists_Edit_CancelKeepsTheList()
+        {
+            GroupsListsView view = Pane<GroupsListsView>(new TreeNode());
+            SavedList(view, "Kept", "test.spider.text");
+            Edit(view, ed =>
+            {
+                Pick(ed.lAll, "test.spider.bin");
+                ((Button)F(ed, "bSubscribe")).PerformClick();
+                Pick(ed.lAll, "test.spider.text");
+                ((Button)F(ed, "bUnsubscribe")).PerformClick();
+                return "btnCancel";
+            });
+
+            Assert.Equal(new[] { "test.spider.text" }, ListNames(0));
+        }
+
         [Fact]
         public void Lists_Delete_DropsRowNodeAndElement()
         {
