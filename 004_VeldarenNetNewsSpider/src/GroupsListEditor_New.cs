@@ -756,8 +756,9 @@ namespace Veldaren.Net.NewsSpider
 		/// <summary>
 		/// Unchecking removes the first name match from selectedGroups and clears the flag on the
 		/// matching row in each view; rows stay in lSubscribed, only unchecked. Checking adds
-		/// lvi.Tag and sets the flags, and appends an lSubscribed row only when none matches. Rows
-		/// are matched by their Text against GroupName.
+		/// lvi.Tag unless a group of that name is already in, sets the flags, and appends an
+		/// lSubscribed row only when none matches. Rows are matched by their Text against
+		/// GroupName.
 		/// </summary>
 		private void checkGroup(ListViewItem lvi, bool uncheck)
 		{
@@ -817,7 +818,12 @@ namespace Veldaren.Net.NewsSpider
 			}
 			else 
 			{
-				selectedGroups.Add(lvi.Tag);
+				bool isSelected=false;
+				foreach(GroupItem gi in selectedGroups)
+					if(gi.GroupName==((GroupItem)lvi.Tag).GroupName)
+						isSelected=true;
+				if(!isSelected)
+					selectedGroups.Add(lvi.Tag);
 
 				for(int i=0; i<lAll.Items.Count; i++)
 				{

@@ -634,6 +634,23 @@ namespace Veldaren.Tests
         }
 
         [Fact]
+        public void Lists_Edit_SubscribingASubscribedGroupKeepsOneCopy()
+        {
+            GroupsListsView view = Pane<GroupsListsView>(new TreeNode());
+            SavedList(view, "Once", "test.spider.text");
+            Edit(view, ed =>
+            {
+                Pick(ed.lAll, "test.spider.text", "test.spider.bin");
+                ((Button)F(ed, "bSubscribe")).PerformClick();
+                Pick(ed.lAll, "test.spider.text");
+                ((Button)F(ed, "bUnsubscribe")).PerformClick();
+                return "btnSave";
+            }, Steps.Answer(DialogResult.Yes));
+
+            Assert.Equal(new[] { "test.spider.bin" }, ListNames(0));
+        }
+
+        [Fact]
         public void Lists_Delete_DropsRowNodeAndElement()
         {
             TreeNode root = new TreeNode();
