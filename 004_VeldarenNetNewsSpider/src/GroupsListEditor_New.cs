@@ -520,9 +520,9 @@ namespace Veldaren.Net.NewsSpider
 		}
 
 		/// <summary>
-		/// Clears all three views, loads this server's groups from cache or by download, then adds
-		/// every group whose name contains the filter to lAll, and also to lSubscribed when it is
-		/// in selectedGroups. needUpdate also starts the new-groups query.
+		/// Clears the views (lNew only when needUpdate), loads this server's groups from cache or by
+		/// download, then adds every group whose name contains the filter to lAll, and also to
+		/// lSubscribed when it is in selectedGroups. needUpdate also starts the new-groups query.
 		/// </summary>
 		private void redrawGroups( bool needUpdate)
 		{
@@ -532,7 +532,10 @@ namespace Veldaren.Net.NewsSpider
 			ArrayList lis=(ArrayList)groups[serverSettings.ServerName];
 
 
-			lNew.clearItems();
+			// The new groups stay through filter redraws; only a redraw that asks the server
+			// again starts them afresh.
+			if(needUpdate)
+				lNew.clearItems();
 			lSubscribed.clearItems();
 			lAll.clearItems();
 
@@ -985,7 +988,9 @@ namespace Veldaren.Net.NewsSpider
 			if(DateTime.Now.Date==lastUpdated.Date)
 				return;
 
-			lUpdating.Visible=true;
+			// The label is changed on the editor's thread; an editor already closed has none.
+			try{ BeginInvoke((MethodInvoker)delegate{ lUpdating.Visible=true; }); }
+			catch{}
 
 
 			NNTPlib nntp;
@@ -1020,13 +1025,16 @@ namespace Veldaren.Net.NewsSpider
 			}
 			catch{}
 			
-			lUpdating.Visible=false;
+			try{ BeginInvoke((MethodInvoker)delegate{ lUpdating.Visible=false; }); }
+			catch{}
 		}
 
 		
 		/// <summary>
-		/// The sender is the received GroupItem; it is added to the cache, then to lAll and lNew
-		/// unchecked, whatever the current filter. Any exception is ignored for that group only.
+		/// The sender is the received GroupItem; it is added to the cache, then, on the editor's
+		/// thread, to the editor's copy of the cached list, which later filter redraws read, and to
+		/// lAll and lNew unchecked, whatever the current filter. Any exception is ignored for that
+		/// group only.
 		/// </summary>
 		private void OnAddGroup(object sender, EventArgs evArg){
 			try
@@ -1039,8 +1047,12 @@ namespace Veldaren.Net.NewsSpider
 
 				GroupItem gi=(GroupItem)sender;
 				lvGroupItem lfi=new lvGroupItem(gi,false);
-				lAll.Items.Add(lfi);
-				lNew.Items.Add(lfi);
+				Invoke((MethodInvoker)delegate
+				{
+					((ArrayList)groups[this.serverSettings.ServerName]).Add(gi);
+					lAll.Items.Add(lfi);
+					lNew.Items.Add(lfi);
+				});
 			}
 			catch{}
 		}

@@ -651,6 +651,53 @@ namespace Veldaren.Tests
         }
 
         [Fact]
+        public void Lists_Edit_GroupNewOnServerStaysThroughTheFilter()
+        {
+            GroupsListsView view = Pane<GroupsListsView>(new TreeNode());
+            SavedList(view, "Fresh", "test.spider.text");
+            // The cache was last updated yesterday, so the editor asks the server for new groups.
+            foreach (XmlElement entry in (ArrayList)typeof(CacheOperator).GetField("xmlElements", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+                entry["LastUpdated"].InnerText = DateTime.Now.AddDays(-1).ToShortDateString();
+            string name = "test.spider.fresh" + DateTime.Now.Ticks;
+            List<string> all = null, fresh = null;
+            Innd("newgroup " + name + " y h9");
+            try
+            {
+                view.listGroups.Items[0].Selected = true;
+                GroupsListEditor_New ed = null;
+                using (Steps s = new Steps(
+                    st =>
+                    {
+                        Form f = Steps.Find("GroupsListEdForm_New");
+                        if (f == null) return false;
+                        ed = (GroupsListEditor_New)F(f, "groupsListEditor1");
+                        foreach (lvGroupItem it in ed.lNew.Items) if (it.gi.GroupName == name) return true;
+                        return false;
+                    },
+                    st =>
+                    {
+                        ((TextBox)F(ed, "tFilter")).Text = "spider.fresh";
+                        all = new List<string>(); fresh = new List<string>();
+                        foreach (lvGroupItem it in ed.lAll.Items) all.Add(it.gi.GroupName);
+                        foreach (lvGroupItem it in ed.lNew.Items) fresh.Add(it.gi.GroupName);
+                        Steps.Click(ed.ParentForm, "btnCancel");
+                        return true;
+                    }))
+                {
+                    Call(view, "btnProperties_Click");
+                    if (ed != null) ed.ParentForm.Dispose();
+                    s.Done();
+                }
+            }
+            finally { Innd("rmgroup " + name); }
+
+            Assert.Contains(name, fresh);
+            Assert.Contains(name, all);
+            Assert.DoesNotContain("test.spider.text", all);
+            Assert.Contains(name, Names(CacheOperator.GetGroups(Server, null)));
+        }
+
+        [Fact]
         public void Lists_Delete_DropsRowNodeAndElement()
         {
             TreeNode root = new TreeNode();
