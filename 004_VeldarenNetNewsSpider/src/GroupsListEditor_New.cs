@@ -567,6 +567,11 @@ namespace Veldaren.Net.NewsSpider
 			}
 			catch{return;}
 
+			// A download stopped, closed or failed stores nothing and leaves the views empty, as
+			// declining does, so the next redraw offers it again.
+			if(!cof.Accepted)
+				return;
+
 			// Stored both in the persistent cache and in groups, so later redraws for this server
 			// skip the prompt.
 			GroupsListCash.glc.addCacheEntry(serverSettings.ServerName, cof.GroupsNames);

@@ -526,6 +526,45 @@ namespace Veldaren.Tests
             Assert.Contains("NameParam=\"Spider groups\"", File.ReadAllText(Path.Combine("Data", "groups.xlist")));
         }
 
+        [Fact]
+        public void Lists_Build_FailedDownloadStoresNoCache()
+        {
+            // A port on which nothing listens any more.
+            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            int row = AddServer("127.0.0.2", port);
+            Pane<GroupsListCash>(new TreeNode());
+            GroupsListsView view = Pane<GroupsListsView>(new TreeNode());
+            GroupsListEditor_New ed = null;
+            using (Steps s = new Steps(
+                st =>
+                {
+                    Form f = Steps.Find("GroupsListEdForm_New");
+                    if (f == null) return false;
+                    ed = (GroupsListEditor_New)F(f, "groupsListEditor1");
+                    ((ListView)F(ed, "lServers")).Items[row].Selected = true;
+                    return true;
+                },
+                Steps.Answer(DialogResult.Yes),
+                Steps.Answer(DialogResult.OK),
+                Steps.FinishDownload,
+                st =>
+                {
+                    if (((Label)F(ed, "labLoading")).Visible) return false;
+                    Steps.Click(ed.ParentForm, "btnCancel");
+                    return true;
+                }))
+            {
+                Call(view, "btnAdd_Click");
+                if (ed != null) ed.ParentForm.Dispose();
+                s.Done();
+            }
+
+            Assert.False(CacheOperator.IsContain("127.0.0.2"));
+        }
+
         // A saved list, through the panel's own AddItem, of groups of a cached server.
         private static void SavedList(GroupsListsView view, string name, params string[] groups)
         {
