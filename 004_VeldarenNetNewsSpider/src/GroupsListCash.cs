@@ -429,6 +429,8 @@ namespace Veldaren.Net.NewsSpider
 				{
 					servChFrm=new ServerChooserForm();
 					servChFrm.ShowDialog(this);
+					// Accepted and ServSets are kept in fields, read after the dialog is gone.
+					servChFrm.Dispose();
 			
 					// Cancelling the chooser, or accepting with no servers, returns before the
 					// final save.
@@ -453,6 +455,7 @@ namespace Veldaren.Net.NewsSpider
 					cacheOpFrm.StartGetting();
 
 					cacheOpFrm.ShowDialog();
+					cacheOpFrm.Dispose();
 					if(!cacheOpFrm.Accepted)
 					{
 						continue;
@@ -618,6 +621,7 @@ namespace Veldaren.Net.NewsSpider
 				cacheOpFrm.StartGetting();
 
 				cacheOpFrm.ShowDialog();
+				cacheOpFrm.Dispose();
 
 				// A declined dialog leaves the date and the stored groups unchanged.
 				if(!cacheOpFrm.Accepted)

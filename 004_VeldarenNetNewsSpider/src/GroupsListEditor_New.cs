@@ -563,6 +563,7 @@ namespace Veldaren.Net.NewsSpider
 				cof.SetServerSettings(serverSettings,0);
 				cof.StartGetting();
 				cof.ShowDialog();
+				cof.Dispose();
 
 			}
 			catch{return;}
