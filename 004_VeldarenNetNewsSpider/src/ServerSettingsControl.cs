@@ -303,6 +303,7 @@ namespace Veldaren.Net.NewsSpider
 			{
 				this.txtServerName.Text = inss.tSelectedServer.Text ;
 			}
+			inss.Dispose();
 		}
 
 		internal bool UseAuth
