@@ -852,6 +852,10 @@ namespace Veldaren.Net.NewsSpider
 			}
 			catch
 			{
+				// With no storage file yet, as at a first start, there is nothing to load; any
+				// other failure goes on to SetRootNode, which reports the file corrupted.
+				if (File.Exists (StorageFileName))
+					throw;
 			}
 			finally
 			{
