@@ -764,7 +764,7 @@ namespace Veldaren.Net.NewsSpider
 								if(flt.Include)
 								{
 									ret.Add(intt);
-									continue;
+									break;
 								}
 								else
 									break;
@@ -774,7 +774,7 @@ namespace Veldaren.Net.NewsSpider
 								if(flt.Include)
 								{
 									ret.Add(intt);
-									continue;
+									break;
 								}
 								else
 									break;

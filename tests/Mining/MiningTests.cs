@@ -295,6 +295,21 @@ namespace Veldaren.Tests
 		}
 
 		[Fact]
+		public void Mining_SubjectMatchingTwoFilters_IsFetchedOnce()
+		{
+			TaskViewItem item = Task("subjects", new ContentMiningTask(), "test.spider.text");
+			item.Task.SubjectFilter = new Filter[] { Text("mining " + fx.Token, true), Text(fx.Token, true) };
+			Assert.True(SpidingManager.AddTask(item));
+			TaskContext ctx = Context(item.TaskName);
+			WaitDone(item.TaskName);
+
+			// first and second match both filters, third only the second
+			TreeNode group = ((TreeView)Field(ctx.Form, "treeGroups")).Nodes[0];
+			Assert.Equal("Total: 3", group.Nodes[1].Text);
+			Assert.Equal(3, Directory.GetFiles(Path.Combine(dir, "Downloads", item.TaskName), "*.txt").Length);
+		}
+
+		[Fact]
 		public void Mining_ContentTask_OverHundredsOfArticles_WithItsMonitorOpen()
 		{
 			TaskViewItem item = Task("bulk", new ContentMiningTask(), "test.spider.misc");
