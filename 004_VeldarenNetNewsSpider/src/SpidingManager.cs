@@ -379,7 +379,13 @@ namespace Veldaren.Net.NewsSpider
                                     taskCtx.TaskItem.Task.DownloadDir
                                     ) + ".txt";
 
-                                File.Move(fullPattToFileDest, fullPattToFileSource);
+                                // A file from an earlier run of a task with this name is
+                                // replaced; a task that found no addresses has no file to move.
+                                if (File.Exists(fullPattToFileDest))
+                                {
+                                    if (File.Exists(fullPattToFileSource)) File.Delete(fullPattToFileSource);
+                                    File.Move(fullPattToFileDest, fullPattToFileSource);
+                                }
                             }
 
                             return;

@@ -357,6 +357,25 @@ namespace Veldaren.Tests
 		}
 
 		[Fact]
+		public void Mining_EmailsTask_RunAgain_ItsAddressesReplaceTheEarlierFile()
+		{
+			TaskViewItem item = Task("emails again", new UrlsMiningTask(), "test.spider.text");
+			item.Task.DownloadDir = Path.Combine(dir, "addresses");
+			string result = Path.Combine(item.Task.DownloadDir, item.TaskName + ".txt");
+			string temp = Path.Combine(item.Task.DownloadDir, "Temp", item.TaskName + ".txt");
+			Directory.CreateDirectory(Path.GetDirectoryName(temp));
+			File.WriteAllText(result, "earlier@run.example\r\n");
+			// unregistered, the run appends none, so this run's file is put there as a
+			// registered run appends it
+			File.WriteAllText(temp, "alice." + fx.Token + "@mail.example\r\n");
+			Assert.True(SpidingManager.AddTask(item));
+			WaitDone(item.TaskName);
+
+			Assert.Equal("alice." + fx.Token + "@mail.example\r\n", File.ReadAllText(result));
+			Assert.False(File.Exists(temp));
+		}
+
+		[Fact]
 		public void Mining_AttachmentsTask_DecodesUuencodedAndYEncFiles()
 		{
 			AttachMiningTask task = new AttachMiningTask();
