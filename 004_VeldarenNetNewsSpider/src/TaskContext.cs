@@ -596,7 +596,7 @@ namespace Veldaren.Net.NewsSpider
 						(GroupsList)ReSerializator.DeSerialize(
 						ReSerializator.Serialize(groups.GList));
 
-			if(gettedList.Name == groups.Name)
+			if(gettedList != null  &&  gettedList.Name == groups.Name)
 				gettedList.GList =
 					(GroupsList)ReSerializator.DeSerialize(
 					ReSerializator.Serialize(groups.GList));

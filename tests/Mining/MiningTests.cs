@@ -509,6 +509,32 @@ namespace Veldaren.Tests
 		}
 
 		/// <summary>
+		/// A task set Running has its group lists refreshed from the Groups pane before any worker
+		/// has taken a plan from it.
+		/// </summary>
+		[Fact]
+		public void Mining_GroupListsUpdatedBeforeAnyPlan_AreTakenByTheTask()
+		{
+			TaskViewItem item = Task("lists", new ContentMiningTask(), "test.spider.text");
+			GroupsListViewItem changed = new GroupsListViewItem();
+			changed.Name = item.Task.GroupsItems[0].Name;
+			changed.GList = new ManualGroupsList();
+			changed.GList.ServerSettings = item.Task.GroupsItems[0].GList.ServerSettings;
+			changed.GList.GroupsNames.Add(new GroupItem("test.spider.misc", 0, 0, true));
+			TaskContext ctx;
+			lock (Field(typeof(SpidingManager), "syncTasks"))
+			{
+				Assert.True(SpidingManager.AddTask(item));
+				ctx = Context(item.TaskName);
+				ctx.UpdateGroupsLists(changed);
+				ctx.State = TaskContext.ContextState.Stopped;
+			}
+
+			GroupsList taken = ((GroupsListViewItem)((ArrayList)Field(ctx, "groupsLists"))[0]).GList;
+			Assert.Equal("test.spider.misc", ((GroupItem)taken.GroupsNames[0]).GroupName);
+		}
+
+		/// <summary>
 		/// Keeps the UI thread answering the workers until the task has written 20 files, at most
 		/// 90 seconds: the workers are then fetching, well before the task ends.
 		/// </summary>
