@@ -165,6 +165,7 @@ namespace Veldaren.Net.NewsSpider
                                     if (!tctx.IsEmpty && MAX_THREADS_PER_SERVER > tctx.NumThreads && !TaskHaveServerAlreadyScanning(tctx))
                                     {
                                         currCtx = tctx;
+                                        currCtx.NumThreads += 1;
                                         break;
                                     }
                                 }
@@ -179,11 +180,11 @@ namespace Veldaren.Net.NewsSpider
                         if (currCtx.State != TaskContext.ContextState.Running) SetTaskState(currCtx.TaskItem.TaskName, TaskContext.ContextState.Running);
 
                         // NumThreads counts the workers currently inside SpidingProcessor for this
-                        // task. The selection above reads it to apply the per-task limit, and
-                        // SpidingProcessor reads it to tell when the last worker has found no more
-                        // work. Workers that start together count one after another, or two
-                        // can count as one and a task ends while a worker is still on it.
-                        lock (syncTasks) currCtx.NumThreads += 1;
+                        // task. The selection above reads it to apply the per-task limit and
+                        // counts the worker in the same lock, so workers that pick together each
+                        // see the others; SpidingProcessor reads it to tell when the last worker
+                        // has found no more work. Workers count one after another, or two can
+                        // count as one and a task ends while a worker is still on it.
 
                         try
                         {
