@@ -1410,15 +1410,15 @@ namespace Veldaren.Net.NewsSpider
         }
 
         /// <summary>
-        /// Replaces ?, :, /, \ and * with underscores; other characters are left as they are.
-        /// Example: "Re: pics/1?" becomes "Re_ pics_1_". A null name makes Replace throw, and a new
-        /// GUID string is returned instead.
+        /// Replaces ?, :, /, \, *, ", &lt;, &gt; and | with underscores; other characters are left as
+        /// they are. Example: "Re: pics/1?" becomes "Re_ pics_1_". A null name makes Replace throw,
+        /// and a new GUID string is returned instead.
         /// </summary>
         internal static string GetKFileName(string tmpName)
         {
             string retVal = tmpName;
 
-            char[] punctuation = new Char[]{ '?', ':', '/', '\\', '*' };
+            char[] punctuation = new Char[]{ '?', ':', '/', '\\', '*', '"', '<', '>', '|' };
 
             try
             {

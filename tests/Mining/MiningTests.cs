@@ -294,6 +294,16 @@ namespace Veldaren.Tests
 			Assert.Equal("Ok", filesLog.Items[0].SubItems[5].Text);
 		}
 
+		/// <summary>
+		/// A content file is named from the subject: characters that Windows refuses in a file
+		/// name are replaced.
+		/// </summary>
+		[Fact]
+		public void Mining_SubjectWithQuotesBracketsOrPipe_GivesAValidFileName()
+		{
+			Assert.Equal("Re_ _a_ _b_ c_d", SpidingManager.GetKFileName("Re: \"a\" <b> c|d"));
+		}
+
 		[Fact]
 		public void Mining_SubjectMatchingTwoFilters_IsFetchedOnce()
 		{
