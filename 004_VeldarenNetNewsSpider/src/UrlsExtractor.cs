@@ -42,10 +42,10 @@ namespace Veldaren.Net.NewsSpider
         private string qMeta = "(?<=URL\\W*=\\W*)\\S*(?=[\\\">\\s'])";
         private string qA = "(?<=href\\W*=\\W*)\\S*(?=[\\\">\\s'])";
         /// <summary>
-        /// Needs a quote or apostrophe right before the value, and the greedy .* stops just before
-        /// the last quote, apostrophe or '&gt;' in the tag text.
+        /// Needs a quote or apostrophe right before the value, and the lazy .*? stops just before
+        /// the first quote, apostrophe or '&gt;' after it.
         /// </summary>
-        private string qF = "(?<=Src\\W*=\\W*[\"']).*(?=[\">'])";
+        private string qF = "(?<=Src\\W*=\\W*[\"']).*?(?=[\">'])";
 
         public UrlsExtractor()
         {
@@ -77,8 +77,8 @@ namespace Veldaren.Net.NewsSpider
                     if (mF.Success)
                     {
                         string link = mF.Groups[0].Captures[0].Value;
-                        // Values of three characters or fewer are dropped. Frame links keep their
-                        // case, unlike meta and A links.
+                        // Values of three characters or fewer are dropped. Links keep their case,
+                        // as paths and queries may tell cases apart.
                         if (link.Length > 3)
                         {
                             if (BaseURL != null)
@@ -118,7 +118,6 @@ namespace Veldaren.Net.NewsSpider
                         string link = mMeta.Groups[0].Captures[0].Value;
                         if (link.Length > 3)
                         {
-                            link = link.ToLower();
                             // A length above three guarantees a last character to inspect; only
                             // one trailing quote or '>' is removed here.
                             string tmpLink = link.Substring(link.Length - 1);
@@ -159,7 +158,6 @@ namespace Veldaren.Net.NewsSpider
 
                         if (link.Length > 3)
                         {
-                            link = link.ToLower();
                             string tmpLink = link.Substring(link.Length - 1);
 
                             while (string.Compare(tmpLink, "\"", true) == 0 || tmpLink == ">")

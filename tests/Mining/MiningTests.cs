@@ -305,6 +305,14 @@ namespace Veldaren.Tests
 		}
 
 		[Fact]
+		public void Mining_LinksOfFramesAndAnchors_AreTakenWholeAndInTheirCase()
+		{
+			ArrayList links = new UrlsExtractor().FindURLs(
+				"<frame src=\"Main.html\" name=\"main\">\r\n<a href=\"http://Host/Path/Page.aspx?Id=AbC\">x</a>", null);
+			Assert.Equal(new object[] { "Main.html", "http://Host/Path/Page.aspx?Id=AbC" }, links.ToArray());
+		}
+
+		[Fact]
 		public void Mining_SubjectMatchingTwoFilters_IsFetchedOnce()
 		{
 			TaskViewItem item = Task("subjects", new ContentMiningTask(), "test.spider.text");
