@@ -478,6 +478,9 @@ namespace Veldaren.Net.NewsSpider
 					if(found)
 					{
 						gettedGroups.RemoveAt(i);
+						// taking it again counts it again
+						if(workedParts.Contains(groupItem.GroupName))
+							workedParts[groupItem.GroupName] = (int)workedParts[groupItem.GroupName] - 1;
 						if(gettedList != null)
 							if(gettedList.Name.ToLower() == listName.ToLower())
 								gettedList.GList.GroupsNames.Add(groupItem);
