@@ -778,6 +778,8 @@ namespace Veldaren.Net.NewsSpider
 
                                 string tmpAll = string.Empty;
                                 
+                                // The task's workers share its list of addresses already taken.
+                                lock (taskCtx.writtenMails)
                                 foreach (string str in retVal)
                                 {
                                     if (!taskCtx.writtenMails.Contains(str.ToLower()))
