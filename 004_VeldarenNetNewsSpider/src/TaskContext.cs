@@ -404,7 +404,10 @@ namespace Veldaren.Net.NewsSpider
 				gi.LastKnown= gitem.LastKnown;
 			}
 			else
+			{
+				ret.Quit();
 				return null;
+			}
 
 			Hashtable hash = new Hashtable();
 					
@@ -413,7 +416,10 @@ namespace Veldaren.Net.NewsSpider
 			SetSubjects(gi.GroupName, hash);
 
 			if(!	ret.EP.IsOk(ret.EI.ErrorCode))
+			{
+				ret.Quit();
 				ret = null;
+			}
 
 			return ret;
 		}
