@@ -27,6 +27,8 @@ namespace Veldaren.Net.NewsSpider
 				{
 					// Example: 50000 bytes over 2.0 seconds gives 25000.
 					double d = bytesDown / (System.DateTime.Now - lastClear).TotalSeconds;
+					// No time gone since the last reading: the bytes wait for the next one.
+					if(double.IsNaN(d) || double.IsInfinity(d)) return 0;
 					lastClear = System.DateTime.Now;
 					bytesDown = 0;
 					return d;
