@@ -93,10 +93,17 @@ namespace Veldaren.Net.NewsSpider
 
 		void ThreadProc()
 		{
-			// Invoke needs the control's window handle, and the one-second wait gives the UI
-			// thread time to create it; ShowDialog then runs on the thread that owns the control.
-			Thread.Sleep( 1000 );
-			this.Invoke( new ProcPtr( this.ThreadingCrutch ), new object[] { this } );
+			// Invoke needs the control's window handle, so the thread waits a second at a time until
+			// the UI thread has created it; ShowDialog then runs on the thread that owns the control.
+			// A control closed first gets no wizard.
+			do
+				Thread.Sleep( 1000 );
+			while( !this.IsHandleCreated && !this.IsDisposed );
+			try
+			{
+				this.Invoke( new ProcPtr( this.ThreadingCrutch ), new object[] { this } );
+			}
+			catch( InvalidOperationException ) {}
 		}
 
 

@@ -95,6 +95,39 @@ namespace Veldaren.Tests
             });
         }
 
+        // With no server stored the wizard opens by itself once the window is there, however long
+        // the load before it is shown takes.
+        [Fact]
+        public void Start_WizardWaitsForTheWindow()
+        {
+            InTempDir(dir =>
+            {
+                NewsSpiderControl nsc = new NewsSpiderControl();
+                System.Threading.Thread.Sleep(2000);
+                bool shown = false;
+                Timer t = new Timer();
+                t.Interval = 100;
+                t.Tick += delegate
+                {
+                    Form top = Application.OpenForms[Application.OpenForms.Count - 1];
+                    if (top is TaskWizardForm) { shown = true; top.Close(); }
+                };
+                Form f = new Form();
+                nsc.Parent = f;
+                t.Start();
+                f.Show();
+                for (int i = 0; i < 100 && !shown; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                t.Stop();
+                f.Close();
+                f.Dispose();
+                Assert.True(shown);
+            });
+        }
+
         [Fact]
         public void Start_SixRoots_EachShowsItsPane()
         {
