@@ -472,7 +472,14 @@ namespace Veldaren.Net.NewsSpider
           }
         }
       }
-      catch{}
+      catch
+      {
+        // A file that does not parse leaves the document without its root: it gets an empty one,
+        // and SetRootNode warns and writes it out.
+        if(xmlDoc.DocumentElement == null)
+          xmlDoc.AppendChild(xmlDoc.CreateElement(XmlSpcs.TasksStorage.ToString()));
+        throw;
+      }
       finally
       {
         if(isr != null) { isr.Close(); isr = null; }

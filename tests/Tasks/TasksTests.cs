@@ -426,6 +426,23 @@ namespace Veldaren.Tests
             Assert.Equal("first\r\nsecond", ((XmlElement)doc.DocumentElement.FirstChild).GetAttribute("Description"));
         }
 
+        // A tasks file that does not parse is reported at the start and replaced by an empty store,
+        // which takes and keeps new tasks.
+        [Fact]
+        public void Start_CorruptTasksFile_WarnsAndKeepsNewTasks()
+        {
+            File.WriteAllText(Path.Combine(dir, "Data", "tasks.xlist"), "<TasksStorage><TaskEntry Name=");
+            WhenMessage("OK");
+            Answering(Start);
+            Assert.Contains("corrupted", messages[0]);
+
+            Add("new" + uid, 1, null);
+            Answering(delegate { Field<Button>(pane, "btnAdd").PerformClick(); });
+            Start();
+            Assert.Single(TasksMControl.tasksList);
+            Assert.Equal("new" + uid, root.Nodes[0].Text);
+        }
+
         [Fact]
         public void Run_FromThePaneAndFromTheDialog_ShowsUnderRunningTasks()
         {
