@@ -395,10 +395,12 @@ namespace Veldaren.Net.NewsSpider
 
 		private void lstMain_AfterLabelEdit(object sender, System.Windows.Forms.LabelEditEventArgs e)
 		{
-			// e.Item is the row index, which is also the index into lstFilters.
+			// e.Item is the row index, which is also the index into lstFilters. A cancelled or
+			// unchanged edit gives a null label and keeps the row's text.
 			int Index = e.Item;
 			Filter ft = (Filter) lstFilters [Index];
-			ft.ScreenName = e.Label;
+			if (e.Label != null)
+				ft.ScreenName = e.Label;
 		}
 
 		private void chkUseFilter_CheckedChanged(object sender, System.EventArgs e)

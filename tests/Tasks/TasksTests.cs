@@ -377,6 +377,28 @@ namespace Veldaren.Tests
             Assert.True(page.Contains(management) && page.Contains(chars), page + " cuts off " + management + " or " + chars);
         }
 
+        // A text filter's row opened for typing again and left as it was keeps its text.
+        [Fact]
+        public void TextFilter_ReopenedAndLeftUnchanged_KeepsItsText()
+        {
+            string name = "txt" + uid;
+            Add(name, 0, delegate(TaskPropsControl p) { TextFilter(p.contentFilterUI, "offer", true); });
+            Answering(delegate { Field<Button>(pane, "btnAdd").PerformClick(); });
+
+            Select(0);
+            When<TaskPropsForm>(delegate(TaskPropsForm f)
+            {
+                AdvancedFilterControl ui = OnTop(f.taskProps.contentFilterUI);
+                ListView list = Field<ListView>(ui, "lstMain");
+                list.Items[0].Selected = true;
+                ui.GetType().GetMethod("ChangeItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ui, null);
+                list.Focus();
+                Press(f, "Ok");
+            });
+            Answering(delegate { Field<Button>(pane, "btnProperties").PerformClick(); });
+            Assert.Equal("offer", Task(name).Task.ContentFilter[0].ScreenName);
+        }
+
         [Fact]
         public void Edit_Remove_AndBackAtNextStart()
         {
