@@ -339,10 +339,14 @@ namespace Veldaren.Net.NewsSpider
 								)
 								throw new Exception("not a picture");
 
+							Image shown = pictViewer.Image;
 							pictViewer.Image = null;
+							if(shown != null) shown.Dispose();
 
 							// 加载新文件
-							pictViewer.Image = Image.FromStream(sr.BaseStream);
+							// The image reads its stream for as long as it lives, so it gets a copy
+							// of the file in memory rather than sr, which is closed below.
+							pictViewer.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(fileName)));
 
 							if( this.cmbDisplayType.SelectedIndex == 2)
 							{
@@ -367,7 +371,9 @@ namespace Veldaren.Net.NewsSpider
 							this.cmbDisplayType.Enabled = false;
 								
 							// Set no pictures to pictureBox
+							Image shown = pictViewer.Image;
 							pictViewer.Image = Image.FromFile(Path.Combine(Application.StartupPath, ERPICT_FILE_NAME));
+							if(shown != null) shown.Dispose();
 						}
 
 					}
