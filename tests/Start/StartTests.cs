@@ -219,8 +219,10 @@ namespace Veldaren.Tests
             Assert.True(shown);
             string[] lines = File.ReadAllLines(eml, Encoding.Default);
             File.Delete(eml);
+            // The headers start on the first line, after the byte order mark.
+            Assert.StartsWith("To: ", lines[0]);
             Assert.Contains("Subject: NGE Error report", lines);
-            string body = Encoding.Default.GetString(Convert.FromBase64String(lines[lines.Length - 1]));
+            string body = Encoding.UTF8.GetString(Convert.FromBase64String(lines[lines.Length - 1]));
             Assert.Contains("h7 engine failure", body);
             Assert.Contains("System.InvalidOperationException", body);
             Assert.Contains("ErrorReport_WritesErrorEmlWithTheException", body);

@@ -169,7 +169,9 @@ namespace ErrorHandlers
 				// Written next to the executable and overwritten by every report, in the system's
 				// default code page.
 				StreamWriter		sw						= new StreamWriter(fullMessFileName, false, System.Text.Encoding.Default);
-				sw.WriteLine(System.Text.Encoding.Default.GetString(new byte[]{239, 187, 191}));
+				// The byte order mark goes on the first header's line: a line of its own would be an
+				// empty line, which ends the headers.
+				sw.Write(System.Text.Encoding.Default.GetString(new byte[]{239, 187, 191}));
 				sw.WriteLine("To: support@veldaren.example");
 				sw.WriteLine("Subject: NGE Error report");
 				// A fresh GUID gives every report a distinct Message-ID.
@@ -185,9 +187,9 @@ namespace ErrorHandlers
 				sw.WriteLine("Content-Transfer-Encoding: base64");
 				// The blank line ends the headers; everything after it is the body.
 				sw.WriteLine("");
-				// The body is strContent's bytes in the default code page, base64-encoded to match
-				// the transfer-encoding header above.
-				sw.WriteLine(Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(strContent)));
+				// The body is strContent's UTF-8 bytes, as the charset above says, base64-encoded to
+				// match the transfer-encoding header above.
+				sw.WriteLine(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(strContent)));
 				sw.Close();
 
 				// Start OE with the exceprion context open
