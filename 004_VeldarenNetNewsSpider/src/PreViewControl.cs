@@ -226,7 +226,7 @@ namespace Veldaren.Net.NewsSpider
 										int imgW	= this.pictViewer.Image.Width;
 										int imgH	= this.pictViewer.Image.Height;
 										float ratio = 0;
-										if(imgW>imgH)	ratio = (float)(imgW*100)/(float)(this.pictViewer.Width*100);
+										if(imgW*this.pictViewer.Height>imgH*this.pictViewer.Width)	ratio = (float)(imgW*100)/(float)(this.pictViewer.Width*100);
 										else			ratio = (float)(imgH*100)/(float)(this.pictViewer.Height*100);
 
 										this.pictViewer.Width	= (int)(imgW / ratio);
@@ -355,7 +355,7 @@ namespace Veldaren.Net.NewsSpider
 								int imgW	= this.pictViewer.Image.Width;
 								int imgH	= this.pictViewer.Image.Height;
 								float ratio = 0;
-								if(imgW>imgH)	ratio = (float)(imgW*100)/(float)(this.pictViewer.Width*100);
+								if(imgW*this.pictViewer.Height>imgH*this.pictViewer.Width)	ratio = (float)(imgW*100)/(float)(this.pictViewer.Width*100);
 								else			ratio = (float)(imgH*100)/(float)(this.pictViewer.Height*100);
 
 								this.pictViewer.Width	= (int)(imgW / ratio);
