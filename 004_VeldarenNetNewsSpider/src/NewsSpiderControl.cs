@@ -489,8 +489,8 @@ namespace Veldaren.Net.NewsSpider
 		/// <summary>
 		/// Makes sure the Data and Data\Cache folders exist relative to the current directory,
 		/// resets the wizard's ending state and the shared success flag, then shows the wizard
-		/// modally with the control as owner; both the button and the start-up thread go through
-		/// here.
+		/// modally with the control as owner and disposes it when it closes; both the button and the
+		/// start-up thread go through here.
 		/// </summary>
 		internal static void WizardRunner( NewsSpiderControl spiderCtrl )
 		{
@@ -502,6 +502,7 @@ namespace Veldaren.Net.NewsSpider
 			wizard.Ender = EndedBy.CloseBox;
 			SuccessorCrutch.IsSucceed = false;
 			wizard.ShowDialog( spiderCtrl );
+			wizard.Dispose();
 		}
 
 
