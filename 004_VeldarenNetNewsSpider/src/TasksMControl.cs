@@ -432,9 +432,9 @@ namespace Veldaren.Net.NewsSpider
             elm = (XmlElement)xmlDoc.DocumentElement.ChildNodes.Item(i);
 
             TaskViewItem taskItem = new TaskViewItem();
-            // Line breaks are flattened only for display; the XML attribute keeps the original
-            // text.
-            taskItem.Description = elm.GetAttribute(XmlSpcs.Description.ToString()).Replace("\r\n", " ");
+            // Line breaks are flattened only for display; the XML attribute and the task keep the
+            // original text.
+            taskItem.Description = elm.GetAttribute(XmlSpcs.Description.ToString());
             taskItem.TaskDate = elm.GetAttribute(XmlSpcs.Date.ToString());
             taskItem.TaskName = elm.GetAttribute(XmlSpcs.Name.ToString());
 
@@ -451,7 +451,7 @@ namespace Veldaren.Net.NewsSpider
             item.ImageIndex = 7;
             
             item.SubItems.Add(taskItem.TaskDate);
-            item.SubItems.Add(taskItem.Description);
+            item.SubItems.Add(taskItem.Description.Replace("\r\n", " "));
             
             listOfTasks.Items.Add(item);
 
