@@ -130,10 +130,11 @@ namespace Veldaren.Net.NewsSpider
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
-			// The components container is disposed only on an explicit Dispose, not from a
-			// finalizer.
+			// The components container and the log timer are disposed only on an explicit Dispose,
+			// not from a finalizer.
 			if( disposing )
 			{
+				logTimmer.Dispose();
 				if(components != null)
 				{
 					components.Dispose();
