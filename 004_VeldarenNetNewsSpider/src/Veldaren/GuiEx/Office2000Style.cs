@@ -97,12 +97,14 @@ namespace Veldaren.GuiEx
 			Color textcolor;
 			if (enabled) {
 				textcolor=(selected && !toplevel) ? Color.White : SystemColors.MenuText;
-				g.DrawString(text, SystemInformation.MenuFont, new SolidBrush(textcolor),
+				SolidBrush brush=new SolidBrush(textcolor);
+				g.DrawString(text, SystemInformation.MenuFont, brush,
 									x, y, format);
 				// Shortcut text always sits in a fixed column 130 pixels from the item's left
 				// edge.
-				g.DrawString(shortcut, SystemInformation.MenuFont, new SolidBrush(textcolor),
+				g.DrawString(shortcut, SystemInformation.MenuFont, brush,
 									bounds.Left+130, bounds.Top+2, format);
+				brush.Dispose();
 			}
 			else {
 				// Disabled, unselected text gets a light copy one pixel down and right beneath the
@@ -115,12 +117,13 @@ namespace Veldaren.GuiEx
 											bounds.Left+130+1, bounds.Top+2+1, format);
 				}
 				g.DrawString(text, SystemInformation.MenuFont,
-										new SolidBrush(SystemColors.GrayText),
+										SystemBrushes.GrayText,
 										x, y, format);
 				g.DrawString(shortcut, SystemInformation.MenuFont,
-										new SolidBrush(SystemColors.GrayText),
+										SystemBrushes.GrayText,
 										bounds.Left+130, bounds.Top+2, format);
 			}
+			format.Dispose();
 		}
 	}
 }
