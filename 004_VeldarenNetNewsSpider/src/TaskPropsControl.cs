@@ -648,9 +648,10 @@ namespace Veldaren.Net.NewsSpider
 			if (this.cmbTaskType.SelectedIndex!=2)
 			{
 				// Content and e-mail types run at slider value 3, the "Slow (more files)" end,
-				// with the slider and the safe-only option hidden. The current value is kept in
-				// lastPerf first.
-				lastPerf=this.tPerf.Value;
+				// with the slider and the safe-only option hidden. Leaving the attachment type,
+				// the current value is kept in lastPerf first.
+				if (this.currentTaskType==TaskType.AttachMining)
+					lastPerf=this.tPerf.Value;
 				this.tPerf.Value=3;
 				this.tPerf.Visible=false;
 				this.label1.Visible=false;
