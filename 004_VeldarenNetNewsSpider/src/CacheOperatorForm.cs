@@ -286,6 +286,19 @@ namespace Veldaren.Net.NewsSpider
 
 		private void btnCancel_Click(object sender, System.EventArgs e)
 		{
+			// The run is ended before the dialog closes, as the close box ends it.
+			CacheOperatorForm_Closed(sender, e);
+			// Accepted becomes true only when the run reached "Finish" without an exception;
+			// pressing Stop earlier leaves it false.
+			if(this.btnCancel.Text=="Finish")	accepted	= !excepted;
+			this.Close();
+		}
+
+		private void CacheOperatorForm_Closed(object sender, System.EventArgs e)
+		{
+			// Ends a run still going, for Stop before it closes the dialog and for the title-bar
+			// close box, so no worker or connection outlives the dialog; after Stop or Finish there
+			// is nothing left to end.
 			try
 			{
 				// Until the worker has made its agent and begun to connect, the agent or its
@@ -299,31 +312,6 @@ namespace Veldaren.Net.NewsSpider
 			try
 			{
 				// Abort alone: on Mono an Interrupt just before it can end the whole process.
-				workerThread.Abort();
-			}
-			catch
-			{
-			}
-			// Accepted becomes true only when the run reached "Finish" without an exception;
-			// pressing Stop earlier leaves it false.
-			if(this.btnCancel.Text=="Finish")	accepted	= !excepted;
-			this.Close();
-		}
-
-		private void CacheOperatorForm_Closed(object sender, System.EventArgs e)
-		{
-			// The title-bar close box ends a run still going as Stop does, so no worker or
-			// connection outlives the dialog; after Stop or Finish there is nothing left to end.
-			try
-			{
-				nntpAgent.Quit();
-				nntpAgent						= null;
-			}
-			catch
-			{
-			}
-			try
-			{
 				workerThread.Abort();
 			}
 			catch
