@@ -183,6 +183,28 @@ namespace Veldaren.Tests
             return ServerMControl.Servers.Add(it);
         }
 
+        // Adds server 127.0.0.2 (the chooser tells its rows apart by name) on a port of its own,
+        // served by ListServer on the returned thread, and returns its row.
+        private static int AddListServer(out System.Threading.Thread server)
+        {
+            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
+            l.Start();
+            server = new System.Threading.Thread(() => ListServer(l));
+            server.IsBackground = true;
+            server.Start();
+            return AddServer("127.0.0.2", ((IPEndPoint)l.LocalEndpoint).Port);
+        }
+
+        // Adds server 127.0.0.2 on a port on which nothing listens any more, and returns its row.
+        private static int AddDownServer()
+        {
+            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return AddServer("127.0.0.2", port);
+        }
+
         // What a new process starts with: the stores are read again from the data files.
         private static void NextStart()
         {
@@ -281,6 +303,7 @@ namespace Veldaren.Tests
         {
             using (TcpClient c = l.AcceptTcpClient())
             {
+                l.Stop();
                 StreamReader r = new StreamReader(c.GetStream());
                 StreamWriter w = new StreamWriter(c.GetStream());
                 w.Write("200 ready\r\n"); w.Flush();
@@ -301,13 +324,8 @@ namespace Veldaren.Tests
         [Fact]
         public void Cache_StopMidDownload_ClosesAtOnceAndStoresNothing()
         {
-            // Another loopback address: the chooser tells its rows apart by name.
-            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
-            l.Start();
-            System.Threading.Thread server = new System.Threading.Thread(() => ListServer(l));
-            server.IsBackground = true;
-            server.Start();
-            int row = AddServer("127.0.0.2", ((IPEndPoint)l.LocalEndpoint).Port);
+            System.Threading.Thread server;
+            int row = AddListServer(out server);
             GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
             DateTime pressed = DateTime.MaxValue;
             TimeSpan closing;
@@ -327,7 +345,6 @@ namespace Veldaren.Tests
                 s.Done();
             }
             Assert.True(server.Join(5000));
-            l.Stop();
 
             Assert.True(closing < TimeSpan.FromSeconds(2), "closed after " + closing);
             Assert.Equal(0, Rows(cash, "lstCashedGroups").Items.Count);
@@ -337,12 +354,8 @@ namespace Veldaren.Tests
         [Fact]
         public void Cache_CloseBoxMidDownload_EndsTheRunAndStoresNothing()
         {
-            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
-            l.Start();
-            System.Threading.Thread server = new System.Threading.Thread(() => ListServer(l));
-            server.IsBackground = true;
-            server.Start();
-            int row = AddServer("127.0.0.2", ((IPEndPoint)l.LocalEndpoint).Port);
+            System.Threading.Thread server;
+            int row = AddListServer(out server);
             GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
             System.Threading.Thread worker = null;
             using (Steps s = new Steps(
@@ -362,7 +375,6 @@ namespace Veldaren.Tests
             }
             Assert.True(worker.Join(5000), "the download runs on after the close");
             Assert.True(server.Join(5000), "the connection stays open after the close");
-            l.Stop();
 
             Assert.Equal(0, Rows(cash, "lstCashedGroups").Items.Count);
             Assert.Equal(new[] { Path.Combine(Path.Combine("Data", "Cache"), "CacheIndex.xlist") }, Directory.GetFiles(Path.Combine("Data", "Cache")));
@@ -371,12 +383,7 @@ namespace Veldaren.Tests
         [Fact]
         public void Cache_ServerDown_WarnsOverTheDialogAndStoresNothing()
         {
-            // A port on which nothing listens any more.
-            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            int row = AddServer("127.0.0.2", port);
+            int row = AddDownServer();
             GroupsListCash cash = Pane<GroupsListCash>(new TreeNode());
             Form dialog = null, owner = null;
             using (Steps s = new Steps(
@@ -529,12 +536,7 @@ namespace Veldaren.Tests
         [Fact]
         public void Lists_Build_FailedDownloadStoresNoCache()
         {
-            // A port on which nothing listens any more.
-            TcpListener l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            int row = AddServer("127.0.0.2", port);
+            int row = AddDownServer();
             Pane<GroupsListCash>(new TreeNode());
             GroupsListsView view = Pane<GroupsListsView>(new TreeNode());
             GroupsListEditor_New ed = null;
