@@ -158,13 +158,13 @@ namespace Veldaren.Tests
         static string Chm()
         {
             string d = AppDomain.CurrentDomain.BaseDirectory;
-            return Path.GetFullPath(Path.Combine(d, "../../../../005_TContainer/bin/Debug/net48/NGEhelp.chm"));
+            return Path.GetFullPath(Path.Combine(d, "../../../../TContainer/bin/Debug/net48/NGEhelp.chm"));
         }
 
         [Fact]
         public void Help_FileHoldsEveryTopicTheCodeNames()
         {
-            string src = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Chm()), "../../../../004_VeldarenNetNewsSpider/src"));
+            string src = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Chm()), "../../../../Veldaren.Net.NewsSpider"));
             ProcessStartInfo psi = new ProcessStartInfo("chmls", "list \"" + Chm() + "\"");
             psi.UseShellExecute = false;
             psi.RedirectStandardOutput = true;

@@ -7,10 +7,10 @@ tmp=$(mktemp -d)
 mcs -nologo -r:System.Drawing.dll -out:"$tmp/BlankResources.exe" tools/blankres/BlankResources.cs
 run() { mono "$tmp/BlankResources.exe" "$@"; }
 
-run 003_VeldarenVisualRegExp/res/VisualRegExpMaker.resources \
+run Veldaren.VisualRegExp/res/VisualRegExpMaker.resources \
 	'imgLocicals.ImageStream=images:4:16x16' '$this.Icon=icon:16x16'
 
-r=004_VeldarenNetNewsSpider/res
+r=Veldaren.Net.NewsSpider/res
 run $r/NewsSpiderControl.resources 'btnWizard.Image=bitmap:16x16' 'btnAbout.Image=bitmap:16x16' \
 	'btnHelp.Image=bitmap:16x16' 'bbAbout.Image=bitmap:16x16' 'iconsList.ImageStream=images:24:16x16'
 run $r/GroupsListEditor_New.resources 'pictBox.Image=bitmap:32x32'
@@ -32,6 +32,6 @@ run $r/SpidingMControl.resources 'imageList1.ImageStream=images:1:32x32' 'btnPau
 	'btnShowInfo.Image=bitmap:16x16' 'btnOpenResults.Image=bitmap:16x16'
 run $r/NoPictures.jpg 160x120
 
-run 005_TContainer/res/TContainer.resources '$this.Icon=icon:16x16'
+run TContainer/res/TContainer.resources '$this.Icon=icon:16x16'
 
 rm -rf "$tmp"
