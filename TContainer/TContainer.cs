@@ -16,7 +16,7 @@ namespace TContainer
         private delegate void load2graph();
         private NewsSpiderControl newsSpiderControl1;
         private System.ComponentModel.Container components = null;
-        Loading pre;
+        Loading splash;
         Thread loadThread = null;
         [DllImport("user32.dll")]
         static extern int SetForegroundWindow(int hWnd);
@@ -27,8 +27,8 @@ namespace TContainer
         {
             // Matches any top-level window with this form's title. This instance's own window
             // cannot match yet because InitializeComponent runs later.
-            int i = FindWindow(null, "Fast Newsgroup Extractor");
-            if (i > 0)
+            int hWnd = FindWindow(null, "Fast Newsgroup Extractor");
+            if (hWnd > 0)
             {
                 MessageBox.Show("Fast Newsgroup Extractor already running");
                 // Kill ends the process at once, so a second copy runs no further constructor
@@ -47,12 +47,12 @@ namespace TContainer
                 else
                     System.Diagnostics.Process.GetCurrentProcess().Kill();
             }
-            // The splash is shown and painted before the slow load, and lload keeps posting
+            // The splash is shown and painted before the slow load, and repaintSplash keeps posting
             // repaints to it from another thread.
-            pre = new Loading();
-            pre.Show();
+            splash = new Loading();
+            splash.Show();
             Application.DoEvents();
-            loadThread = new Thread(new ThreadStart(lload));
+            loadThread = new Thread(new ThreadStart(repaintSplash));
             loadThread.Start();
             InitializeComponent();
             newsSpiderControl1.Parent = this;
@@ -63,29 +63,29 @@ namespace TContainer
             }
             catch { }
             SpidingManager.Load2Graphics();
-            pre.Close();
-            // Clearing pre ends the repaint loop in lload.
-            pre = null;
+            splash.Close();
+            // Clearing splash ends the repaint loop in repaintSplash.
+            splash = null;
             newsSpiderControl1.OnAboutRequest += new AboutRequestedEventHandler(onAbout);
         }
-        private void setFore(object a, ElapsedEventArgs b)
+        private void setFore(object sender, ElapsedEventArgs e)
         {
         }
 
         private void loading()
         {
         }
-        private void lload()
+        private void repaintSplash()
         {
             try
             {
-                // Posts a repaint every 50 ms until the constructor sets pre to null; the splash is
+                // Posts a repaint every 50 ms until the constructor sets splash to null; the splash is
                 // repainted on its own thread when that thread handles its messages. Any exception
                 // also ends the loop.
-                while (pre != null)
+                while (splash != null)
                 {
                     Thread.Sleep(50);
-                    pre.BeginInvoke(new MethodInvoker(pre.Refresh));
+                    splash.BeginInvoke(new MethodInvoker(splash.Refresh));
                 }
             }
             catch (Exception) { };
