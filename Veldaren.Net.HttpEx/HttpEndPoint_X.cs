@@ -1,7 +1,7 @@
 namespace Veldaren.Net.HttpEx
 {
 	/// <summary>
-	/// The byte values carry no meaning in the code shown; only the names are compared.
+	/// The byte values carry no meaning; code compares only against the named members.
 	/// </summary>
 	public enum HttpTaskMethod : byte
 	{
