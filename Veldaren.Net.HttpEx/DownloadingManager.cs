@@ -371,8 +371,8 @@ namespace Veldaren.Net.HttpEx
         // возвращает true если успех
         private bool RemoveTaskFromQueue(HttpTask httpTask)
         {
-            // Matches by reference, and only the first occurrence is removed when the same task
-            // was added twice.
+            // Matches by Id through the overloaded ==, and only the first occurrence is removed
+            // when the same task was added twice.
             bool retValue=false;
             lock(queueOps)
             {
