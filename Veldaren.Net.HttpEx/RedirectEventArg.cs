@@ -9,8 +9,8 @@ namespace Veldaren.Net.HttpEx
 	public sealed class RedirectEventArg : EventArgs
 	{
 		/// <summary>
-		/// Starts unsignalled; the thread that raised the event presumably waits on it until the
-		/// handler sets it.
+		/// Starts unsignalled; the worker that raised the event waits on it until the subscribers
+		/// have run and the raiser thread sets it.
 		/// </summary>
 		internal AutoResetEvent waiter = new AutoResetEvent(false);
 

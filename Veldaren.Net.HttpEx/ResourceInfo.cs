@@ -8,7 +8,7 @@ namespace Veldaren.Net.HttpEx
 		public string contentType;
 
 		/// <summary>
-		/// The field name is spelled this way, and callers must use that spelling.
+		/// The content length, or -1 when the response gives none.
 		/// </summary>
 		public int contenLength;
 	}
