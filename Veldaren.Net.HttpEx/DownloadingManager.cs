@@ -1152,7 +1152,7 @@ namespace Veldaren.Net.HttpEx
                     webReq.ContentType = "application/x-www-form-urlencoded";
                         
                     // Добавим информацию о юзерагенте и стрингу сдачи
-                    WebHeaderCollection webHeaders=((HttpEndPoint_X)taskCtx.realTask.EndPoint).Headers;
+                    WebHeaderCollection webHeaders=taskCtx.realTask.EndPoint.Headers;
                     if(webHeaders!=null)
                     {
                         string webHeaderParam=webHeaders.Get("User-Agent");
@@ -1260,7 +1260,7 @@ namespace Veldaren.Net.HttpEx
                     webReq.Timeout=taskCtx.currentTask.Timeout;
 
                     // Добавим информацию о юзерагенте - если она задана - и варез-файлики
-                    WebHeaderCollection webHeaders=((HttpEndPoint_X)taskCtx.realTask.EndPoint).Headers;
+                    WebHeaderCollection webHeaders=taskCtx.realTask.EndPoint.Headers;
                     if(webHeaders!=null)
                     {
                         string webHeaderParam=webHeaders.Get("User-Agent");

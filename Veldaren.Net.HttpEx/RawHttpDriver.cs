@@ -65,7 +65,7 @@ namespace Veldaren.Net.HttpEx
 			Socket sock = null;
 			try
 			{
-				IUriCracker uriObj = (IUriCracker)uri;
+				IUriCracker uriObj = uri;
 
 				//connect to server
 				IPAddress dstAddr 
@@ -174,7 +174,7 @@ namespace Veldaren.Net.HttpEx
 			Socket sock = null;
 			try
 			{
-				IUriCracker uriObj = (IUriCracker)uri;
+				IUriCracker uriObj = uri;
 
 			   //connect to server
 				IPAddress dstAddr 
@@ -270,7 +270,7 @@ namespace Veldaren.Net.HttpEx
 				new LingerOption(false, 0);
 
 			sock.SetSocketOption(SocketOptionLevel.Socket,
-				SocketOptionName.Linger, (object)lingerOption);
+				SocketOptionName.Linger, lingerOption);
 		}
 
 		private enum PacketType
@@ -362,7 +362,7 @@ namespace Veldaren.Net.HttpEx
 			Socket sock = null;
 			try
 			{
-				IUriCracker uriObj = (IUriCracker)uri;
+				IUriCracker uriObj = uri;
 
 				//connect to server
 				IPAddress dstAddr 
@@ -577,7 +577,7 @@ namespace Veldaren.Net.HttpEx
 
 			try
 			{
-				IUriCracker uriObj = (IUriCracker)uri;
+				IUriCracker uriObj = uri;
 
 				//connect to server
 				IPAddress dstAddr = 

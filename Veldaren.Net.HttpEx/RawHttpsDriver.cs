@@ -43,7 +43,7 @@ namespace Veldaren.Net.HttpEx
 
             //Added some HTTP Heaer Informatioins
             WebHeaderCollection headerColl = 
-                ((HttpEndPoint_X)taskCtx.realTask.EndPoint).Headers;
+                taskCtx.realTask.EndPoint.Headers;
 
             if(headerColl != null)
             {
@@ -110,7 +110,7 @@ namespace Veldaren.Net.HttpEx
 
             //Added some HTTP Heaer Informatioins
             WebHeaderCollection headerColl = 
-                ((HttpEndPoint_X)taskCtx.realTask.EndPoint).Headers;
+                taskCtx.realTask.EndPoint.Headers;
 
             if(headerColl != null)
             {
