@@ -40,7 +40,7 @@ namespace Veldaren.Net.HttpEx
 		public bool IsSucceed()
 		{
 			bool bFlag = false;
-			if(((int)HttpCode) == 200) 
+			if(HttpCode == HttpStatusCode.OK) 
 				bFlag = true;
 
 			return bFlag;
@@ -50,11 +50,11 @@ namespace Veldaren.Net.HttpEx
 		{
 			bool bFlag = false;
 			// Only 300, 301 and 302 count as redirects here; 303 and 307 are left out.
-			if(((int)HttpCode) == 302 || ((int)HttpCode) == 300) 
+			if(HttpCode == HttpStatusCode.Found || HttpCode == HttpStatusCode.MultipleChoices) 
 				bFlag = true;
-			if(((int)HttpCode) == 301) 
+			if(HttpCode == HttpStatusCode.MovedPermanently) 
 				bFlag = true;
-			if(((int)HttpCode) == 301) 
+			if(HttpCode == HttpStatusCode.MovedPermanently) 
 				bFlag = true;
 
 			return bFlag;
@@ -67,7 +67,7 @@ namespace Veldaren.Net.HttpEx
 				// 406 is returned when the status code cannot be read, so a garbled response is
 				// never taken for success.
 				HttpStatusCode statusCode = 
-					((HttpStatusCode)406);
+					HttpStatusCode.NotAcceptable;
 
 				string code = "";
 				try

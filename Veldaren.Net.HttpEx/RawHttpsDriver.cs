@@ -142,10 +142,10 @@ namespace Veldaren.Net.HttpEx
             try
             {
                 // webResp being null throws here, and the catch turns that into false.
-                if(((int)webResp.StatusCode) == 302 || 
-                    ((int)webResp.StatusCode) == 300 || 
-                    ((int)webResp.StatusCode) == 301 || 
-                    ((int)webResp.StatusCode) == 301)
+                if(webResp.StatusCode == HttpStatusCode.Found || 
+                    webResp.StatusCode == HttpStatusCode.MultipleChoices || 
+                    webResp.StatusCode == HttpStatusCode.MovedPermanently || 
+                    webResp.StatusCode == HttpStatusCode.MovedPermanently)
                     return true;
             }
             catch
@@ -159,7 +159,7 @@ namespace Veldaren.Net.HttpEx
         {
             try
             {
-                if(((int)webResp.StatusCode) == 200)
+                if(webResp.StatusCode == HttpStatusCode.OK)
                     return true;
             }
             catch
