@@ -54,8 +54,6 @@ namespace Veldaren.Net.HttpEx
 				bFlag = true;
 			if(HttpCode == HttpStatusCode.MovedPermanently) 
 				bFlag = true;
-			if(HttpCode == HttpStatusCode.MovedPermanently) 
-				bFlag = true;
 
 			return bFlag;
 		}

@@ -144,7 +144,6 @@ namespace Veldaren.Net.HttpEx
                 // webResp being null throws here, and the catch turns that into false.
                 if(webResp.StatusCode == HttpStatusCode.Found || 
                     webResp.StatusCode == HttpStatusCode.MultipleChoices || 
-                    webResp.StatusCode == HttpStatusCode.MovedPermanently || 
                     webResp.StatusCode == HttpStatusCode.MovedPermanently)
                     return true;
             }
