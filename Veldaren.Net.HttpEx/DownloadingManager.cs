@@ -935,20 +935,20 @@ namespace Veldaren.Net.HttpEx
                         {
                             try
                             {
-                                bool qq=false;
+                                bool relativeLocation=false;
                                 try
                                 {
                                     // An absolute-URI parse failure is what marks the Location as
                                     // relative here.
                                     new Uri(rHttpsDriver.webResp.Headers["Location"]);
-                                    qq=false;
+                                    relativeLocation=false;
                                 }
                                 catch
                                 {
-                                    qq=true;
+                                    relativeLocation=true;
                                 }
 
-                                if(qq)
+                                if(relativeLocation)
                                 {
                                     // Пришел неполный URL для редиректа , он представлен как (в некоторых случаях) : /D/... , ...., D/... , /.. , ..
                                     // It is resolved against the current URL, as on the plain HTTP path.
