@@ -791,8 +791,7 @@ namespace Veldaren.Net.HttpEx
                 // through taskCtx.
                 if(EP.Url.Scheme=="http")
                 {
-                    bool bTemp=rhDriver.MakeGetRequest((UriCracker3)(EP.Url));
-                    if(bTemp)
+                    if(rhDriver.MakeGetRequest((UriCracker3)(EP.Url)))
                     {
                         partOk=true;
                     }
@@ -814,8 +813,7 @@ namespace Veldaren.Net.HttpEx
             {            
                 if(EP.Url.Scheme=="http")
                 {
-                    bool bTemp=rhDriver.MakePostRequest((UriCracker3)(EP.Url));
-                    if(bTemp)
+                    if(rhDriver.MakePostRequest((UriCracker3)(EP.Url)))
                     {
                         partOk=true;
                     }
