@@ -521,7 +521,7 @@ namespace Veldaren.Net.HttpEx
 					Regex rg = new Regex("</\\s*[bB][oO][dD][yY]\\s*>");
 					if(!rg.Match(data).Success)
 					{
-						int fo = 0;
+						int polls = 0;
 						while(true)
 						{
 							data+= RecvData(sock);
@@ -530,7 +530,7 @@ namespace Veldaren.Net.HttpEx
 							if(rg.Match(data).Success)
 								break;
 
-							if(fo >= tmies)
+							if(polls >= tmies)
 							{
 								// When time runs out, whatever partial data has arrived is still
 								// returned as success.
@@ -539,7 +539,7 @@ namespace Veldaren.Net.HttpEx
 								
 								return false;
 							}
-							fo++;
+							polls++;
 						}
 					}
 				}
@@ -752,7 +752,7 @@ namespace Veldaren.Net.HttpEx
 					Regex rg = new Regex("</\\s*[bB][oO][dD][yY]\\s*>");
 					if(!rg.Match(data).Success)
 					{
-						int fo = 0;
+						int polls = 0;
 						while(true)
 						{
 							data+= RecvData(sock);
@@ -761,14 +761,14 @@ namespace Veldaren.Net.HttpEx
 							if(rg.Match(data).Success)
 								break;
 
-							if(fo >= tmies)
+							if(polls >= tmies)
 							{
 								if(data.Length > 0)
 									break;
 
 								return false;
 							}
-							fo++;
+							polls++;
 						}
 					}
 				}
