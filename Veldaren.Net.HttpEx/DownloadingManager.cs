@@ -1249,8 +1249,8 @@ namespace Veldaren.Net.HttpEx
 
                 try
                 {
-                    // Uses the current URL, which after redirects is the last one followed, not
-                    // the one in the original task.
+                    // Uses the current URL, which after redirects is the last one followed. The real
+                    // task shares this end point, so its URL has moved on too.
                     HttpWebRequest webReq=(HttpWebRequest)WebRequest.Create(taskCtx.currentTask.EndPoint.Url.Uri.AbsoluteUri);
                     taskCtx.workers.wRequest=webReq;
 
