@@ -1489,8 +1489,8 @@ namespace Veldaren.Net.Nntp
             {
                 // Only the first address that DNS returns is tried. Any resolve or connect failure
                 // gives false, and Connected stays false.
-                ipaddr = System.Net.Dns.Resolve(((ConnectionDirect)CP).ConnectionHost).AddressList[0];
-                sok.Connect(new System.Net.IPEndPoint(ipaddr, ((ConnectionDirect)CP).ConnectionPort));
+                ipaddr = System.Net.Dns.Resolve(CP.ConnectionHost).AddressList[0];
+                sok.Connect(new System.Net.IPEndPoint(ipaddr, CP.ConnectionPort));
             }
             catch
             {
@@ -1530,10 +1530,10 @@ namespace Veldaren.Net.Nntp
             Socks5 S5 = new Socks5(((ConnectionSocks5)CP).Socks5Host, ((ConnectionSocks5)CP).Socks5Login, ((ConnectionSocks5)CP).Socks5Password);
 
             // using socks5 socket - the same function should be used in both direct and proxy cases
-            sok = (Socks5)S5;
+            sok = S5;
 
             // Connecting to remote server
-            if (!((Socks5)sok).Connect(((ConnectionSocks5)CP).ConnectionHost, ((ConnectionSocks5)CP).ConnectionPort))
+            if (!S5.Connect(CP.ConnectionHost, CP.ConnectionPort))
                 return false;
             else
             {
