@@ -866,22 +866,22 @@ namespace Veldaren.Net.Nntp
                 if (EP.GetCode(MessageItem) == 211)
                 {
                     // Decompose the answer to basic parts
-                    string[] gi = MessageItem.Split(' ');
+                    string[] fields = MessageItem.Split(' ');
                     // The 211 reply is "211 count low high name". Field 4 is the name, field 3 the
                     // high mark and field 2 the low mark. A short or non-numeric reply makes null
                     // with EI left unchanged.
                     try
                     {
                         // Create new group item return value
-                        GroupItem nnn = new GroupItem(gi[4],
-                            int.Parse(gi[3]), int.Parse(gi[2]), false);
+                        GroupItem gi = new GroupItem(fields[4],
+                            int.Parse(fields[3]), int.Parse(fields[2]), false);
                         // items lists every article number from the low to the high mark
-                        nnn.items = new ArrayList();
-                        for (int n = nnn.FirstKnown; n <= nnn.LastKnown; n++)
-                            nnn.items.Add(n);
+                        gi.items = new ArrayList();
+                        for (int n = gi.FirstKnown; n <= gi.LastKnown; n++)
+                            gi.items.Add(n);
 
                         // Fill the return value
-                        return nnn;
+                        return gi;
                     }
                     catch
                     {
