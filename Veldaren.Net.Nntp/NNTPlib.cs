@@ -268,7 +268,7 @@ namespace Veldaren.Net.Nntp
             string distributionFilter = Distributions;
 
             // The distributions list is sent in angle brackets after the date, for example
-            // "NEWGROUPS 240131 120000 <alt>". The original value is kept apart in
+            // "NEWGROUPS 240131 120000 <alt>". The value as given is kept apart in
             // distributionFilter to filter the names on the client side.
             if (Distributions != null && Distributions.Length > 0)
                 Distributions = " <" + Distributions + ">";
@@ -1661,7 +1661,7 @@ namespace Veldaren.Net.Nntp
         /// </summary>
         public void ClearBuffer()
         {
-            // This swaps the builder without taking SyncBuf. The shown callers already hold the
+            // This swaps the builder without taking SyncBuf. Its callers here already hold the
             // lock when they call it.
             Buffer = new StringBuilder();
         }

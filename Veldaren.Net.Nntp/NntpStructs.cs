@@ -3,7 +3,7 @@ using System;
 namespace Veldaren.Net.Nntp
 {
 	/// <summary>
-	/// <para>NntpStructs represents helping structs for ExtNNTPObj</para>
+	/// <para>NntpStructs represents helping structs for NNTPlib</para>
 	/// </summary>
 	public struct ArticleItem
 	{
