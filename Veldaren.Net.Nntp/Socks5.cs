@@ -24,11 +24,11 @@ namespace Veldaren.Net.Nntp
 
 		public bool Connect(string target, int port)
 		{
-			string f = server.Split(':')[0];
-			IPAddress ipaddr = Dns.Resolve(f).AddressList[0];
-			int p = ((server.Split(':').Length>1)?
+			string proxyHost = server.Split(':')[0];
+			IPAddress ipaddr = Dns.Resolve(proxyHost).AddressList[0];
+			int proxyPort = ((server.Split(':').Length>1)?
 				int.Parse(server.Split(':')[1]) : 1080);
-			IPEndPoint ipep = new IPEndPoint(ipaddr, p);
+			IPEndPoint ipep = new IPEndPoint(ipaddr, proxyPort);
 			this.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.SendTimeout,10000);
 			System.Net.Sockets.LingerOption LO = new System.Net.Sockets.LingerOption(false,0);
 			this.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.Linger,LO);
