@@ -69,7 +69,7 @@ namespace Veldaren.Net.NewsSpider
 
 		#region Windows Forms Designer generated code
 		/// <summary>
-		/// Required method for Designer support _mi do not modify
+		/// Required method for Designer support - do not modify
 		/// the contents of this method with the code editor.
 		/// </summary>
 		private void InitializeComponent()

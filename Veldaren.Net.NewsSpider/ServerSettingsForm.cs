@@ -27,7 +27,7 @@ namespace Veldaren.Net.NewsSpider
 		private System.ComponentModel.Container components = null;
 
 		/// <summary>
-		/// The default constructor _mi _mi required for WinForms.Designed.
+		/// The default constructor -- required for WinForms.Designed.
 		/// </summary>
 		public ServerSettingsForm()
 		{
@@ -55,7 +55,7 @@ namespace Veldaren.Net.NewsSpider
 
 		#region Windows Forms Designer generated code
 		/// <summary>
-		/// Required method for Designer support _mi do not modify
+		/// Required method for Designer support - do not modify
 		/// the contents of this method with the code editor.
 		/// </summary>
 		private void InitializeComponent()
