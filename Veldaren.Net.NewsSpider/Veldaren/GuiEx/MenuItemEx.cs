@@ -89,7 +89,7 @@ namespace Veldaren.GuiEx {
 				if ((shortcut & (int) Keys.Alt) > 0)
 					text+="Alt+";
 				// see if this is a function key (size also indicates F1-F12)
-				if (key>=112 && key<=123)
+				if (key>=(int) Keys.F1 && key<=(int) Keys.F12)
 					text+="F"+(key-(int) Keys.F1+1);
 				else
 					text+=(char) key;
