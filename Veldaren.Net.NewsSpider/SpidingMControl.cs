@@ -553,20 +553,20 @@ namespace Veldaren.Net.NewsSpider
 			Veldaren.GuiEx.MenuItemEx miStart=new Veldaren.GuiEx.MenuItemEx();
 			miStart.Text="Run task";
 			miStart.MenuStyle=Veldaren.GuiEx.IconMenuStyle.OfficeXP;
-			miStart.Icon=(Bitmap)IconsHolder.Icons.Images[13];
+			miStart.Icon=(Bitmap)IconsHolder.Icons.Images[(int)IconsHolder.IconsIds.RunningTask];
 
 			//Pause items
 			Veldaren.GuiEx.MenuItemEx miPause=new Veldaren.GuiEx.MenuItemEx();
 			miPause.Text="Pause task";
 			miPause.MenuStyle=Veldaren.GuiEx.IconMenuStyle.OfficeXP;
-			miPause.Icon=(Bitmap)IconsHolder.Icons.Images[14];
+			miPause.Icon=(Bitmap)IconsHolder.Icons.Images[(int)IconsHolder.IconsIds.PausedTask];
 
 
 			//Stop items
 			Veldaren.GuiEx.MenuItemEx miStop=new Veldaren.GuiEx.MenuItemEx();
 			miStop.Text="Stop task";
 			miStop.MenuStyle=Veldaren.GuiEx.IconMenuStyle.OfficeXP;
-			miStop.Icon=(Bitmap)IconsHolder.Icons.Images[15];
+			miStop.Icon=(Bitmap)IconsHolder.Icons.Images[(int)IconsHolder.IconsIds.StoppedTask];
 
 			Veldaren.GuiEx.MenuItemEx miSeparator=new Veldaren.GuiEx.MenuItemEx();
 			miSeparator.Text="-";
