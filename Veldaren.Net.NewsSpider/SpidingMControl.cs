@@ -74,7 +74,7 @@ namespace Veldaren.Net.NewsSpider
 		{
 			InitializeComponent();
 			sizeOfPooledThreads.ValueChanged+=new EventHandler(OnPoolSizeChanged);
-			pictBoxRunningTasks.Image=(Image)imageList1.Images[0];
+			pictBoxRunningTasks.Image=imageList1.Images[0];
 
 			// Interval is in milliseconds, so the log refreshes every 3 seconds.
 			logTimmer.Interval=3000;
@@ -963,7 +963,7 @@ namespace Veldaren.Net.NewsSpider
 				// name.
 				if(listOfRunningTasks.SelectedIndices.Count>0)
 					SpidingManager.ShowTaskInfoByName(
-				(string)listOfRunningTasks.SelectedItems[0].Text);
+				listOfRunningTasks.SelectedItems[0].Text);
 
 
 			}
