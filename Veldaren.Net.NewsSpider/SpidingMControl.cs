@@ -441,7 +441,7 @@ namespace Veldaren.Net.NewsSpider
 				}
 				catch
 				{
-					SaveDate();
+					SaveData();
 				}
 
 				// The tree node and list are handed over before StartService is called.
@@ -778,7 +778,7 @@ namespace Veldaren.Net.NewsSpider
 		}
 
 
-		private void SaveDate()
+		private void SaveData()
 		{
 
 		}
