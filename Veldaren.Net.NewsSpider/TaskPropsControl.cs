@@ -645,7 +645,7 @@ namespace Veldaren.Net.NewsSpider
 		private void cmbTaskType_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			//Correct all performance and safe stuff
-			if (this.cmbTaskType.SelectedIndex!=2)
+			if (this.cmbTaskType.SelectedIndex!=(int)TaskType.AttachMining)
 			{
 				// Content and e-mail types run at slider value 3, the "Slow (more files)" end,
 				// with the slider and the safe-only option hidden. Leaving the attachment type,
