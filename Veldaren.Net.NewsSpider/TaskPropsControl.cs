@@ -736,7 +736,7 @@ namespace Veldaren.Net.NewsSpider
 				// nGroupPos counts every row, checked or not, so it is the row's index into
 				// GroupsListsView.groupViewItems.
 				int nGroupPos	=0;
-				bool bIsNew;
+				bool bFound;
 				GroupsListViewItem groups;
 				//Trying to find old groups, to prepare empty folder of all
 				//inserted groups, and add it to previous found groups
@@ -744,19 +744,19 @@ namespace Veldaren.Net.NewsSpider
 				{
 					if (lt.Checked)
 					{
-						// bIsNew is true when the row's group was found among the old groups.
-						bIsNew=false;
+						// bFound is true when the row's group was found among the old groups.
+						bFound=false;
 						groups=null;
 						//Trying to find groups, to insert it again
 						foreach	(GroupsListViewItem oCurr in oColl)
 							if (oCurr.Name.ToLower()==lt.Text.ToLower())
 							{
 								groups=oCurr;
-								bIsNew=true;
+								bFound=true;
 								break;
 							}
 						//if found ok
-						if (bIsNew)
+						if (bFound)
 						{
 							folders[nPos]=groups;
 							nPos++;			
