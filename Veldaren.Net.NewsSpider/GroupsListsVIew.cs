@@ -467,9 +467,9 @@ namespace Veldaren.Net.NewsSpider
 			deleteGroupsListItem.Text = "Delete";
 			deleteGroupsListItem.Icon = (Bitmap)IconsHolder.Icons.Images[10];
 
-			Veldaren.GuiEx.MenuItemEx snMenuItem3 = new Veldaren.GuiEx.MenuItemEx();
-			snMenuItem3.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
-			snMenuItem3.Text = "-";
+			Veldaren.GuiEx.MenuItemEx separatorItem = new Veldaren.GuiEx.MenuItemEx();
+			separatorItem.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
+			separatorItem.Text = "-";
 
 			Veldaren.GuiEx.MenuItemEx dhMenuItem4 = new Veldaren.GuiEx.MenuItemEx();
 			dhMenuItem4.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
@@ -478,7 +478,7 @@ namespace Veldaren.Net.NewsSpider
 
 			// Add sub-menus.
 			menu.MenuItems.AddRange(new MenuItem[] {newGroupsListItem, deleteGroupsListItem,
-													snMenuItem3,dhMenuItem4});
+													separatorItem,dhMenuItem4});
 
 			bool ena;
 
