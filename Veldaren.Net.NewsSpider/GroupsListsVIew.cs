@@ -471,35 +471,35 @@ namespace Veldaren.Net.NewsSpider
 			separatorItem.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
 			separatorItem.Text = "-";
 
-			Veldaren.GuiEx.MenuItemEx dhMenuItem4 = new Veldaren.GuiEx.MenuItemEx();
-			dhMenuItem4.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
-			dhMenuItem4.Text = "Edit list";
-			dhMenuItem4.Icon = (Bitmap)IconsHolder.Icons.Images[3];
+			Veldaren.GuiEx.MenuItemEx editGroupsListItem = new Veldaren.GuiEx.MenuItemEx();
+			editGroupsListItem.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
+			editGroupsListItem.Text = "Edit list";
+			editGroupsListItem.Icon = (Bitmap)IconsHolder.Icons.Images[3];
 
 			// Add sub-menus.
 			menu.MenuItems.AddRange(new MenuItem[] {newGroupsListItem, deleteGroupsListItem,
-													separatorItem,dhMenuItem4});
+													separatorItem,editGroupsListItem});
 
 			bool ena;
 
 			if (treeNode != null)
 			{
 				if (treeNode == rootNode)
-					dhMenuItem4.Enabled = deleteGroupsListItem.Enabled = false;
+					editGroupsListItem.Enabled = deleteGroupsListItem.Enabled = false;
 				else if (treeNode == editorNode)
 					menu.MenuItems.Clear();
 
 				newGroupsListItem.Click += new System.EventHandler(OnAddingGroupsList);
 				deleteGroupsListItem.Click += new System.EventHandler(OnDeletingGroupsList_TV);
-				dhMenuItem4.Click += new System.EventHandler(this.OnShowPropertiesOfList_TV);
+				editGroupsListItem.Click += new System.EventHandler(this.OnShowPropertiesOfList_TV);
 			}
 			else
 			{
 				ena = (listGroups.SelectedIndices.Count > 0);
-				deleteGroupsListItem.Enabled = dhMenuItem4.Enabled = ena ;
+				deleteGroupsListItem.Enabled = editGroupsListItem.Enabled = ena ;
 				newGroupsListItem.Click += new System.EventHandler(OnAddingGroupsList);
 				deleteGroupsListItem.Click += new System.EventHandler(OnDeletingGroupsList_LV);
-				dhMenuItem4.Click += new System.EventHandler(this.OnShowPropertiesOfList_LV);
+				editGroupsListItem.Click += new System.EventHandler(this.OnShowPropertiesOfList_LV);
 			}
 			return menu;
 		}
