@@ -891,7 +891,7 @@ namespace Veldaren.Net.NewsSpider
 
 				foreach (ServerViewItem sItem in serverViewItems)
 				{
-					XmlElement entry = doc.CreateElement ("EntryNode");
+					XmlElement entry = doc.CreateElement (XmlTokenSpcs.EntryNode.ToString());
 
 					entry.SetAttribute (XmlTokenSpcs.DateParam.ToString(), sItem.Date);
 					entry.SetAttribute (XmlTokenSpcs.DescriptionParam.ToString(), sItem.Description);
