@@ -231,18 +231,18 @@ namespace Veldaren.Net.NewsSpider
 						// Mirrors the tree selection into the list: if the selected child is
 						// Nodes[2], list item 2 becomes the only selected item. This works only
 						// while the two collections stay index-aligned.
-						bool res0=false;
+						bool found=false;
 						for(int i=0;i<treeNode.Nodes.Count;++i)
 							if(treeNode.Nodes[i].IsSelected)
 							{
 								this.lstCashedGroups.SelectedItems.Clear();
 								this.lstCashedGroups.Items[i].Selected=true;
-								res0=true;
+								found=true;
 								break;
 							}
 						// Selecting the root itself, or any node that is not a direct child,
 						// clears the list selection.
-						if(!res0)
+						if(!found)
 							this.lstCashedGroups.SelectedItems.Clear();
 						break;
 					case ExCommand.ShowMenu:
