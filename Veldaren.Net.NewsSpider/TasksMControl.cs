@@ -528,18 +528,18 @@ namespace Veldaren.Net.NewsSpider
       mnuItemRemove.Icon = (Bitmap)IconsHolder.Icons.Images[10];
       mnuItemRemove.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
 
-      Veldaren.GuiEx.MenuItemEx mnuItem0 = new Veldaren.GuiEx.MenuItemEx();
-      mnuItem0.Text = "-";
-      mnuItem0.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
+      Veldaren.GuiEx.MenuItemEx mnuItemSeparator1 = new Veldaren.GuiEx.MenuItemEx();
+      mnuItemSeparator1.Text = "-";
+      mnuItemSeparator1.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
 
       Veldaren.GuiEx.MenuItemEx mnuItemRun = new Veldaren.GuiEx.MenuItemEx();
       mnuItemRun.Text = "Run task";
       mnuItemRun.Icon = (Bitmap)IconsHolder.Icons.Images[12];
       mnuItemRun.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
 
-      Veldaren.GuiEx.MenuItemEx mnuItem01 = new Veldaren.GuiEx.MenuItemEx();
-      mnuItem01.Text = "-";
-      mnuItem01.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
+      Veldaren.GuiEx.MenuItemEx mnuItemSeparator2 = new Veldaren.GuiEx.MenuItemEx();
+      mnuItemSeparator2.Text = "-";
+      mnuItemSeparator2.MenuStyle = Veldaren.GuiEx.IconMenuStyle.OfficeXP;
 
       Veldaren.GuiEx.MenuItemEx mnuItemProperties = new Veldaren.GuiEx.MenuItemEx();
       mnuItemProperties.Text = "Properties";
@@ -573,9 +573,9 @@ namespace Veldaren.Net.NewsSpider
 
       ctxMenu.MenuItems.Add(mnuItemAdd);
       ctxMenu.MenuItems.Add(mnuItemRemove);
-      ctxMenu.MenuItems.Add(mnuItem0);
+      ctxMenu.MenuItems.Add(mnuItemSeparator1);
       ctxMenu.MenuItems.Add(mnuItemRun);
-      ctxMenu.MenuItems.Add(mnuItem01);
+      ctxMenu.MenuItems.Add(mnuItemSeparator2);
       ctxMenu.MenuItems.Add(mnuItemProperties);
 
       return ctxMenu;
