@@ -333,8 +333,7 @@ namespace Veldaren.Net.NewsSpider
 			{ 
 				try
 				{
-					int prt = Int32.Parse(txtPortNumber.Text) ;
-					return prt ;
+					return Int32.Parse(txtPortNumber.Text) ;
 				}
 				catch
 				{
