@@ -288,7 +288,7 @@ namespace Veldaren.Net.NewsSpider
 		/// </summary>
 		object IManagerExplorer.ExecuteCmd(TreeNode treeNode, ExCommand cmd)
 		{
-			object rv = null; ;
+			object rv = null;
 			switch(cmd)
 			{
 				case ExCommand.Select:					
