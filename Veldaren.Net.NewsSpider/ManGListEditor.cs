@@ -115,7 +115,7 @@ namespace Veldaren.Net.NewsSpider
 			this.bClear.Size = new System.Drawing.Size(56, 24);
 			this.bClear.TabIndex = 3;
 			this.bClear.Text = "&Clear...";
-			this.bClear.Click += new System.EventHandler(this.button1_Click);
+			this.bClear.Click += new System.EventHandler(this.bClear_Click);
 			// 
 			// ManGListEditor
 			// 
@@ -198,7 +198,7 @@ namespace Veldaren.Net.NewsSpider
 			this.listOfGroups.Height=this.Height;
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void bClear_Click(object sender, System.EventArgs e)
 		{
 			this.listOfGroups.Items.Clear();		
 		}		
