@@ -389,7 +389,7 @@ namespace Veldaren.Net.NewsSpider
 			this.btnOpenResults.TabIndex = 9;
 			this.btnOpenResults.Text = "Open task results";
 			this.btnOpenResults.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
-			this.btnOpenResults.Click += new System.EventHandler(this.button1_Click);
+			this.btnOpenResults.Click += new System.EventHandler(this.btnOpenResults_Click);
 			// 
 			// panelSpidingLog
 			// 
@@ -927,7 +927,7 @@ namespace Veldaren.Net.NewsSpider
 			logBook.Size=panelSpidingLog.ClientSize;
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnOpenResults_Click(object sender, System.EventArgs e)
 		{
 			try
 			{

@@ -482,7 +482,7 @@ namespace Veldaren.Tests
 				Assert.True(SpidingManager.AddTask(item));
 				SpidingManager.SetTaskState(item.TaskName, TaskContext.ContextState.Stopped);
 				Rows().Items[0].Selected = true;
-				Click("button1_Click");
+				Click("btnOpenResults_Click");
 				for (int i = 0; i < 100 && !File.Exists(opened); i++)
 					Pump(50);
 				Assert.Equal(item.Task.DownloadDir, File.ReadAllText(opened));
