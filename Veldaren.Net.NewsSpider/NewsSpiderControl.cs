@@ -635,7 +635,7 @@ namespace Veldaren.Net.NewsSpider
 			this.btnOk.Size = new System.Drawing.Size(52, 23);
 			this.btnOk.TabIndex = 1;
 			this.btnOk.Text = "Ok";
-			this.btnOk.Click += new System.EventHandler(this.button1_Click);
+			this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
 			// 
 			// button2
 			// 
@@ -706,7 +706,7 @@ namespace Veldaren.Net.NewsSpider
 		/// Ok closes without setting DialogResult, and a modal form closed that way reports Cancel,
 		/// so callers must check Accepted rather than the ShowDialog result.
 		/// </summary>
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnOk_Click(object sender, System.EventArgs e)
 		{
 			this.accepted = true;
 			this.Close();
