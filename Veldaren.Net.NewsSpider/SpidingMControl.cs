@@ -65,7 +65,7 @@ namespace Veldaren.Net.NewsSpider
 		private System.Windows.Forms.LinkLabel lHelp;
 
 		/// <summary>
-		/// Parameterless so it can be passed to Control.Invoke to run InvokedRe on the UI thread.
+		/// Parameterless so it can be passed to Control.Invoke to run InvokedRefresh on the UI thread.
 		/// </summary>
 		private delegate void InvokedRefresher();
 
@@ -89,7 +89,7 @@ namespace Veldaren.Net.NewsSpider
 			// System.Timers.Timer raises Elapsed on a thread-pool thread, so Invoke runs the
 			// refresh on the control's UI thread; the timer thread waits until that call returns.
 			this.Invoke(
-				new InvokedRefresher(InvokedRe)	);
+				new InvokedRefresher(InvokedRefresh)	);
 
 	}
 
@@ -98,7 +98,7 @@ namespace Veldaren.Net.NewsSpider
 		/// timer thread.This mechanism (delegation flow control) prevents
 		/// Illegal changing of components that shared over different threads.
 		/// </summary>
-		private void InvokedRe()
+		private void InvokedRefresh()
 		{
 			// Passes true so SpidingManager is told the refresh came from the timer; selection
 			// changes pass false.
