@@ -532,11 +532,11 @@ namespace Veldaren.Net.NewsSpider
 			{
 				// The selected tree node's Index is used as the position in all four collections.
 				int idx = this.rootNode.TreeView.SelectedNode.Index;
-				DialogResult reb = MessageBox.Show(this, "Are You sure You want to delete groups list:\n\""
+				DialogResult msgRes = MessageBox.Show(this, "Are You sure You want to delete groups list:\n\""
 					+ rootNode.Nodes[idx].Text +"\"", "Removing groups list...", MessageBoxButtons.YesNo);
 
 				// Returning here also skips SaveData, so answering No leaves the file untouched.
-				if (reb != DialogResult.Yes)
+				if (msgRes != DialogResult.Yes)
 					return; 
 				
 				// Delete node.
@@ -564,10 +564,10 @@ namespace Veldaren.Net.NewsSpider
 				// With no selection this throws, the catch swallows it, and SaveData rewrites the
 				// unchanged document.
 				ListViewItem listViewItem = listGroups.SelectedItems[0];
-				DialogResult reb = MessageBox.Show(this, "Are You sure You want to delete groups list:\n\""
+				DialogResult msgRes = MessageBox.Show(this, "Are You sure You want to delete groups list:\n\""
 					+ listViewItem.Text +"\"", "Removing groups list...", MessageBoxButtons.YesNo);
 
-				if (reb != DialogResult.Yes)
+				if (msgRes != DialogResult.Yes)
 					return; 
 				// Captured before Remove, because a ListViewItem's Index becomes -1 once it leaves
 				// the list.
