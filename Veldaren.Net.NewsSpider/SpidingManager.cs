@@ -370,22 +370,22 @@ namespace Veldaren.Net.NewsSpider
 
                             if (taskCtx.TaskItem.Task is UrlsMiningTask)
                             {
-                                string fullPattToFileDest = SpidingManager.GetFileNameFromTaskName(
+                                string fullPattToFileSource = SpidingManager.GetFileNameFromTaskName(
                                     taskCtx.TaskItem.TaskName,
                                     Path.Combine(taskCtx.TaskItem.Task.DownloadDir, "Temp")
                                     ) + ".txt";
 
-                                string fullPattToFileSource = SpidingManager.GetFileNameFromTaskName(
+                                string fullPattToFileDest = SpidingManager.GetFileNameFromTaskName(
                                     taskCtx.TaskItem.TaskName,
                                     taskCtx.TaskItem.Task.DownloadDir
                                     ) + ".txt";
 
                                 // A file from an earlier run of a task with this name is
                                 // replaced; a task that found no addresses has no file to move.
-                                if (File.Exists(fullPattToFileDest))
+                                if (File.Exists(fullPattToFileSource))
                                 {
-                                    if (File.Exists(fullPattToFileSource)) File.Delete(fullPattToFileSource);
-                                    File.Move(fullPattToFileDest, fullPattToFileSource);
+                                    if (File.Exists(fullPattToFileDest)) File.Delete(fullPattToFileDest);
+                                    File.Move(fullPattToFileSource, fullPattToFileDest);
                                 }
                             }
 
