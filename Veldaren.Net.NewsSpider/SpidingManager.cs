@@ -2178,10 +2178,10 @@ namespace Veldaren.Net.NewsSpider
                                 {
                                     // A file name found in the subject replaces the attachment's
                                     // own name, and only the file part of the result is kept.
-                                    string tmpJ = GetFileName(body.Subject).Trim();
+                                    string subjFileName = GetFileName(body.Subject).Trim();
 
-                                    if (tmpJ.Length > 0)
-                                        itm.FileName = tmpJ;
+                                    if (subjFileName.Length > 0)
+                                        itm.FileName = subjFileName;
 
                                     try
                                     {
@@ -2245,7 +2245,7 @@ namespace Veldaren.Net.NewsSpider
                                 }
                                 else
                                 {
-                                    string tmpK = GetFileName(body.Subject);
+                                    string subjFileName = GetFileName(body.Subject);
                                     // Section numbers missing from the item are read from the
                                     // first "(a?b)" group in the subject, with any single
                                     // character between the numbers. Example: "file.rar (3/10)"
@@ -2277,9 +2277,9 @@ namespace Veldaren.Net.NewsSpider
                                     // The subject-derived name wins for multi-part items and for
                                     // items with no name, so every part of a set is stored under
                                     // one name.
-                                    if (tmpK.Length > 0)
+                                    if (subjFileName.Length > 0)
                                         if (itm.Sections_Count > 1 || itm.FileName == string.Empty)
-                                            itm.FileName = tmpK;
+                                            itm.FileName = subjFileName;
 
                                     try
                                     {
