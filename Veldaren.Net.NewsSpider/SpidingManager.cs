@@ -679,11 +679,11 @@ namespace Veldaren.Net.NewsSpider
                         VerifyOrCreateDir(taskCtx.TaskItem.Task.DownloadDir);
 
                         // Content tasks write one text file per article, named from the subject
-                        // after GetKFileName, into DownloadDir. Because the writer does not
+                        // after GetValidFileName, into DownloadDir. Because the writer does not
                         // append, a later article with the same subject replaces the earlier file.
                         if (taskCtx.TaskItem.Task is ContentMiningTask)
                         {
-                            taskCtx.Form.FileLogger.AddFile(GetKFileName(body.Subject + ".txt"),
+                            taskCtx.Form.FileLogger.AddFile(GetValidFileName(body.Subject + ".txt"),
                                 body.Content.Length, body.Content.Length, 1, 0);
                     
                             AdvMsgsUtility ut2 = new AdvMsgsUtility();
@@ -703,7 +703,7 @@ namespace Veldaren.Net.NewsSpider
                                 try
                                 {
                                     strw2 = new StreamWriter(
-                                        GetContentFileName(taskCtx.TaskItem.Task.DownloadDir, GetKFileName(body.Subject)) + ".txt",
+                                        GetContentFileName(taskCtx.TaskItem.Task.DownloadDir, GetValidFileName(body.Subject)) + ".txt",
                                         false,
                                         System.Text.Encoding.Default
                                         );
@@ -722,7 +722,7 @@ namespace Veldaren.Net.NewsSpider
                                 }
                             }
 
-                            taskCtx.Form.FileLogger.SetFileComplete(GetKFileName(body.Subject + ".txt"), MessageCompleted.Ok, false);
+                            taskCtx.Form.FileLogger.SetFileComplete(GetValidFileName(body.Subject + ".txt"), MessageCompleted.Ok, false);
                         }
                         else if (taskCtx.TaskItem.Task is UrlsMiningTask)
                         {
@@ -897,7 +897,7 @@ namespace Veldaren.Net.NewsSpider
 
         /// <summary>
         /// A plain join with no cleaning of the name; callers pass a name already run through
-        /// GetKFileName.
+        /// GetValidFileName.
         /// </summary>
         private static string GetContentFileName(string baseDir, string fileName)
         {
@@ -1416,7 +1416,7 @@ namespace Veldaren.Net.NewsSpider
         /// they are. Example: "Re: pics/1?" becomes "Re_ pics_1_". A null name makes Replace throw,
         /// and a new GUID string is returned instead.
         /// </summary>
-        internal static string GetKFileName(string tmpName)
+        internal static string GetValidFileName(string tmpName)
         {
             string retVal = tmpName;
 

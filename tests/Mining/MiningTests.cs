@@ -301,7 +301,7 @@ namespace Veldaren.Tests
 		[Fact]
 		public void Mining_SubjectWithQuotesBracketsOrPipe_GivesAValidFileName()
 		{
-			Assert.Equal("Re_ _a_ _b_ c_d", SpidingManager.GetKFileName("Re: \"a\" <b> c|d"));
+			Assert.Equal("Re_ _a_ _b_ c_d", SpidingManager.GetValidFileName("Re: \"a\" <b> c|d"));
 		}
 
 		[Fact]
