@@ -1360,20 +1360,20 @@ namespace Veldaren.Net.NewsSpider
 
                 try
                 {
-                    int crr = toolsSets.Count;
-                    int css = POOL;
+                    int numSets = toolsSets.Count;
+                    int poolSize = POOL;
 
-                    if (crr < css)
+                    if (numSets < poolSize)
                     {
-                        for (int i = 0; i < css - crr; i++) RunNextThread();
+                        for (int i = 0; i < poolSize - numSets; i++) RunNextThread();
                     }
                     else
                     {
                         lock (syncTools)
                         {
-                            crr--;
-                            css--;
-                            for (int i = crr; i > css; i--)
+                            numSets--;
+                            poolSize--;
+                            for (int i = numSets; i > poolSize; i--)
                             {
                                 try
                                 {
