@@ -17,6 +17,6 @@ namespace Veldaren.Net.NewsSpider
 		/// signals failure.
 		/// </summary>
 		[DllImport("wininet.dll", EntryPoint = "InternetCombineUrl", CharSet = CharSet.Auto)]
-		public static extern int InternetCombineUrl(string lpszBaseUrl, string lpszRelativeUrl, StringBuilder s, ref uint lpdwBufferLength, uint dwFlags);
+		public static extern int InternetCombineUrl(string lpszBaseUrl, string lpszRelativeUrl, StringBuilder lpszBuffer, ref uint lpdwBufferLength, uint dwFlags);
 	}
 }
