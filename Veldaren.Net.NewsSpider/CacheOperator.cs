@@ -20,7 +20,7 @@ namespace Veldaren.Net.NewsSpider
 {
 /* 
  * Cache's data structure
- * Cache.xlist ::=
+ * CacheIndex.xlist ::=
 <?xml version="1.0" encoding="windows-1251"?>
 <CacheStorage>
 	<CacheEntry>

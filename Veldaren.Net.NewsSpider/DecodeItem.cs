@@ -1,6 +1,6 @@
 /*
- * Holds an ArticleItem together with a ToolsSet, both set once through the constructor into public
- * fields.
+ * Holds an ArticleItem together with a ToolsSet, both set once through the constructor into
+ * internal fields.
  */
 using Veldaren.Net.Nntp;
 
