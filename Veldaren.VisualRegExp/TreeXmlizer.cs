@@ -97,7 +97,7 @@ namespace Veldaren.VisualRegExp
         {
             XmlElement xElem = null;
             //Set root element
-            xElem = (XmlElement)this.xmlDoc.DocumentElement;
+            xElem = this.xmlDoc.DocumentElement;
             int[] pathArray = TreeXmlizer.Path2Array(xPath);
             if (pathArray.Length == 1)
                 return xElem;
