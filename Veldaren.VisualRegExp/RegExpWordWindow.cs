@@ -604,7 +604,7 @@ namespace Veldaren.VisualRegExp
 						if(cmbQty.SelectedIndex==3)
 							try{int x = int.Parse(txtFrom.Text);}catch{return false;}
 						else if(cmbQty.SelectedIndex==4)
-							try{int m = int.Parse(txtFrom.Text); int n = int.Parse(txtTo.Text);}catch{return false;}
+							try{int n = int.Parse(txtFrom.Text); int m = int.Parse(txtTo.Text);}catch{return false;}
 						result = true;
 						break;
 					case(ReType.xSeqChars):
@@ -613,7 +613,7 @@ namespace Veldaren.VisualRegExp
 						if(cmbQty.SelectedIndex==3)
 							try{int x = int.Parse(txtFrom.Text);}catch{return false;}
 						else if(cmbQty.SelectedIndex==4)
-							try{int m = int.Parse(txtFrom.Text); int n = int.Parse(txtTo.Text);}catch{return false;}
+							try{int n = int.Parse(txtFrom.Text); int m = int.Parse(txtTo.Text);}catch{return false;}
 						result = true;
 						break;
 					case(ReType.Number):
