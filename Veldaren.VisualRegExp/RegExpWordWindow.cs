@@ -636,9 +636,7 @@ namespace Veldaren.VisualRegExp
 			get
 			{
 				// wordType must not be null here.
-				string result = wordType.ToString();
-				result = GetScreenName(wordType);
-				return result;
+				return GetScreenName(wordType);
 			}
 		}
 
