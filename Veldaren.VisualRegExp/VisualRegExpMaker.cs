@@ -317,13 +317,13 @@ namespace Veldaren.VisualRegExp
 			ePos	=	ePos<0? 0: ePos;	// Calculate index after which insertion will be done
 
 			// Compute path to currwnt tree node
-			string	parent=pNode!=null ? 
+			string	xPath=pNode!=null ? 
 				TreeXmlizer.ResolvePath(pNode) + "." + ePos : string.Empty + ePos;
 
 			// .1 													-- xml actions
 			// Insert new xml element because of all case 1 - 4 
 			// we uses the new element
-			iElem=	treeXmlz.InsertNewElement(parent,nType,lType,nData,screenName);
+			iElem=	treeXmlz.InsertNewElement(xPath,nType,lType,nData,screenName);
 
 			// Now we fill data for newly created tree node 	
 			TreeNode  tNode = new TreeNode();
