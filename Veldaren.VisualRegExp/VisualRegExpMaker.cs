@@ -55,29 +55,23 @@ namespace Veldaren.VisualRegExp
 		private void SetAllTheToolTips()
 		{
 			toolTip.SetToolTip(this.btnAdvanced,
-				"Set some advanced settings.");
+				ToolTipText.btnAdv);
 			toolTip.SetToolTip(this.btnAll,
-				"Delete all entries in the RegEx tree.");
+				ToolTipText.btnAll);
 			toolTip.SetToolTip(this.btnAnd,
-				"Inserts logical term which sets their \r\n" +
-				"childs sequentially one after another\r\n" +
-				"Example: firstChildTermsecondChildTerm and so on.");
+				ToolTipText.btnAnd);
 			toolTip.SetToolTip(this.btnBranch,
-				"Delete term selected and all the child terms.");
+				ToolTipText.btnBranch);
 			toolTip.SetToolTip(this.btnChange,
-				"Change currently selected term.");
+				ToolTipText.btnChange);
 			toolTip.SetToolTip(this.btnExpr,
-				"Insert text expression.");
+				ToolTipText.btnExpr);
 			toolTip.SetToolTip(this.btnNear,
-				"Insert logical term similar to \"And\" term but \r\n" +
-				"differs in the method of concatenate their childs\r\n" +
-				"it permit any number of any characters between their\r\n" +
-				"childs.");
+				ToolTipText.btnNear);
 			toolTip.SetToolTip(this.btnNot,
-				"Insert logical term which negates appearance of \r\n"+
-				"the child term in the text, you create RegEx for.");
+				ToolTipText.btnNot);
 			toolTip.SetToolTip(this.btnOr,
-				"Inserts logical term which alternates their childs.");
+				ToolTipText.btnOr);
 		}
 
 		protected override void Dispose( bool disposing )
