@@ -242,11 +242,11 @@ namespace Veldaren.VisualRegExp
             else
                 if (deser is wNumber)
                 {
-                    wNumber assNum = (wNumber)deser;
-                    switch (assNum.NumberType)
+                    wNumber number = (wNumber)deser;
+                    switch (number.NumberType)
                     {
                         case ReNumberType.uDef:
-                            reExp = Regex.Escape(assNum.NumberValue);
+                            reExp = Regex.Escape(number.NumberValue);
                             break;
                         case ReNumberType.aInt:
                             reExp = @"[+-]?\d+";
