@@ -1079,18 +1079,18 @@ namespace Veldaren.VisualRegExp
 				MessageBox.Show(this, "I cann't accept an empty string");
 				return;
 			}
-			bool exif = false;
+			bool exists = false;
 			// The comparison is exact and case-sensitive, so "a" and "A" are both kept. Duplicates
 			// are ignored silently.
 			for(int i=0; i<cmbChrs.Items.Count; i++)
 			{
 				if((string)cmbChrs.Items[i] == txtChr.Text)
 				{
-					exif=true;
+					exists=true;
 					break;
 				}
 			}
-			if(!exif)
+			if(!exists)
 				cmbChrs.Items.Add(txtChr.Text);
 			txtChr.Text = String.Empty;
 			cmbChrs.Text = String.Empty;
